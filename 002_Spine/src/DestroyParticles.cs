@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class DestroyParticles : MonoBehaviour
+{
+    void Start()
+    {
+        Destroy(this.gameObject, this.GetComponent<ParticleSystem>().duration);
+    }
+}

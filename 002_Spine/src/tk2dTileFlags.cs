@@ -1,0 +1,13 @@
+using System;
+
+/// <summary>
+/// Flags sit in bits 24 to 26: FlipX | Rot90 = 0x05000000.
+/// </summary>
+[Flags]
+public enum tk2dTileFlags
+{
+	None = 0x00000000,
+	FlipX = 0x01000000,
+	FlipY = 0x02000000,
+	Rot90 = 0x04000000,
+}
