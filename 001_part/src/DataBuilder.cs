@@ -19,7 +19,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
 	/// </summary>
 	private static readonly System.Type[] knownTypes = new System.Type[]{ typeof(Data.Achievement), typeof(Data.BoardCondition), typeof(Data.Bubble), typeof(Data.ClearCondition), typeof(Data.Conveyor), typeof(Data.Level), typeof(Data.Options), typeof(Data.Package), typeof(Data.Root), typeof(Data.TutorialData), typeof(Data.TutorialLevel), typeof(Data.UserData)};
 
-	protected int GetKeyImpl(System.Type type) {
+	protected override int GetKeyImpl(System.Type type) {
 		// Returns -1 for any type not listed, including subclasses, because IndexOf compares types
 		// exactly.
 		return System.Array.IndexOf(knownTypes, type);
@@ -48,7 +48,7 @@ ProtoWriter.WriteString((string) obj, writer);}
 // object.
 num = instance.successcount;
 if( num != (int)0 ){
-ProtoWriter.WriteFieldHeader(4, WireType.Varint, writer);
+ProtoWriter.WriteFieldHeader(4, WireType.Variant, writer);
 // Negative numbers are encoded as 10-byte varints under protobuf int32 rules, not zigzag-encoded.
 ProtoWriter.WriteInt32((int) num, writer);}
 obj = instance.achievementkey;
@@ -118,19 +118,19 @@ arr = instance.color;
 // Each element gets its own header, which is the unpacked form. A null array writes nothing, and
 // so does an empty one, which means both come back as null when read into a new instance.
 if( arr != null ) {foreach(int item in arr){
-ProtoWriter.WriteFieldHeader(1, WireType.Varint, writer);ProtoWriter.WriteInt32((int) item, writer);}}
+ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer);ProtoWriter.WriteInt32((int) item, writer);}}
 arr = instance.startColor;
 if( arr != null ) {foreach(int item in arr){
-ProtoWriter.WriteFieldHeader(2, WireType.Varint, writer);ProtoWriter.WriteInt32((int) item, writer);}}
+ProtoWriter.WriteFieldHeader(2, WireType.Variant, writer);ProtoWriter.WriteInt32((int) item, writer);}}
 arr = instance.starScore;
 if( arr != null ) {foreach(int item in arr){
-ProtoWriter.WriteFieldHeader(3, WireType.Varint, writer);ProtoWriter.WriteInt32((int) item, writer);}}
+ProtoWriter.WriteFieldHeader(3, WireType.Variant, writer);ProtoWriter.WriteInt32((int) item, writer);}}
 arr = instance.item;
 if( arr != null ) {foreach(int item in arr){
-ProtoWriter.WriteFieldHeader(4, WireType.Varint, writer);ProtoWriter.WriteInt32((int) item, writer);}}
+ProtoWriter.WriteFieldHeader(4, WireType.Variant, writer);ProtoWriter.WriteInt32((int) item, writer);}}
 arr = instance.bossMapBubbleProbability;
 if( arr != null ) {foreach(int item in arr){
-ProtoWriter.WriteFieldHeader(5, WireType.Varint, writer);ProtoWriter.WriteInt32((int) item, writer);}}
+ProtoWriter.WriteFieldHeader(5, WireType.Variant, writer);ProtoWriter.WriteInt32((int) item, writer);}}
 	}
 	private static Data.BoardCondition Read(Data.BoardCondition instance, ProtoReader reader){
 int field;
@@ -150,7 +150,7 @@ else
 {
 SubItemToken tok = ProtoReader.StartSubItem(reader);
 // HasSubValue stops at the end of the length-delimited block. An empty packed block adds nothing.
-while (ProtoReader.HasSubValue(WireType.Varint, reader)) { arr.Add(reader.ReadInt32());}
+while (ProtoReader.HasSubValue(WireType.Variant, reader)) { arr.Add(reader.ReadInt32());}
 ProtoReader.EndSubItem(tok, reader);}
 // Repeated data is merged, not replaced. If color already holds 3 values and this run reads 2, the
 // result has 5, with the old values first. Reading into an existing instance therefore grows its
@@ -174,7 +174,7 @@ if(reader.WireType != WireType.String)
 else
 {
 SubItemToken tok = ProtoReader.StartSubItem(reader);
-while (ProtoReader.HasSubValue(WireType.Varint, reader)) { arr.Add(reader.ReadInt32());}
+while (ProtoReader.HasSubValue(WireType.Variant, reader)) { arr.Add(reader.ReadInt32());}
 ProtoReader.EndSubItem(tok, reader);}
 int oldLen = oldArr == null ? 0 : oldArr.Length;
 newArr = new int[oldLen + arr.Count];
@@ -193,7 +193,7 @@ if(reader.WireType != WireType.String)
 else
 {
 SubItemToken tok = ProtoReader.StartSubItem(reader);
-while (ProtoReader.HasSubValue(WireType.Varint, reader)) { arr.Add(reader.ReadInt32());}
+while (ProtoReader.HasSubValue(WireType.Variant, reader)) { arr.Add(reader.ReadInt32());}
 ProtoReader.EndSubItem(tok, reader);}
 int oldLen = oldArr == null ? 0 : oldArr.Length;
 newArr = new int[oldLen + arr.Count];
@@ -212,7 +212,7 @@ if(reader.WireType != WireType.String)
 else
 {
 SubItemToken tok = ProtoReader.StartSubItem(reader);
-while (ProtoReader.HasSubValue(WireType.Varint, reader)) { arr.Add(reader.ReadInt32());}
+while (ProtoReader.HasSubValue(WireType.Variant, reader)) { arr.Add(reader.ReadInt32());}
 ProtoReader.EndSubItem(tok, reader);}
 int oldLen = oldArr == null ? 0 : oldArr.Length;
 newArr = new int[oldLen + arr.Count];
@@ -231,7 +231,7 @@ if(reader.WireType != WireType.String)
 else
 {
 SubItemToken tok = ProtoReader.StartSubItem(reader);
-while (ProtoReader.HasSubValue(WireType.Varint, reader)) { arr.Add(reader.ReadInt32());}
+while (ProtoReader.HasSubValue(WireType.Variant, reader)) { arr.Add(reader.ReadInt32());}
 ProtoReader.EndSubItem(tok, reader);}
 int oldLen = oldArr == null ? 0 : oldArr.Length;
 newArr = new int[oldLen + arr.Count];
@@ -252,19 +252,19 @@ int num;
 if( (object)instance.GetType() != (object)typeof(Data.Bubble) ) { ThrowUnexpectedSubtype(typeof(Data.Bubble), instance.GetType()); }
 num = instance.x;
 if( num != (int)0 ){
-ProtoWriter.WriteFieldHeader(1, WireType.Varint, writer);
+ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer);
 ProtoWriter.WriteInt32((int) num, writer);}
 num = instance.y;
 if( num != (int)0 ){
-ProtoWriter.WriteFieldHeader(2, WireType.Varint, writer);
+ProtoWriter.WriteFieldHeader(2, WireType.Variant, writer);
 ProtoWriter.WriteInt32((int) num, writer);}
 num = instance.c;
 if( num != (int)0 ){
-ProtoWriter.WriteFieldHeader(3, WireType.Varint, writer);
+ProtoWriter.WriteFieldHeader(3, WireType.Variant, writer);
 ProtoWriter.WriteInt32((int) num, writer);}
 num = instance.t;
 if( num != (int)0 ){
-ProtoWriter.WriteFieldHeader(4, WireType.Varint, writer);
+ProtoWriter.WriteFieldHeader(4, WireType.Variant, writer);
 ProtoWriter.WriteInt32((int) num, writer);}
 	}
 	private static Data.Bubble Read(Data.Bubble instance, ProtoReader reader){
@@ -300,46 +300,46 @@ bool boo;
 if( (object)instance.GetType() != (object)typeof(Data.ClearCondition) ) { ThrowUnexpectedSubtype(typeof(Data.ClearCondition), instance.GetType()); }
 num = instance.moveCount;
 if( num != (int)0 ){
-ProtoWriter.WriteFieldHeader(1, WireType.Varint, writer);
+ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer);
 ProtoWriter.WriteInt32((int) num, writer);}
 // Booleans are written only when true. False and absent read back the same way.
 boo = instance.isAllBurst;
 if( boo ){
-ProtoWriter.WriteFieldHeader(2, WireType.Varint, writer);
+ProtoWriter.WriteFieldHeader(2, WireType.Variant, writer);
 ProtoWriter.WriteBoolean((bool) boo, writer);}
 boo = instance.isBirdRescue;
 if( boo ){
-ProtoWriter.WriteFieldHeader(3, WireType.Varint, writer);
+ProtoWriter.WriteFieldHeader(3, WireType.Variant, writer);
 ProtoWriter.WriteBoolean((bool) boo, writer);}
 num = instance.getBirdCount;
 if( num != (int)0 ){
-ProtoWriter.WriteFieldHeader(4, WireType.Varint, writer);
+ProtoWriter.WriteFieldHeader(4, WireType.Variant, writer);
 ProtoWriter.WriteInt32((int) num, writer);}
 boo = instance.isKillWolf;
 if( boo ){
-ProtoWriter.WriteFieldHeader(5, WireType.Varint, writer);
+ProtoWriter.WriteFieldHeader(5, WireType.Variant, writer);
 ProtoWriter.WriteBoolean((bool) boo, writer);}
 num = instance.wolfLife;
 if( num != (int)0 ){
-ProtoWriter.WriteFieldHeader(6, WireType.Varint, writer);
+ProtoWriter.WriteFieldHeader(6, WireType.Variant, writer);
 ProtoWriter.WriteInt32((int) num, writer);}
 // Field 7 is neither written nor read by this type. If it appears in input, it goes to the default
 // case and is skipped.
 boo = instance.isGetCarrot;
 if( boo ){
-ProtoWriter.WriteFieldHeader(8, WireType.Varint, writer);
+ProtoWriter.WriteFieldHeader(8, WireType.Variant, writer);
 ProtoWriter.WriteBoolean((bool) boo, writer);}
 num = instance.getCarrotCount;
 if( num != (int)0 ){
-ProtoWriter.WriteFieldHeader(9, WireType.Varint, writer);
+ProtoWriter.WriteFieldHeader(9, WireType.Variant, writer);
 ProtoWriter.WriteInt32((int) num, writer);}
 num = instance.carrotTotalCount;
 if( num != (int)0 ){
-ProtoWriter.WriteFieldHeader(10, WireType.Varint, writer);
+ProtoWriter.WriteFieldHeader(10, WireType.Variant, writer);
 ProtoWriter.WriteInt32((int) num, writer);}
 boo = instance.isLeadTheDove;
 if( boo ){
-ProtoWriter.WriteFieldHeader(11, WireType.Varint, writer);
+ProtoWriter.WriteFieldHeader(11, WireType.Variant, writer);
 ProtoWriter.WriteBoolean((bool) boo, writer);}
 	}
 	private static Data.ClearCondition Read(Data.ClearCondition instance, ProtoReader reader){
@@ -399,31 +399,31 @@ int num;
 if( (object)instance.GetType() != (object)typeof(Data.Conveyor) ) { ThrowUnexpectedSubtype(typeof(Data.Conveyor), instance.GetType()); }
 num = instance.x;
 if( num != (int)0 ){
-ProtoWriter.WriteFieldHeader(1, WireType.Varint, writer);
+ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer);
 ProtoWriter.WriteInt32((int) num, writer);}
 num = instance.y;
 if( num != (int)0 ){
-ProtoWriter.WriteFieldHeader(2, WireType.Varint, writer);
+ProtoWriter.WriteFieldHeader(2, WireType.Variant, writer);
 ProtoWriter.WriteInt32((int) num, writer);}
 num = instance.inX;
 if( num != (int)0 ){
-ProtoWriter.WriteFieldHeader(3, WireType.Varint, writer);
+ProtoWriter.WriteFieldHeader(3, WireType.Variant, writer);
 ProtoWriter.WriteInt32((int) num, writer);}
 num = instance.inY;
 if( num != (int)0 ){
-ProtoWriter.WriteFieldHeader(4, WireType.Varint, writer);
+ProtoWriter.WriteFieldHeader(4, WireType.Variant, writer);
 ProtoWriter.WriteInt32((int) num, writer);}
 num = instance.outX;
 if( num != (int)0 ){
-ProtoWriter.WriteFieldHeader(5, WireType.Varint, writer);
+ProtoWriter.WriteFieldHeader(5, WireType.Variant, writer);
 ProtoWriter.WriteInt32((int) num, writer);}
 num = instance.outY;
 if( num != (int)0 ){
-ProtoWriter.WriteFieldHeader(6, WireType.Varint, writer);
+ProtoWriter.WriteFieldHeader(6, WireType.Variant, writer);
 ProtoWriter.WriteInt32((int) num, writer);}
 num = instance.group;
 if( num != (int)0 ){
-ProtoWriter.WriteFieldHeader(7, WireType.Varint, writer);
+ProtoWriter.WriteFieldHeader(7, WireType.Variant, writer);
 ProtoWriter.WriteInt32((int) num, writer);}
 	}
 	private static Data.Conveyor Read(Data.Conveyor instance, ProtoReader reader){
@@ -471,7 +471,7 @@ int num;
 if( (object)instance.GetType() != (object)typeof(Data.Level) ) { ThrowUnexpectedSubtype(typeof(Data.Level), instance.GetType()); }
 num = instance.num;
 if( num != (int)0 ){
-ProtoWriter.WriteFieldHeader(1, WireType.Varint, writer);
+ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer);
 ProtoWriter.WriteInt32((int) num, writer);}
 Data.Bubble[] ary = instance.bubbles;
 SubItemToken tok;
@@ -632,15 +632,15 @@ ProtoWriter.WriteFieldHeader(2, WireType.String, writer);
 ProtoWriter.WriteString((string) obj, writer);}
 num = instance.unLockStarCount;
 if( num != (int)0 ){
-ProtoWriter.WriteFieldHeader(3, WireType.Varint, writer);
+ProtoWriter.WriteFieldHeader(3, WireType.Variant, writer);
 ProtoWriter.WriteInt32((int) num, writer);}
 num = instance.rewardCoin;
 if( num != (int)0 ){
-ProtoWriter.WriteFieldHeader(4, WireType.Varint, writer);
+ProtoWriter.WriteFieldHeader(4, WireType.Variant, writer);
 ProtoWriter.WriteInt32((int) num, writer);}
 boo = instance.isLive;
 if( boo ){
-ProtoWriter.WriteFieldHeader(5, WireType.Varint, writer);
+ProtoWriter.WriteFieldHeader(5, WireType.Variant, writer);
 ProtoWriter.WriteBoolean((bool) boo, writer);}
 Data.Level[] ary = instance.levels;
 if( ary != null ) { int i; for( i = 0 ; i < ary.Length ; ++i){
@@ -890,7 +890,7 @@ int num;
 if( (object)instance.GetType() != (object)typeof(Data.TutorialLevel) ) { ThrowUnexpectedSubtype(typeof(Data.TutorialLevel), instance.GetType()); }
 num = instance.num;
 if( num != (int)0 ){
-ProtoWriter.WriteFieldHeader(1, WireType.Varint, writer);
+ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer);
 ProtoWriter.WriteInt32((int) num, writer);}
 // shooters and bubbles share the Bubble type but use different field numbers, 2 and 3. Swapping
 // those numbers would swap the two lists on read.
@@ -998,7 +998,7 @@ return instance;
 	/// Keys outside 0 to 11 fall through and write nothing, so an unregistered key produces an
 	/// empty message with no error.
 	/// </summary>
-	protected internal void Serialize(int key, object value, ProtoWriter writer){
+	protected override void Serialize(int key, object value, ProtoWriter writer){
 switch (key) {
 case 0: Write((Data.Achievement)value, writer); return;
 case 1: Write((Data.BoardCondition)value, writer); return;
@@ -1018,7 +1018,7 @@ case 11: Write((Data.UserData)value, writer); return;
 	/// Keys outside 0 to 11 return null rather than throwing. The value passed in is the object to
 	/// merge into, and null means a new instance is created.
 	/// </summary>
-	protected internal object Deserialize(int key, object value, ProtoReader reader){
+	protected override object Deserialize(int key, object value, ProtoReader reader){
 switch (key) {
 case 0: return Read((Data.Achievement)value, reader);
 case 1: return Read((Data.BoardCondition)value, reader);

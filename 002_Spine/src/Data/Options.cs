@@ -1,0 +1,5 @@
+namespace Data {
+	public class Options {
+		public string key;
+	}
+}

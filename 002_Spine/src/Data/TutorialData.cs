@@ -1,0 +1,5 @@
+namespace Data {
+	public class TutorialData {
+		public string key;
+	}
+}

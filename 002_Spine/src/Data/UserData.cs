@@ -1,0 +1,5 @@
+namespace Data {
+	public class UserData {
+		public string key;
+	}
+}
