@@ -1,0 +1,8 @@
+using System.Collections.Generic;
+
+public class Node
+{
+    public Point p;
+    public Node parent;
+    public List<Node> next;
+}

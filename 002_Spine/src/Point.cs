@@ -1,0 +1,19 @@
+using System;
+
+public struct Point
+{
+    public int x;
+    public int y;
+
+    public Point(int x, int y)
+    {
+        this.x = x;
+        this.y = y;
+    }
+
+    public static bool operator ==(Point a, Point b) { return a.x == b.x && a.y == b.y; }
+    public static bool operator !=(Point a, Point b) { return !(a == b); }
+    public override bool Equals(object obj) { return obj is Point && this == (Point)obj; }
+    public override int GetHashCode() { return HashCode.Combine(x, y); }
+    public override string ToString() { return "(" + x + ", " + y + ")"; }
+}
