@@ -128,7 +128,7 @@ namespace UnityEngine
 	}
 }
 
-namespace UnityEngine.UI { }
+namespace UnityEngine.UI { internal static class Namespace { } }
 
 namespace UnityEngine.SceneManagement
 {
