@@ -46,7 +46,7 @@ public class Director : MonoBehaviour
 		string privateAccessToken = "_private"; // 테스트
 		string serverURL = "http://playtomic.example:3000/";
 
-		Playtomic.Initialize(Context.BMPlatform.appID, (Context.BMPlatform.appID + privateAccessToken), serverURL);
+		Playtomic.Playtomic.Initialize(Context.BMPlatform.appID, (Context.BMPlatform.appID + privateAccessToken), serverURL);
 
 		RewardVideoAd.Init();
 	}

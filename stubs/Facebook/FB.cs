@@ -1,0 +1,70 @@
+// Stand-in for the Facebook SDK (Facebook.Unity): initialises at once and signs in a local user when asked; /me answers that user.
+using System.Collections.Generic;
+
+namespace Facebook.Unity
+{
+	public delegate void InitDelegate();
+	public delegate void FacebookDelegate<T>(T result) where T : IResult;
+
+	public enum HttpMethod { GET, POST, DELETE }
+
+	public interface IResult
+	{
+		string RawResult { get; }
+	}
+
+	public interface IGraphResult : IResult
+	{
+	}
+
+	class GraphResult : IGraphResult
+	{
+		public string RawResult { get; set; }
+	}
+
+	public class AccessToken
+	{
+		public static AccessToken CurrentAccessToken { get; internal set; }
+		public string UserId { get; internal set; }
+	}
+
+	public static class FB
+	{
+		public const string LocalUserId = "local-user";
+
+		public static bool IsInitialized { get; private set; }
+
+		public static bool IsLoggedIn
+		{
+			get { return AccessToken.CurrentAccessToken != null; }
+		}
+
+		public static void Init(InitDelegate onInitComplete = null)
+		{
+			IsInitialized = true;
+			if (onInitComplete != null)
+				onInitComplete();
+		}
+
+		public static void ActivateApp()
+		{
+		}
+
+		// The sign-in a player would make: the local user is logged in.
+		public static void LogInWithReadPermissions(IEnumerable<string> permissions = null)
+		{
+			AccessToken.CurrentAccessToken = new AccessToken { UserId = LocalUserId };
+		}
+
+		public static void LogOut()
+		{
+			AccessToken.CurrentAccessToken = null;
+		}
+
+		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null)
+		{
+			if (callback != null)
+				callback(new GraphResult { RawResult = "{\"id\":\"" + LocalUserId + "\",\"first_name\":\"Local\",\"last_name\":\"User\",\"picture\":{\"data\":{\"url\":\"\",\"is_silhouette\":true}}}" });
+		}
+	}
+}
