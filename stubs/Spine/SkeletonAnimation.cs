@@ -7,18 +7,9 @@ namespace Spine.Unity
 	{
 		public bool loop;
 
-		AnimationState _state;
-		Skeleton _skeleton;
-
-		public AnimationState state
-		{
-			get { return _state ?? (_state = new AnimationState()); }
-		}
-
-		public Skeleton skeleton
-		{
-			get { return _skeleton ?? (_skeleton = new Skeleton()); }
-		}
+		// readonly: a clone gets its own (the engine copies no readonly field).
+		public readonly AnimationState state = new AnimationState();
+		public readonly Skeleton skeleton = new Skeleton();
 
 		public string AnimationName
 		{
