@@ -66,6 +66,48 @@ public enum BubbleType
 	WolfNeighbor, // wolf가 있는 이웃방향 표시
 	WolfHat,      // 요기만 모자 씌우기에 사용
 	Carrot   = 1200,
+
+	/// <summary>
+	/// Other names the code uses for the kinds above: each is the kind whose rule it takes part in.
+	/// </summary>
+	RainbowPaint     = Rainbow,
+	PaperPlane       = Paperplane,
+	ArrowLeft        = Arrow0,
+	ArrowRightDown   = Arrow45,
+	ArrowLeftDown    = Arrow135,
+	ArrowRight       = Arrow180,
+	ArrowDownRight   = Arrow45,
+	ArrowDownLeft    = Arrow135,
+	ArrowUp          = Arrow180,
+	StoneRainbow     = Duo,
+	LetterRainbowRed = Spark,
+	EnabledSpark     = Spark,
+	Ghost            = GhostEnable,
+	Boomerang        = GhostEnable,
+	Ghost2           = GhostDisable,
+	GhostBubble      = GhostDisable,
+	CounterRemain       = Spike,
+	CounterRemainOrigin = SpikeEnable,
+	EventTypeNormal  = Event,
+	LetterWarp       = Plus1,
+	LetterWarp1      = Minus1,
+	LetterWarp2      = Paint,
+	LetterWarp3      = Plus2,
+	LetterWarp4      = Minus2,
+	RescueBird       = Bird,
+	FlyBird          = Bird,
+	BigBird          = Bird,
+	Wolf2            = WolfNeighbor,
+	EventTypeAfterRemainHarmfulIce = WolfHat,
+	Clear            = Carrot,
+
+	/// <summary>
+	/// Only LightningArrowHandler names these, to pick its effect; no bubble has them.
+	/// </summary>
+	LightningArrowUp = 1300,
+	LightningArrowDown,
+	LightningArrowLeft,
+	LightningArrowRight,
 }
 
 public enum BubbleState

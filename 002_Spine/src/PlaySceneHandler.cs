@@ -428,11 +428,11 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
     void OnClickLineBurster()
     {
         // 발사대 동작 중 버튼 클릭 무시
-        if (puzzleCtrl.shooterState != PuzzleCtrl.SHOOTER_STATE.STOP)
+        if (puzzleCtrl.shooterState != ShooterState.Stay)
             return;
 
         // 버튼 이벤트는 볼이 교체 중에만 제외
-        if (puzzleCtrl.ballChangeState != PuzzleCtrl.BALLCHANGE_STATE.STOP)
+        if (puzzleCtrl.ballChangeState != BallChangeState.None)
             return;
 
         if (IsActive(BubbleType.LineBurster) == false)
@@ -480,11 +480,11 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
     void OnClickTwinkleBomb()
     {
         // 발사대 동작 중 버튼 클릭 무시
-        if (puzzleCtrl.shooterState != PuzzleCtrl.SHOOTER_STATE.STOP)
+        if (puzzleCtrl.shooterState != ShooterState.Stay)
             return;
 
         // 버튼 이벤트는 볼이 교체 중에만 제외
-        if (puzzleCtrl.ballChangeState != PuzzleCtrl.BALLCHANGE_STATE.STOP)
+        if (puzzleCtrl.ballChangeState != BallChangeState.None)
             return;
 
         if (IsActive(BubbleType.TwinkleBomb) == false)
@@ -529,11 +529,11 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
     void OnClickRainbow()
     {
         // 발사대 동작 중 버튼 클릭 무시
-        if (puzzleCtrl.shooterState != PuzzleCtrl.SHOOTER_STATE.STOP)
+        if (puzzleCtrl.shooterState != ShooterState.Stay)
             return;
 
         // 버튼 이벤트는 볼이 교체 중에만 제외
-        if (puzzleCtrl.ballChangeState != PuzzleCtrl.BALLCHANGE_STATE.STOP)
+        if (puzzleCtrl.ballChangeState != BallChangeState.None)
             return;
 
         if (IsActive(BubbleType.Rainbow) == false)
@@ -585,7 +585,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
     void OnClickAddMove()
     {
         // 발사대 동작 중 버튼 클릭 무시
-        if (this.puzzleCtrl.shooterState != PuzzleCtrl.SHOOTER_STATE.STOP)
+        if (this.puzzleCtrl.shooterState != ShooterState.Stay)
             return;
 
         BMSoundHelper.Play("64_common button");
@@ -604,7 +604,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
     void OnClickMenu()
     {
         // 발사대 동작 중 버튼 클릭 무시
-        if (this.puzzleCtrl.shooterState != PuzzleCtrl.SHOOTER_STATE.STOP)
+        if (this.puzzleCtrl.shooterState != ShooterState.Stay)
             return;
 
         // 버튼으로 팝업 진입하는곳이면 State를 넘어 검사해줘야 한다
@@ -1379,7 +1379,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
     /// </summary>
     void OnApplicationPause(bool pause)
     {
-        if (puzzleCtrl.shooterState != PuzzleCtrl.SHOOTER_STATE.STOP)
+        if (puzzleCtrl.shooterState != ShooterState.Stay)
             return;
 
         if (puzzleCtrl.State != GAMESTATE.PLAY)
@@ -1391,7 +1391,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 
             if (Scene.IsPopupOpen() == false
             && Scene.CurrentScene() != null
-            && puzzleCtrl.shooterState == PuzzleCtrl.SHOOTER_STATE.STOP)
+            && puzzleCtrl.shooterState == ShooterState.Stay)
             {
                 this.puzzleCtrl.SetAimDisable();
 
@@ -1409,7 +1409,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         if (puzzleCtrl.State != GAMESTATE.PLAY)
             return;
 
-        if (puzzleCtrl.shooterState == PuzzleCtrl.SHOOTER_STATE.STOP)
+        if (puzzleCtrl.shooterState == ShooterState.Stay)
         {
             this.puzzleCtrl.SetAimDisable();
             this.ShowExitPopup();

@@ -15,13 +15,6 @@ using PriveLio.Store;
 // 2. 가장 높은 스타 개수를 가져온다.
 // 3. 클라에 저장되어 있는 스타 개수를 비교해서 더 높으면 갱신시켜준다.
 
-public enum SYNC_MESSAGE
-{
-    SUCCESS_CHANGED,
-    SUCCESS_NOTCHANGED,
-    FAIL
-}
-
 public class PlaytomicLeaderboard : SingletonMonoBehaviour<PlaytomicLeaderboard>
 {
     public void SaveAllPackageLevelClearInfo()

@@ -29,7 +29,7 @@ public class ScoreInfo
 	/// This is the pop-combo multiplier for each combo step. SetPopCombo caps the step at 6, the
 	/// last index.
 	/// </summary>
-	public int[] popComboMultiple = {1, 4, 7, 10, 15, 30};
+	public int[] popComboMultiple = {1, 4, 7, 10, 15, 30, 30};
 	public int popCombo;
 
 	public List<Vector3> popComboPositions = new List<Vector3>();
@@ -40,6 +40,7 @@ public class ScoreInfo
 	public List<BubbleHandler> matchBubbles = new List<BubbleHandler>();
 
 	public int score;
+	public int star;
 }
 
 [System.Serializable]
