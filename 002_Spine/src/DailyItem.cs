@@ -1,32 +1,30 @@
 /// <summary>
-/// One day's reward of the 7-day daily streak: the Wallet item it gives, how many, and the
-/// sprite that shows it.
+/// The reward for one day of the 7-day daily streak (day 0 to 6): a Wallet item and how many.
 /// </summary>
 public class DailyItem
 {
-	string itemName;
-	int rewardCount;
-	string spriteName;
+	static readonly string[] itemNames = { "bunnycoin", "rainbow", "bunnycoin", "lineburster", "bunnycoin", "twinklebomb", "bunnycoin" };
+	static readonly int[] rewardCounts = { 10, 1, 20, 1, 30, 1, 50 };
 
-	public DailyItem(string itemName, int rewardCount, string spriteName)
+	int day;
+
+	public DailyItem(int day)
 	{
-		this.itemName = itemName;
-		this.rewardCount = rewardCount;
-		this.spriteName = spriteName;
+		this.day = day;
 	}
 
 	public string GetItemName()
 	{
-		return itemName;
+		return itemNames[day];
 	}
 
 	public int GetRewardCount()
 	{
-		return rewardCount;
+		return rewardCounts[day];
 	}
 
 	public string GetSpriteName()
 	{
-		return spriteName;
+		return GetItemName() == "bunnycoin" ? "img_coin01" : "img_" + GetItemName();
 	}
 }
