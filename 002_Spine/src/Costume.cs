@@ -67,7 +67,7 @@ public class Costume : MonoBehaviour
 
         // Worn state comes from the saved selected index, not the key, so card order must match
         // that index.
-        bool isWearing = Data.userdata.record.selectedCostume == index;
+        bool isWearing = DataContainer<Data.Root>.Data.userdata.record.selectedCostume == index;
         costume.spriteName = "img_minibunny_" + key;
         // Throws if key is not one of the five entries in costumeNames.
         costumeName.text = costumeNames[key];
@@ -193,8 +193,8 @@ public class Costume : MonoBehaviour
             }
             else
             {
-                Data.userdata.record.selectedCostume = index;
-                Data.userdata.SaveContext();
+                DataContainer<Data.Root>.Data.userdata.record.selectedCostume = index;
+                DataContainer<Data.Root>.Data.userdata.SaveContext();
                 Scene.SendMessage<ReadyPopupHandler>("SetCostume");
             }
         }
@@ -204,8 +204,8 @@ public class Costume : MonoBehaviour
             // saved selection is skipped.
             if(!isLock)
             {
-                Data.userdata.record.selectedCostume = index;
-                Data.userdata.SaveContext();
+                DataContainer<Data.Root>.Data.userdata.record.selectedCostume = index;
+                DataContainer<Data.Root>.Data.userdata.SaveContext();
             }
             Scene.SendMessage<SettingOverlayHandler>("SetCostume", new object[] { true, index });
         }
@@ -230,8 +230,8 @@ public class Costume : MonoBehaviour
                      SetUI();
                      if (!isLock)
                      {
-                         Data.userdata.record.selectedCostume = index;
-                         Data.userdata.SaveContext();
+                         DataContainer<Data.Root>.Data.userdata.record.selectedCostume = index;
+                         DataContainer<Data.Root>.Data.userdata.SaveContext();
                          Scene.SendMessage<ReadyPopupHandler>("SetCostume");
                      }
                  }
@@ -241,8 +241,8 @@ public class Costume : MonoBehaviour
                      SetUI();
                      if (!isLock)
                      {
-                         Data.userdata.record.selectedCostume = index;
-                         Data.userdata.SaveContext();
+                         DataContainer<Data.Root>.Data.userdata.record.selectedCostume = index;
+                         DataContainer<Data.Root>.Data.userdata.SaveContext();
                          Scene.SendMessage<SettingOverlayHandler>("SetCostume", new object[] { true, index });
                      }
                  }
@@ -259,8 +259,8 @@ public class Costume : MonoBehaviour
                      SetUI();
                      if (!isLock)
                      {
-                         Data.userdata.record.selectedCostume = index;
-                         Data.userdata.SaveContext();
+                         DataContainer<Data.Root>.Data.userdata.record.selectedCostume = index;
+                         DataContainer<Data.Root>.Data.userdata.SaveContext();
                          Scene.SendMessage<ReadyPopupHandler>("SetCostume");
                      }
                  }
@@ -270,8 +270,8 @@ public class Costume : MonoBehaviour
                      SetUI();
                      if (!isLock)
                      {
-                         Data.userdata.record.selectedCostume = index;
-                         Data.userdata.SaveContext();
+                         DataContainer<Data.Root>.Data.userdata.record.selectedCostume = index;
+                         DataContainer<Data.Root>.Data.userdata.SaveContext();
                          Scene.SendMessage<SettingOverlayHandler>("SetCostume", new object[] { true, index });
                      }
                  }
@@ -293,8 +293,8 @@ public class Costume : MonoBehaviour
                 SetUI();
                 if(!isLock)
                 {
-                    Data.userdata.record.selectedCostume = index;
-                    Data.userdata.SaveContext();
+                    DataContainer<Data.Root>.Data.userdata.record.selectedCostume = index;
+                    DataContainer<Data.Root>.Data.userdata.SaveContext();
                     Scene.SendMessage<ReadyPopupHandler>("SetCostume");
                 }
             }
@@ -303,8 +303,8 @@ public class Costume : MonoBehaviour
                 SetUI();
                 if (!isLock)
                 {
-                    Data.userdata.record.selectedCostume = index;
-                    Data.userdata.SaveContext();
+                    DataContainer<Data.Root>.Data.userdata.record.selectedCostume = index;
+                    DataContainer<Data.Root>.Data.userdata.SaveContext();
                     Scene.SendMessage<SettingOverlayHandler>("SetCostume", new object[] { true, index });
                 }
             }

@@ -4,8 +4,7 @@ using PriveLio;
 using PriveLio.Diagnostics;
 using BMCommon;
 
-using DataBuilder;
-using JsonDB = DataContainer<DataBuilder.Data.Root>;
+using JsonDB = DataContainer<Data.Root>;
 
 public class Director : MonoBehaviour
 {
@@ -248,7 +247,7 @@ public class Director : MonoBehaviour
 
 	public static void PostProcessForDataSet() { 
 		bool ab = JsonDB.GetPostfix().Equals( "B" );
-		DataBuilder.TutorialInfo.SetTutorialData( ab );
+		TutorialInfo.SetTutorialData( ab );
 	}
 
 	/// <summary>

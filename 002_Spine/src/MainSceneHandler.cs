@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System;
 using System.Collections;
 using UnityEngine;
-using DataBuilder;
 using P31.RestKit;
 
 public class MainSceneHandler : MonoBehaviour, IGameScene, IHandlerBase {

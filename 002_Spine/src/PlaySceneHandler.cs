@@ -6,7 +6,6 @@ using PriveLio;
 using PriveLio.Store;
 using Holoville.HOTween;
 using Debug = Common.Debug;
-using DataBuilder;
 
 public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 {

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using PriveLio;
 using PriveLio.BMCommon;
-using DataBuilder;
 
 /// <summary>
 /// Caps rewarded-video continues per local calendar day. The count is kept in PlayerPrefs and

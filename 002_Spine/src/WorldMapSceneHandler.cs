@@ -5,7 +5,6 @@ using PriveLio;
 using PriveLio.Diagnostics;
 using Data;
 using Holoville.HOTween;
-using DataBuilder;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using UnityEngine.SceneManagement;

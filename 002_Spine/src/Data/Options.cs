@@ -1,5 +1,9 @@
 namespace Data {
-	public class Options {
-		public string key;
+	public class Options : Recorded<OptionsRecord> {
+	}
+
+	public class OptionsRecord {
+		// Push notifications are opt-in.
+		public bool notice;
 	}
 }

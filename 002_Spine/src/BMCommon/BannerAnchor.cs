@@ -1,0 +1,7 @@
+namespace BMCommon
+{
+	public class BannerAnchor
+	{
+		public static bool BannerActive;
+	}
+}

@@ -1,0 +1,6 @@
+namespace Common
+{
+	public class Debug
+	{
+	}
+}

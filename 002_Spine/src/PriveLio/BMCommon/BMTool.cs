@@ -1,0 +1,6 @@
+namespace PriveLio.BMCommon
+{
+	public class BMTool : global::BMCommon.BMTool
+	{
+	}
+}
