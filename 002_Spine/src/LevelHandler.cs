@@ -241,7 +241,7 @@ public class LevelHandler : BMRecycler
                     Data.Package prev = PackageInfo.PrevPackage(package);
                     if(prev != null && prev.record.isClear)
                     {
-                        Scene.QueuePopup("EpisodeUnlockPopup",package,delegate(object isOk) {
+                        Scene.QueuePopup("EpisodeUnlockPopup",new object[]{ prev, package },delegate(object isOk) {
 
                             // The callback gets an object that is cast to bool; a true result
                             // unlocks and saves both the package and its first level.

@@ -293,6 +293,8 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         this.puzzleCtrl.onUseItem += this.OnUseItem;
 
         PriveLio.Wallet.itemChangedCallback += OnChangedItem;
+
+        this.puzzleCtrl.InitAddMove(addMoveCount);
     }
 
     public void OnDidEnterScene()
