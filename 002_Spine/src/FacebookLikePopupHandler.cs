@@ -35,6 +35,7 @@ public class FacebookLikePopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 		DataContainer<Data.Root>.Data.tutorialdata.SaveContext();
 		// Coins are granted for opening the page; whether the page was liked is not checked.
 		Wallet.Gain("bunnycoin", 40);
+		Wallet.Save();
 
 		DWATTHelper.logEvent("FacebookLike", new object[]{"true", string.Empty});
 
