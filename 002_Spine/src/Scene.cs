@@ -57,7 +57,7 @@ public static class Scene
 		void Update()
 		{
 			if (EnableAndroidEscapeEvent && !IsLocked && Input.GetKeyDown(KeyCode.Escape))
-				Invoke(TopHandler, "OnEscape", null);
+				Scene.Invoke(TopHandler, "OnEscape", null);
 		}
 	}
 
