@@ -7,8 +7,7 @@ namespace UnityEngine
 {
 	public class Camera : Behaviour
 	{
-		public bool orthographic = true;
-		public float orthographicSize = 5, nearClipPlane = 0.3f, farClipPlane = 1000;
+		public float orthographicSize = 5, nearClipPlane = 0.3f;
 		public int pixelWidth => Screen.width;
 		public int pixelHeight => Screen.height;
 		public static Camera main => (Camera)GameObject.FindWithTag("MainCamera")?.GetComponent(typeof(Camera)) ?? Object.FindObjectOfType<Camera>();
@@ -44,9 +43,8 @@ namespace UnityEngine
 	{
 		public float duration = 1;
 		public Color startColor = Color.white;
-		public bool isPlaying;
-		public void Play() { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
+		public void Play() { }
+		public void Stop() { }
 	}
 
 	public class Material : Object { }
@@ -92,7 +90,7 @@ namespace UnityEngine
 					float t1 = (l - o) / d, t2 = (h - o) / d;
 					near = Math.Max(near, Math.Min(t1, t2)); far = Math.Min(far, Math.Max(t1, t2));
 				}
-				if (near <= far) hits.Add(new RaycastHit { collider = box, distance = near, point = ray.origin + ray.direction * near });
+				if (near <= far) hits.Add(new RaycastHit { collider = box, distance = near });
 			}
 			return hits.OrderBy(h => h.distance).ToArray();
 		}

@@ -44,12 +44,10 @@ namespace UnityEngine
 	}
 
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-	public enum RuntimePlatform { IPhonePlayer = 8, Android = 11 }
 
 	public static class Application
 	{
 		public static string version => "1.0.0";
-		public static RuntimePlatform platform => RuntimePlatform.Android;
 		public static int targetFrameRate = -1;
 		public static NetworkReachability internetReachability =>
 			StandIn.InternetReachable ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
