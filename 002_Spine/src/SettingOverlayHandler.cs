@@ -16,6 +16,7 @@ public class SettingOverlayHandler : MonoBehaviour, IUIOverlay
 	public GameObject settingPanel;
 	public GameObject costumePanel;
 	public GameObject minimapPanel;
+	public GameObject costumeRoot;
 	public GameObject minimapRoot;
 	public GameObject btnFacebookLike;
 
@@ -23,8 +24,7 @@ public class SettingOverlayHandler : MonoBehaviour, IUIOverlay
 	public tk2dTextMesh noticeText;
 	public tk2dTextMesh starCount;
 
-	public Costume[] costumes;
-
+	List<Costume> costumes = new List<Costume>();
 	List<MinimapItem> minimapItems = new List<MinimapItem>();
 
 	public void DoDataExchange()
@@ -37,9 +37,13 @@ public class SettingOverlayHandler : MonoBehaviour, IUIOverlay
 		costumePanel.SetActive(false);
 		minimapPanel.SetActive(false);
 
-		for (int i = 0; i < costumes.Length; i++)
+		// One card an outfit, in the order of selectedCostume.
+		for (int i = 0; i < Costume.costumeNames.Count; i++)
 		{
-			costumes[i].Init(i, string.Format("costume{0:D2}", i + 1), "setting");
+			Costume card = BMPool.GetItem<Costume>("Costume", costumeRoot.transform);
+			card.transform.localPosition = new Vector3(3f * i, 0f, -1f);
+			card.Init(i, string.Format("costume{0:D2}", i + 1), "setting");
+			costumes.Add(card);
 		}
 
 		SetStarCount();
@@ -48,7 +52,8 @@ public class SettingOverlayHandler : MonoBehaviour, IUIOverlay
 
 	public void OnLeaveUIOveray()
 	{
-		ClearMinimap();
+		Abandon(costumes);
+		Abandon(minimapItems);
 	}
 
 	void SetOptionText()
@@ -80,7 +85,12 @@ public class SettingOverlayHandler : MonoBehaviour, IUIOverlay
 			return;
 		}
 
-		for (int i = 0; i < costumes.Length; i++)
+		SetCostumeCards();
+	}
+
+	void SetCostumeCards()
+	{
+		for (int i = 0; i < costumes.Count; i++)
 		{
 			costumes[i].SetUI();
 		}
@@ -108,10 +118,7 @@ public class SettingOverlayHandler : MonoBehaviour, IUIOverlay
 	{
 		BMSoundHelper.Play( "64_common button" );
 		OpenPanel(costumePanel);
-		for (int i = 0; i < costumes.Length; i++)
-		{
-			costumes[i].SetUI();
-		}
+		SetCostumeCards();
 	}
 
 	/// <summary>
@@ -121,7 +128,7 @@ public class SettingOverlayHandler : MonoBehaviour, IUIOverlay
 	{
 		BMSoundHelper.Play( "64_common button" );
 		OpenPanel(minimapPanel);
-		ClearMinimap();
+		Abandon(minimapItems);
 
 		Data.Root root = DataContainer<Data.Root>.Data;
 		for (int i = 0; i < root.PackageLength(); i++)
@@ -133,13 +140,13 @@ public class SettingOverlayHandler : MonoBehaviour, IUIOverlay
 		}
 	}
 
-	void ClearMinimap()
+	void Abandon<T>(List<T> items) where T : Component
 	{
-		for (int i = 0; i < minimapItems.Count; i++)
+		for (int i = 0; i < items.Count; i++)
 		{
-			BMPool.Abandon(minimapItems[i].gameObject);
+			BMPool.Abandon(items[i].gameObject);
 		}
-		minimapItems.Clear();
+		items.Clear();
 	}
 
 	void OnClickBgm()
