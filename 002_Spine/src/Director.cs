@@ -4,8 +4,7 @@ using PriveLio;
 using PriveLio.Diagnostics;
 using BMCommon;
 
-using DataBuilder;
-using JsonDB = DataContainer<DataBuilder.Data.Root>;
+using JsonDB = DataContainer<Data.Root>;
 
 public class Director : MonoBehaviour
 {
@@ -46,7 +45,7 @@ public class Director : MonoBehaviour
 		string privateAccessToken = "_private"; // 테스트
 		string serverURL = "http://playtomic.example:3000/";
 
-		Playtomic.Initialize(Context.BMPlatform.appID, (Context.BMPlatform.appID + privateAccessToken), serverURL);
+		Playtomic.Playtomic.Initialize(Context.BMPlatform.appID, (Context.BMPlatform.appID + privateAccessToken), serverURL);
 
 		RewardVideoAd.Init();
 	}
@@ -248,7 +247,7 @@ public class Director : MonoBehaviour
 
 	public static void PostProcessForDataSet() { 
 		bool ab = JsonDB.GetPostfix().Equals( "B" );
-		DataBuilder.TutorialInfo.SetTutorialData( ab );
+		TutorialInfo.SetTutorialData( ab );
 	}
 
 	/// <summary>
