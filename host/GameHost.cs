@@ -56,7 +56,7 @@ public class GameHost
 		MonoBehaviour target = Scene.TopHandler;
 		if (target == null) { output.WriteLine("nothing to press"); return; }
 		if (Scene.IsLocked) { output.WriteLine("locked"); return; }
-		target.SendMessage(method, SendMessageOptions.DontRequireReceiver);
+		if (!Scene.Invoke(target, method, null)) output.WriteLine("no button " + method + " on " + target.GetType().Name);
 		Run(1);
 	}
 

@@ -18,6 +18,13 @@ namespace UnityEngine
 		public static bool InternetReachable { get; set; } = Env("UNITY_OFFLINE") != "1";
 		public static int Frame { get; private set; }
 		const int PlaceholderCount = 10;
+		// How many elements the scenes and prefabs give an inspector array, where the code indexes another count.
+		static readonly Dictionary<string, int> placeholderCounts = new Dictionary<string, int> {
+			{ "BubbleProgress.stars", 3 }, { "BubbleProgress.starEffects", 3 }, { "BubbleProgress.starEffectRoots", 3 }, { "BubbleProgress.starParticle", 3 },
+			{ "LevelHandler.star", 3 }, { "LevelHandler.emptyStar", 3 }, { "LightningArrowHandler.effects", 4 }, { "SparkHandler.tripleIdle", 3 },
+			{ "ReadyPopupHandler.costumes", 5 }, { "SplineDecorator.items", 0 }, { "PuzzleCtrl.directions", 40 }, { "TutorialPuzzleCtrl.directions", 40 } };
+		// Inspector objects the scenes hold switched off, where no code switches them off.
+		static readonly HashSet<string> inactivePlaceholders = new HashSet<string> { "PuzzleCtrl.playCurtain" };
 
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
@@ -187,18 +194,22 @@ namespace UnityEngine
 			try
 			{
 				foreach (var f in Fields(type))
-					if (Inspector(f) && f.GetValue(c) == null) f.SetValue(c, Make(f.FieldType, f.Name, c));
+					if (Inspector(f) && f.GetValue(c) == null)
+					{
+						f.SetValue(c, Make(f.FieldType, f.Name, c, placeholderCounts.TryGetValue(type.Name + "." + f.Name, out int n) ? n : PlaceholderCount));
+						if (inactivePlaceholders.Contains(type.Name + "." + f.Name)) ((GameObject)f.GetValue(c)).SetActive(false);
+					}
 			}
 			finally { filling.Remove(type); }
 		}
-		static object Make(Type type, string name, Component owner)
+		static object Make(Type type, string name, Component owner, int count = PlaceholderCount)
 		{
 			var item = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
 			if (item != null)
 			{
-				if (!IsObject(item)) return null;
-				var list = type.IsArray ? Array.CreateInstance(item, PlaceholderCount) : (IList)Activator.CreateInstance(type);
-				for (int i = 0; i < PlaceholderCount; i++) if (type.IsArray) list[i] = Make(item, name + i, owner); else list.Add(Make(item, name + i, owner));
+				if (!IsObject(item)) return type.IsArray ? Array.CreateInstance(item, 0) : Activator.CreateInstance(type);
+				var list = type.IsArray ? Array.CreateInstance(item, count) : (IList)Activator.CreateInstance(type);
+				for (int i = 0; i < count; i++) if (type.IsArray) list[i] = Make(item, name + i, owner); else list.Add(Make(item, name + i, owner));
 				return list;
 			}
 			if (!IsObject(type) || type.IsAbstract) return null;
