@@ -18,6 +18,7 @@ public class GameHost
 	public void Boot()
 	{
 		StandIn.Reset();
+		StandIn.ComponentAdded = LayOut;
 		UnityEngine.SceneManagement.SceneManager.LoadScene("MainScene");
 		GameObject.Find("MainScene").AddComponent<MainSceneHandler>();
 		Run(1);
@@ -62,23 +63,22 @@ public class GameHost
 
 	void Run(int frames)
 	{
-		for (int i = 0; i < frames; i++)
-		{
-			StandIn.RunFrame();
-			PlaceTouchArea();
-		}
+		StandIn.RunFrames(frames);
 	}
 
-	// The play scene's touch area over the board, as the scene would have held it.
-	void PlaceTouchArea()
+	// The play scene as it held its parts: the shooter below the board origin, the shooter's bubble
+	// slots on it, and the touch area over the board.
+	static void LayOut(Component added)
 	{
-		var puzzle = UnityEngine.Object.FindObjectOfType<PuzzleCtrl>();
-		if (puzzle == null || GameObject.FindWithTag("_PlayTouchArea") != null) return;
+		var play = added as PlaySceneHandler;
+		if (play == null) return;
+		Transform board = play.puzzleCtrl.grid.transform.parent;
+		play.shooter.transform.SetParent(board, false);
+		foreach (var slot in new[] { play.puzzleCtrl.currentPosition, play.puzzleCtrl.nextPosition, play.puzzleCtrl.nextPositionTemp, play.puzzleCtrl.changePathPosition })
+			slot.transform.SetParent(play.shooter.transform, false);
 		var area = new GameObject("TouchArea") { tag = "_PlayTouchArea" };
-		area.transform.SetParent(puzzle.transform.root);
-		var box = area.AddComponent<BoxCollider>();
-		box.size = new Vector3(Coordinate.sizeX * Coordinate.width, Coordinate.sizeY * 16, 1);
-		area.transform.position = puzzle.transform.position + new Vector3(0, -Coordinate.sizeY * 6, 0);
+		area.transform.SetParent(board, false);
+		area.AddComponent<BoxCollider>().size = new Vector3(30, 24, 1);
 	}
 
 	void Show()

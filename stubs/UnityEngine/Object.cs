@@ -79,6 +79,7 @@ namespace UnityEngine
 			c.go = this;
 			comps.Add(c);
 			StandIn.Fill(c);
+			StandIn.ComponentAdded?.Invoke(c);
 			if (c is MonoBehaviour m && activeInHierarchy && !IsAsset) StandIn.Wake(m);
 			return c;
 		}

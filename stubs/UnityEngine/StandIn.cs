@@ -17,6 +17,8 @@ namespace UnityEngine
 		public static string WwwDir { get; set; } = Env("UNITY_WWW_DIR");
 		public static bool InternetReachable { get; set; } = Env("UNITY_OFFLINE") != "1";
 		public static int Frame { get; private set; }
+		// Raised when a component is added, its inspector fields filled and before its Awake: the host lays out what the scenes held.
+		public static Action<Component> ComponentAdded;
 		const int PlaceholderCount = 10;
 		// How many elements the scenes and prefabs give an inspector array, where the code indexes another count.
 		static readonly Dictionary<string, int> placeholderCounts = new Dictionary<string, int> {
