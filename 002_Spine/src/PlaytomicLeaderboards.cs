@@ -76,8 +76,8 @@ public class PlaytomicLeaderboard : SingletonMonoBehaviour<PlaytomicLeaderboard>
                 levelBestScoreString = string.Format("{0}", tempStage.record.bestScore);
         }
 
-        packageIsClearString = string.Format("{0}", package.record.isClear);
-        packageLockedString = string.Format("{0}", package.record.locked);
+        packageIsClearString = string.Format("{0}", package.record.isClear == true ? 1 : 0);
+        packageLockedString = string.Format("{0}", package.record.locked == true ? 1 : 0);
 
         // populate a dictionary of additional field data.
         // this mirrors the column => data pairs you see in the web dashboard
