@@ -57,6 +57,25 @@ public class FrameworkTests
 	}
 
 	[Fact]
+	public void DirectorNumbersLevelsAcrossPackagesAndPicksTheLastUnlocked()
+	{
+		FreshPrefs();
+		DataContainer<Data.Root>.SetPostfix("A");
+		DataContainer<Data.Root>.Reload();
+		Director.InitLevelNumber();
+		var data = DataContainer<Data.Root>.Data;
+		Assert.Equal((1, 10, 29), (data.packages[1].index, data.packages[1].levels[0].levelNumber, data.packages[1].levels[19].levelNumber));
+
+		data.packages[0].record.locked = false;
+		data.packages[1].record.locked = false;
+		data.packages[1].levels[0].record.locked = false;
+		data.packages[1].levels[1].record.locked = false;
+		Director.SetCurrentLevel();
+		Assert.Same(data.packages[1], data.currentPackage);
+		Assert.Same(data.packages[1].levels[1], data.currentLevel);
+	}
+
+	[Fact]
 	public void DataFileOfEitherPostfixHoldsPlayableLevels()
 	{
 		foreach (string postfix in new[] { "A", "B" }) {
