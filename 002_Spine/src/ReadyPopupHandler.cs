@@ -63,7 +63,7 @@ public class ReadyPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 		btnVideo.SetActive(RewardVideoAd.IsPossibleToShowVideo());
 
 		// Card i shows outfit i, whose wallet key is costume01..costume05.
-		for (int i = 0; i < costumes.Length; i++)
+		for (int i = 0; i < Costume.costumeNames.Count; i++)
 		{
 			costumes[i].Init(i, string.Format("costume0{0}", i + 1), "ready");
 		}
@@ -80,7 +80,7 @@ public class ReadyPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 	/// </summary>
 	void SetCostume()
 	{
-		for (int i = 0; i < costumes.Length; i++)
+		for (int i = 0; i < Costume.costumeNames.Count; i++)
 		{
 			costumes[i].SetUI();
 		}
