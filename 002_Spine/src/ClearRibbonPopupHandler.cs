@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The level-clear ribbon. It closes itself two seconds after entering, or on a tap once entered;
-/// the caller then opens ClearPopup.
+/// the caller then opens ClearPopup. MoveLeftRibbonPopup is the same ribbon with its own text.
 /// </summary>
 public class ClearRibbonPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 {
@@ -11,8 +11,9 @@ public class ClearRibbonPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 	[SerializeField]
 	private GameObject curtain;
 
-	public tk2dTextMesh levelNumber;
+	public tk2dTextMesh message;
 
+	protected string popupName = "ClearRibbonPopup";
 	private float time;
 	private bool isClosable;
 
@@ -20,15 +21,26 @@ public class ClearRibbonPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 	{
 	}
 
-	public void OnEnterPopup(object param)
+	/// <summary>
+	/// The param must be the cleared Data.Level.
+	/// </summary>
+	public virtual void OnEnterPopup(object param)
 	{
-		isClosable = false;
 		Data.Level level = (Data.Level)param;
-		levelNumber.text = string.Format("Level {0}\nClear!", level.levelNumber + 1);
-		levelNumber.Commit();
+		Show(string.Format("Level {0}\nClear!", level.levelNumber + 1));
 	}
 
-	void OnDidEnterPopup()
+	protected void Show(string text)
+	{
+		isClosable = false;
+		message.text = text;
+		message.Commit();
+	}
+
+	/// <summary>
+	/// The handlers the framework calls by name are protected, so the derived ribbon has them too.
+	/// </summary>
+	protected void OnDidEnterPopup()
 	{
 		isClosable = true;
 		time = 0.0f;
@@ -39,16 +51,16 @@ public class ClearRibbonPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 		isClosable = false;
 	}
 
-	void OnClickClose()
+	protected void OnClickClose()
 	{
 		if (isClosable == false)
 			return;
 
 		isClosable = false;
-		Scene.ClosePopup("ClearRibbonPopup");
+		Scene.ClosePopup(popupName);
 	}
 
-	void OnEscape()
+	protected void OnEscape()
 	{
 		OnClickClose();
 	}
