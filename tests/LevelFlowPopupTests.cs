@@ -40,7 +40,11 @@ public class LevelFlowPopupTests
 		data.currentPackage = data.packages[0];
 		data.currentLevel = data.packages[0].levels[0];
 		var play = new GameObject("PlayScene").AddComponent<PlaySceneHandler>();
+		float sizeX = Coordinate.sizeX, sizeY = Coordinate.sizeY;
 		play.DoDataExchange();
+		// The board's cell size is a static the other tests read.
+		Coordinate.sizeX = sizeX;
+		Coordinate.sizeY = sizeY;
 		var records = new System.Collections.Generic.List<(int, int, int)>();
 
 		foreach (var (score, star) in new[] { (500, 2), (300, 3), (900, 1) }) {

@@ -16,7 +16,9 @@ public class ReadyPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 	public tk2dTextMesh levelNumber;
 	public tk2dTextMesh missionText;
 	public GameObject btnVideo;
-	public Costume[] costumes;
+	public GameObject costumeRoot;
+
+	List<Costume> costumes = new List<Costume>();
 
 	int addMoveCount;
 
@@ -62,10 +64,13 @@ public class ReadyPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 
 		btnVideo.SetActive(RewardVideoAd.IsPossibleToShowVideo());
 
-		// Card i shows outfit i, whose wallet key is costume01..costume05.
+		// One card an outfit, in the order of selectedCostume; the wallet keys are costume01..05.
 		for (int i = 0; i < Costume.costumeNames.Count; i++)
 		{
-			costumes[i].Init(i, string.Format("costume0{0}", i + 1), "ready");
+			Costume card = BMPool.GetItem<Costume>("Costume", costumeRoot.transform);
+			card.transform.localPosition = new Vector3(1.2f * i, 0f, -1f);
+			card.Init(i, string.Format("costume{0:D2}", i + 1), "ready");
+			costumes.Add(card);
 		}
 		SetCostume();
 	}
@@ -73,6 +78,12 @@ public class ReadyPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 	public void OnLeavePopup()
 	{
 		BMSoundHelper.Play( "33_popup close" );
+
+		for (int i = 0; i < costumes.Count; i++)
+		{
+			BMPool.Abandon(costumes[i].gameObject);
+		}
+		costumes.Clear();
 	}
 
 	/// <summary>
@@ -80,7 +91,7 @@ public class ReadyPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 	/// </summary>
 	void SetCostume()
 	{
-		for (int i = 0; i < Costume.costumeNames.Count; i++)
+		for (int i = 0; i < costumes.Count; i++)
 		{
 			costumes[i].SetUI();
 		}
@@ -88,6 +99,10 @@ public class ReadyPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 
 	void OnClickVideo()
 	{
+		// The button is hidden once the video has been watched, or when none can be shown.
+		if (btnVideo.activeSelf == false)
+			return;
+
 		BMSoundHelper.Play( "64_common button" );
 
 		// Input stays locked until the video callback runs.
