@@ -56,8 +56,17 @@ public class GameHost
 		MonoBehaviour target = Scene.TopHandler;
 		if (target == null) { output.WriteLine("nothing to press"); return; }
 		if (Scene.IsLocked) { output.WriteLine("locked"); return; }
-		if (!Scene.Invoke(target, method, null)) output.WriteLine("no button " + method + " on " + target.GetType().Name);
+		// With no popup open, an open overlay (the world map's settings) takes the buttons the scene lacks.
+		var targets = Scene.OpenPopups.Count > 0 ? new[] { target } :
+			new[] { target }.Concat(UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(m => m is IUIOverlay));
+		if (!targets.Any(t => Click(t, method))) output.WriteLine("no button " + method + " on " + target.GetType().Name);
 		Run(1);
+	}
+
+	// A button method takes no argument or the clicked tk2dUIItem.
+	static bool Click(MonoBehaviour target, string method)
+	{
+		return Scene.Invoke(target, method, null) || Scene.Invoke(target, method, new object[] { null });
 	}
 
 	void Run(int frames)
