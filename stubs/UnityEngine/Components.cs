@@ -7,7 +7,7 @@ namespace UnityEngine
 {
 	public class Camera : Behaviour
 	{
-		public float orthographicSize = 5, nearClipPlane = 0.3f;
+		public float orthographicSize = 9, nearClipPlane = 0.3f;
 		public int pixelWidth => Screen.width;
 		public int pixelHeight => Screen.height;
 		public static Camera main => (Camera)GameObject.FindWithTag("MainCamera")?.GetComponent(typeof(Camera)) ?? Object.FindObjectOfType<Camera>();

@@ -17,7 +17,8 @@ namespace UnityEngine
 		public static string WwwDir { get; set; } = Env("UNITY_WWW_DIR");
 		public static bool InternetReachable { get; set; } = Env("UNITY_OFFLINE") != "1";
 		public static int Frame { get; private set; }
-		const int PlaceholderCount = 10;
+		static readonly Dictionary<string, int> counts = new Dictionary<string, int> { { "BubbleProgress", 3 }, { "LevelHandler", 3 },
+			{ "SparkHandler", 3 }, { "LightningArrowHandler", 4 }, { "ReadyPopupHandler", 5 }, { "MatchAnimationHandler", 6 }, { "WhiteBubbleFillHandler", 6 } };
 
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
@@ -187,18 +188,18 @@ namespace UnityEngine
 			try
 			{
 				foreach (var f in Fields(type))
-					if (Inspector(f) && f.GetValue(c) == null) f.SetValue(c, Make(f.FieldType, f.Name, c));
+					if (Inspector(f) && f.GetValue(c) == null) f.SetValue(c, Make(f.FieldType, f.Name, c, counts.GetValueOrDefault(f.DeclaringType.Name, 10)));
 			}
 			finally { filling.Remove(type); }
 		}
-		static object Make(Type type, string name, Component owner)
+		static object Make(Type type, string name, Component owner, int count)
 		{
 			var item = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
 			if (item != null)
 			{
 				if (!IsObject(item)) return null;
-				var list = type.IsArray ? Array.CreateInstance(item, PlaceholderCount) : (IList)Activator.CreateInstance(type);
-				for (int i = 0; i < PlaceholderCount; i++) if (type.IsArray) list[i] = Make(item, name + i, owner); else list.Add(Make(item, name + i, owner));
+				var list = type.IsArray ? Array.CreateInstance(item, count) : (IList)Activator.CreateInstance(type);
+				for (int i = 0; i < count; i++) if (type.IsArray) list[i] = Make(item, name + i, owner, 0); else list.Add(Make(item, name + i, owner, 0));
 				return list;
 			}
 			if (!IsObject(type) || type.IsAbstract) return null;
@@ -209,7 +210,7 @@ namespace UnityEngine
 				if (found != null) return found;
 			}
 			if (type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type)) return Activator.CreateInstance(type, true);
-			var go = new GameObject(name) { placeholder = true };
+			var go = new GameObject(name) { placeholder = true, active = name.IndexOf("curtain", StringComparison.OrdinalIgnoreCase) < 0 };
 			go.transform.SetParent(owner.transform, false);
 			return type == typeof(GameObject) ? go : go.GetComponent(type);
 		}
