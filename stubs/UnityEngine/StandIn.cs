@@ -24,9 +24,8 @@ namespace UnityEngine
 		static readonly Dictionary<string, int> placeholderCounts = new Dictionary<string, int> {
 			{ "BubbleProgress.stars", 3 }, { "BubbleProgress.starEffects", 3 }, { "BubbleProgress.starEffectRoots", 3 }, { "BubbleProgress.starParticle", 3 },
 			{ "LevelHandler.star", 3 }, { "LevelHandler.emptyStar", 3 }, { "LightningArrowHandler.effects", 4 }, { "SparkHandler.tripleIdle", 3 },
-			{ "ReadyPopupHandler.costumes", 5 }, { "SplineDecorator.items", 0 }, { "PuzzleCtrl.directions", 40 }, { "TutorialPuzzleCtrl.directions", 40 } };
-		// Inspector objects the scenes hold switched off, where no code switches them off.
-		static readonly HashSet<string> inactivePlaceholders = new HashSet<string> { "PuzzleCtrl.playCurtain" };
+			{ "ReadyPopupHandler.costumes", 5 }, { "MatchAnimationHandler.colorBubbles", 6 }, { "WhiteBubbleFillHandler.materials", 6 },
+			{ "SplineDecorator.items", 0 }, { "PuzzleCtrl.directions", 40 }, { "TutorialPuzzleCtrl.directions", 40 } };
 
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
@@ -196,11 +195,7 @@ namespace UnityEngine
 			try
 			{
 				foreach (var f in Fields(type))
-					if (Inspector(f) && f.GetValue(c) == null)
-					{
-						f.SetValue(c, Make(f.FieldType, f.Name, c, placeholderCounts.TryGetValue(type.Name + "." + f.Name, out int n) ? n : PlaceholderCount));
-						if (inactivePlaceholders.Contains(type.Name + "." + f.Name)) ((GameObject)f.GetValue(c)).SetActive(false);
-					}
+					if (Inspector(f) && f.GetValue(c) == null) f.SetValue(c, Make(f.FieldType, f.Name, c, placeholderCounts.TryGetValue(f.DeclaringType.Name + "." + f.Name, out int n) ? n : PlaceholderCount));
 			}
 			finally { filling.Remove(type); }
 		}
@@ -222,7 +217,7 @@ namespace UnityEngine
 				if (found != null) return found;
 			}
 			if (type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type)) return Activator.CreateInstance(type, true);
-			var go = new GameObject(name) { placeholder = true };
+			var go = new GameObject(name) { placeholder = true, active = name.IndexOf("curtain", StringComparison.OrdinalIgnoreCase) < 0 };
 			go.transform.SetParent(owner.transform, false);
 			return type == typeof(GameObject) ? go : go.GetComponent(type);
 		}
