@@ -17,8 +17,16 @@ namespace UnityEngine
 		public static string WwwDir { get; set; } = Env("UNITY_WWW_DIR");
 		public static bool InternetReachable { get; set; } = Env("UNITY_OFFLINE") != "1";
 		public static int Frame { get; private set; }
-		static readonly Dictionary<string, int> counts = new Dictionary<string, int> { { "BubbleProgress", 3 }, { "LevelHandler", 3 },
-			{ "SparkHandler", 3 }, { "LightningArrowHandler", 4 }, { "ReadyPopupHandler", 5 }, { "MatchAnimationHandler", 6 }, { "WhiteBubbleFillHandler", 6 } };
+		// Raised when a component is added, its inspector fields filled and before its Awake: the host lays out what the scenes held.
+		public static Action<Component> ComponentAdded;
+		const int PlaceholderCount = 10;
+		// How many elements the scenes and prefabs give an inspector array, where the code indexes another count.
+		static readonly Dictionary<string, int> placeholderCounts = new Dictionary<string, int> {
+			{ "BubbleProgress.stars", 3 }, { "BubbleProgress.starEffects", 3 }, { "BubbleProgress.starEffectRoots", 3 }, { "BubbleProgress.starParticle", 3 },
+			{ "LevelHandler.star", 3 }, { "LevelHandler.emptyStar", 3 }, { "LightningArrowHandler.effects", 4 }, { "SparkHandler.tripleIdle", 3 },
+			{ "ReadyPopupHandler.costumes", 5 }, { "SplineDecorator.items", 0 }, { "PuzzleCtrl.directions", 40 }, { "TutorialPuzzleCtrl.directions", 40 } };
+		// Inspector objects the scenes hold switched off, where no code switches them off.
+		static readonly HashSet<string> inactivePlaceholders = new HashSet<string> { "PuzzleCtrl.playCurtain", "WorldMapSceneHandler.levelCurtain" };
 
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
@@ -188,18 +196,22 @@ namespace UnityEngine
 			try
 			{
 				foreach (var f in Fields(type))
-					if (Inspector(f) && f.GetValue(c) == null) f.SetValue(c, Make(f.FieldType, f.Name, c, counts.GetValueOrDefault(f.DeclaringType.Name, 10)));
+					if (Inspector(f) && f.GetValue(c) == null)
+					{
+						f.SetValue(c, Make(f.FieldType, f.Name, c, placeholderCounts.TryGetValue(type.Name + "." + f.Name, out int n) ? n : PlaceholderCount));
+						if (inactivePlaceholders.Contains(type.Name + "." + f.Name)) ((GameObject)f.GetValue(c)).SetActive(false);
+					}
 			}
 			finally { filling.Remove(type); }
 		}
-		static object Make(Type type, string name, Component owner, int count)
+		static object Make(Type type, string name, Component owner, int count = PlaceholderCount)
 		{
 			var item = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
 			if (item != null)
 			{
-				if (!IsObject(item)) return null;
+				if (!IsObject(item)) return type.IsArray ? Array.CreateInstance(item, 0) : Activator.CreateInstance(type);
 				var list = type.IsArray ? Array.CreateInstance(item, count) : (IList)Activator.CreateInstance(type);
-				for (int i = 0; i < count; i++) if (type.IsArray) list[i] = Make(item, name + i, owner, 0); else list.Add(Make(item, name + i, owner, 0));
+				for (int i = 0; i < count; i++) if (type.IsArray) list[i] = Make(item, name + i, owner); else list.Add(Make(item, name + i, owner));
 				return list;
 			}
 			if (!IsObject(type) || type.IsAbstract) return null;
@@ -210,7 +222,7 @@ namespace UnityEngine
 				if (found != null) return found;
 			}
 			if (type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type)) return Activator.CreateInstance(type, true);
-			var go = new GameObject(name) { placeholder = true, active = name.IndexOf("curtain", StringComparison.OrdinalIgnoreCase) < 0 };
+			var go = new GameObject(name) { placeholder = true };
 			go.transform.SetParent(owner.transform, false);
 			return type == typeof(GameObject) ? go : go.GetComponent(type);
 		}

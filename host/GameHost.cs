@@ -1,0 +1,101 @@
+// The start: does Unity's part and no more. It loads the first scene, MainScene, with its MainSceneHandler,
+// runs frames, and carries out the typed commands of a player.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+
+public class GameHost
+{
+	readonly TextWriter output;
+	float mouseX, mouseY;
+
+	public GameHost(TextWriter output)
+	{
+		this.output = output;
+	}
+
+	public void Boot()
+	{
+		StandIn.Reset();
+		StandIn.ComponentAdded = LayOut;
+		UnityEngine.SceneManagement.SceneManager.LoadScene("MainScene");
+		GameObject.Find("MainScene").AddComponent<MainSceneHandler>();
+		Run(1);
+	}
+
+	// Runs one command line; false once the player quits.
+	public bool Execute(string line)
+	{
+		string[] a = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+		if (a.Length == 0) return true;
+		switch (a[0])
+		{
+			case "wait": Run(a.Length > 1 ? int.Parse(a[1]) : 1); break;
+			case "press": Press(a[1]); break;
+			case "touch": Mouse(a, true); break;
+			case "drag": Mouse(a, true); break;
+			case "release": StandIn.SetMouse(mouseX, mouseY, false); Run(1); break;
+			case "back": StandIn.PressKey(KeyCode.Escape); Run(1); break;
+			case "show": Show(); break;
+			case "quit": return false;
+			default: output.WriteLine("unknown command: " + a[0]); break;
+		}
+		return true;
+	}
+
+	void Mouse(string[] a, bool down)
+	{
+		mouseX = float.Parse(a[1]);
+		mouseY = float.Parse(a[2]);
+		StandIn.SetMouse(mouseX, mouseY, down);
+		Run(1);
+	}
+
+	void Press(string method)
+	{
+		MonoBehaviour target = Scene.TopHandler;
+		if (target == null) { output.WriteLine("nothing to press"); return; }
+		if (Scene.IsLocked) { output.WriteLine("locked"); return; }
+		// With no popup open, an open overlay (the world map's settings) takes the buttons the scene lacks.
+		var targets = Scene.OpenPopups.Count > 0 ? new[] { target } :
+			new[] { target }.Concat(UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(m => m is IUIOverlay));
+		if (!targets.Any(t => Click(t, method))) output.WriteLine("no button " + method + " on " + target.GetType().Name);
+		Run(1);
+	}
+
+	// A button method takes no argument or the clicked tk2dUIItem.
+	static bool Click(MonoBehaviour target, string method)
+	{
+		return Scene.Invoke(target, method, null) || Scene.Invoke(target, method, new object[] { null });
+	}
+
+	void Run(int frames)
+	{
+		StandIn.RunFrames(frames);
+	}
+
+	// The play scene as it held its parts: the shooter below the board origin, the shooter's bubble
+	// slots on it, and the touch area over the board.
+	static void LayOut(Component added)
+	{
+		var play = added as PlaySceneHandler;
+		if (play == null) return;
+		Transform board = play.puzzleCtrl.grid.transform.parent;
+		play.shooter.transform.SetParent(board, false);
+		foreach (var slot in new[] { play.puzzleCtrl.currentPosition, play.puzzleCtrl.nextPosition, play.puzzleCtrl.nextPositionTemp, play.puzzleCtrl.changePathPosition })
+			slot.transform.SetParent(play.shooter.transform, false);
+		var area = new GameObject("TouchArea") { tag = "_PlayTouchArea" };
+		area.transform.SetParent(board, false);
+		area.AddComponent<BoxCollider>().size = new Vector3(30, 24, 1);
+	}
+
+	void Show()
+	{
+		output.WriteLine("scene: " + Scene.CurrentSceneName);
+		output.WriteLine("popups: " + string.Join(", ", Scene.OpenPopups));
+		foreach (var t in UnityEngine.Object.FindObjectsOfType<tk2dTextMesh>())
+			if (t.gameObject.activeInHierarchy && !string.IsNullOrEmpty(t.text))
+				output.WriteLine("  " + t.name + ": " + t.text);
+	}
+}
