@@ -179,7 +179,7 @@ namespace UnityEngine
 		}
 
 		static bool IsObject(Type t) => typeof(Object).IsAssignableFrom(t);
-		static bool Inspector(FieldInfo f) => f.IsPublic ? !f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsDefined(typeof(HideInInspector)) : f.IsDefined(typeof(SerializeField));
+		static bool Inspector(FieldInfo f) => f.IsPublic ? !f.IsDefined(typeof(NonSerializedAttribute)) : f.IsDefined(typeof(SerializeField));
 		static IEnumerable<FieldInfo> Fields(Type type)
 		{
 			for (var t = type; t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
@@ -194,7 +194,8 @@ namespace UnityEngine
 			try
 			{
 				foreach (var f in Fields(type))
-					if (Inspector(f) && f.GetValue(c) == null)
+					// A hidden field is serialized too, but the scene holds no object in it: only its empty array or list.
+					if (Inspector(f) && f.GetValue(c) == null && !(f.IsDefined(typeof(HideInInspector)) && IsObject(f.FieldType)))
 					{
 						f.SetValue(c, Make(f.FieldType, f.Name, c, placeholderCounts.TryGetValue(type.Name + "." + f.Name, out int n) ? n : PlaceholderCount));
 						if (inactivePlaceholders.Contains(type.Name + "." + f.Name)) ((GameObject)f.GetValue(c)).SetActive(false);
