@@ -16,8 +16,6 @@ public class SettingOverlayHandler : MonoBehaviour, IUIOverlay
 	public GameObject settingPanel;
 	public GameObject costumePanel;
 	public GameObject minimapPanel;
-	public GameObject costumeRoot;
-	public GameObject minimapRoot;
 	public GameObject btnFacebookLike;
 
 	public tk2dTextMesh bgmText;
@@ -40,7 +38,7 @@ public class SettingOverlayHandler : MonoBehaviour, IUIOverlay
 		// One card an outfit, in the order of selectedCostume.
 		for (int i = 0; i < Costume.costumeNames.Count; i++)
 		{
-			Costume card = BMPool.GetItem<Costume>("Costume", costumeRoot.transform);
+			Costume card = BMPool.GetItem<Costume>("Costume", costumePanel.transform);
 			card.transform.localPosition = new Vector3(3f * i, 0f, -1f);
 			card.Init(i, string.Format("costume{0:D2}", i + 1), "setting");
 			costumes.Add(card);
@@ -133,7 +131,7 @@ public class SettingOverlayHandler : MonoBehaviour, IUIOverlay
 		Data.Root root = DataContainer<Data.Root>.Data;
 		for (int i = 0; i < root.PackageLength(); i++)
 		{
-			MinimapItem item = BMPool.GetItem<MinimapItem>("MinimapItem", minimapRoot.transform);
+			MinimapItem item = BMPool.GetItem<MinimapItem>("MinimapItem", minimapPanel.transform);
 			item.transform.localPosition = new Vector3(0f, -3f * i, -1f);
 			item.UpdateItem(root.packages[i]);
 			minimapItems.Add(item);
