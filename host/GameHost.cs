@@ -38,7 +38,7 @@ public class GameHost
 			case "release": StandIn.SetMouse(mouseX, mouseY, false); Run(1); break;
 			case "back": StandIn.PressKey(KeyCode.Escape); Run(1); break;
 			case "show": Show(); break;
-			case "quit": return false;
+			case "quit": Application.Quit(); return false;
 			default: output.WriteLine("unknown command: " + a[0]); break;
 		}
 		return true;

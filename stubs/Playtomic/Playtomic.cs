@@ -70,6 +70,7 @@ namespace Playtomic
 			scores.Add(score);
 			Directory.CreateDirectory(Dir);
 			File.WriteAllText(FilePath, JsonSerializer.Serialize(scores, json));
+			Debug.Log("Playtomic: saved " + score.table + " of " + score.playerid);
 			callback(new PResponse { success = true });
 		}
 
@@ -78,6 +79,7 @@ namespace Playtomic
 		{
 			List<PlayerScore> scores = Load().Where(s => s.table == options.table && (string.IsNullOrEmpty(options.playerid) || s.playerid == options.playerid))
 				.OrderByDescending(s => s.points).ToList();
+			Debug.Log("Playtomic: listed " + scores.Count + " of " + options.table);
 			callback(scores, scores.Count, new PResponse { success = true });
 		}
 	}

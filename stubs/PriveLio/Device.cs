@@ -20,6 +20,7 @@ namespace PriveLio
 
 		public static void Register(string id, string title, string message, DateTime fireTime)
 		{
+			Debug.Log("Alarm: " + id + " at " + fireTime.ToString("yyyy/MM/dd HH:mm"));
 			Registered[id] = (title, message, fireTime);
 		}
 

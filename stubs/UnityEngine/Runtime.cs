@@ -52,7 +52,7 @@ namespace UnityEngine
 		public static NetworkReachability internetReachability =>
 			StandIn.InternetReachable ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
 		public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);
-		public static void Quit() => Debug.Log("Application.Quit");
+		public static void Quit() { Debug.Log("Application.Quit"); StandIn.Quit(); }
 	}
 
 	public class Debug

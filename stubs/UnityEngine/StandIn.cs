@@ -55,6 +55,11 @@ namespace UnityEngine
 			objects.RemoveAll(g => g.destroyed);
 			Input.down.Clear();
 		}
+		// The application quits: each running MonoBehaviour gets OnApplicationQuit.
+		internal static void Quit()
+		{
+			foreach (var m in Live().SelectMany(g => g.comps.OfType<MonoBehaviour>()).ToArray()) if (Running(m)) Call(m, "OnApplicationQuit");
+		}
 		public static void Reset()
 		{
 			foreach (var g in objects) { g.destroyed = true; g.comps.ForEach(c => c.destroyed = true); }

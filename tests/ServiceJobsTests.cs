@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Facebook.Unity;
+using PriveLio;
+using UnityEngine;
+using Xunit;
+
+// The jobs that reach outside services, booted through the host on their stand-ins.
+public class ServiceJobsTests
+{
+	static readonly string temp = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+
+	// A fresh start of the program on a device whose PlayerPrefs file is prefs.
+	static GameHost Boot(string prefs)
+	{
+		StandIn.PrefsFile = Path.Combine(temp, prefs + ".json");
+		StandIn.Reset();
+		DataContainer<Data.Root>.Reload();
+		AutoSync.isFinish = false;
+		Director.interstitialCount = 0;
+		Director.isExposedRemoveAdsPopup = false;
+		typeof(PriveLio.Context.AdManager).GetField("OnClosed", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		var host = new GameHost(TextWriter.Null);
+		host.Boot();
+		host.Execute("wait 120");
+		return host;
+	}
+
+	[Fact]
+	public void CloudSaveOfOneRunComesBackOnTheNextInstall()
+	{
+		Environment.SetEnvironmentVariable("PLAYTOMIC_DIR", Path.Combine(temp, "playtomic"));
+		FB.LogInWithReadPermissions();
+		StandIn.PrefsFile = Path.Combine(temp, "first.json");
+		Wallet.Gain("adfree");
+		Wallet.Save();
+		Boot("first");
+		// Episode 1 played up to its last level, which the player now clears.
+		var p0 = DataContainer.Data.packages[0];
+		p0.record.locked = false;
+		foreach (var level in p0.levels)
+			level.record = new Data.LevelRecord { locked = false, isClear = level.num < 9, starCount = 2, bestScore = 500 };
+		DataContainer.Data.currentPackage = p0;
+		DataContainer.Data.currentLevel = p0.levels[9];
+		Scene.ChangeUnityScene("PlayScene", "PlayScene", new Dictionary<string, object> { { "isEdit", false }, { "addMoveCount", 0 } });
+		StandIn.RunFrames(120);
+		UnityEngine.Object.FindObjectOfType<PlaySceneHandler>().SendMessage("OnClear", new ScoreInfo { score = 900, star = 3 });
+
+		Boot("second");
+		FB.LogOut();
+		p0 = DataContainer.Data.packages[0];
+		Assert.Equal((false, true), (p0.record.locked, p0.record.isClear));
+		Assert.Equal((true, 2, 500), (p0.levels[8].record.isClear, p0.levels[8].record.starCount, p0.levels[8].record.bestScore));
+		Assert.Equal((true, 3, 900), (p0.levels[9].record.isClear, p0.levels[9].record.starCount, p0.levels[9].record.bestScore));
+		Assert.Equal(1, Wallet.GetItemCount("adfree"));
+	}
+
+	[Fact]
+	public void BannerShowsWhileNotRichAndTwoInterstitialClosesBringTheRemoveAdsOfferOnTheMap()
+	{
+		var host = Boot("ads");
+		Assert.NotNull(PriveLio.Context.AdManager.BannerInst);
+		// The first run's 180 s without interstitials, then one closed each minute.
+		host.Execute("wait " + 297 * 60);
+		Assert.Equal(1, Director.interstitialCount);
+		host.Execute("wait 120");
+		DataContainer.Data.packages[0].levels[0].record.isClear = true;
+		host.Execute("press OnClickPlay");
+		host.Execute("wait 120");
+		Assert.Equal(new[] { "RemoveAdsPopup" }, Scene.OpenPopups);
+		// Unpaid: the purchase fails, the popup stays and so does the banner.
+		host.Execute("press OnClickRemoveads");
+		Assert.Equal(new[] { "RemoveAdsPopup" }, Scene.OpenPopups);
+		Assert.Equal(0, Wallet.GetItemCount("adfree"));
+		Assert.NotNull(PriveLio.Context.AdManager.BannerInst);
+	}
+
+	[Fact]
+	public void AlarmsAreRegisteredOnPauseOrQuitOnlyWhileTheNoticeOptionIsOn()
+	{
+		var host = Boot("alarms");
+		GameObject.Find("1.Director").SendMessage("OnApplicationPause", true);
+		Assert.Empty(Alarm.Registered);
+		DataContainer.Data.options.record.notice = true;
+		host.Execute("quit");
+		Assert.Equal(new[] { "Daily12", "Daily19" }, Alarm.Registered.Keys);
+		Assert.Equal(DateTime.Today.AddDays(1).AddHours(19), Alarm.Registered["Daily19"].fireTime);
+	}
+
+	[Fact]
+	public void NewerVersionOnTheStorePageOpensTheUpdatePopupOnceADayAndNoPageOpensNothing()
+	{
+		StandIn.WwwDir = Directory.CreateDirectory(Path.Combine(temp, "www")).FullName;
+		string page = Path.Combine(StandIn.WwwDir, "play.google.com_store_apps_details_id_com.privelio.go.bunnypopbubble2_hl_en");
+		File.WriteAllText(page, "<div>Current Version<div><span>2.0.0</span></div>".PadRight(120, ' '));
+		var host = Boot("update");
+		Assert.Equal(new[] { "UpdatePopup" }, Scene.OpenPopups);
+		host.Execute("press OnClickNotNow");
+		Boot("update");
+		Assert.Empty(Scene.OpenPopups);
+		File.Delete(page);
+		Boot("no page");
+		StandIn.WwwDir = null;
+		Assert.Empty(Scene.OpenPopups);
+	}
+}
