@@ -9,8 +9,12 @@ using UnityEngine;
 using Xunit;
 
 // The jobs that reach outside services, booted through the host on their stand-ins.
-public class ServiceJobsTests
+public class ServiceJobsTests : IDisposable
 {
+	// The play scene sets the board's cell size, a static the other tests read.
+	readonly float sizeX = Coordinate.sizeX, sizeY = Coordinate.sizeY;
+	public void Dispose() { Coordinate.sizeX = sizeX; Coordinate.sizeY = sizeY; }
+
 	static readonly string temp = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
 
 	// A fresh start of the program on a device whose PlayerPrefs file is prefs.
@@ -29,6 +33,16 @@ public class ServiceJobsTests
 		return host;
 	}
 
+	// Into a level, as the world map's ready popup starts it.
+	static void Play(GameHost host, Data.Level level)
+	{
+		Director.InitLevelNumber();
+		DataContainer.Data.currentPackage = DataContainer.Data.packages.First(p => p.levels.Contains(level));
+		DataContainer.Data.currentLevel = level;
+		Scene.ChangeUnityScene("PlayScene", "PlayScene", new Dictionary<string, object> { { "isEdit", false }, { "addMoveCount", 0 } });
+		host.Execute("wait 600");
+	}
+
 	[Fact]
 	public void CloudSaveOfOneRunComesBackOnTheNextInstall()
 	{
@@ -37,16 +51,13 @@ public class ServiceJobsTests
 		StandIn.PrefsFile = Path.Combine(temp, "first.json");
 		Wallet.Gain("adfree");
 		Wallet.Save();
-		Boot("first");
+		var host = Boot("first");
 		// Episode 1 played up to its last level, which the player now clears.
 		var p0 = DataContainer.Data.packages[0];
 		p0.record.locked = false;
 		foreach (var level in p0.levels)
 			level.record = new Data.LevelRecord { locked = false, isClear = level.num < 9, starCount = 2, bestScore = 500 };
-		DataContainer.Data.currentPackage = p0;
-		DataContainer.Data.currentLevel = p0.levels[9];
-		Scene.ChangeUnityScene("PlayScene", "PlayScene", new Dictionary<string, object> { { "isEdit", false }, { "addMoveCount", 0 } });
-		StandIn.RunFrames(120);
+		Play(host, p0.levels[9]);
 		UnityEngine.Object.FindObjectOfType<PlaySceneHandler>().SendMessage("OnClear", new ScoreInfo { score = 900, star = 3 });
 
 		Boot("second");
@@ -105,5 +116,26 @@ public class ServiceJobsTests
 		Boot("no page");
 		StandIn.WwwDir = null;
 		Assert.Empty(Scene.OpenPopups);
+	}
+
+	static string Music(int channel) => BMSound.Instance.bgm.TryGetValue(channel, out var v) && BMSoundHelper.IsPlaying(v.clip) ? v.clip : null;
+
+	[Fact]
+	public void MusicFollowsTheSceneAndPackageAndTheMenuSettingTurnsItOffAndOn()
+	{
+		BMSoundHelper.EnableBGM = true;
+		var host = Boot("music");
+		Assert.Equal("1_mian bgm", Music(0));
+		host.Execute("press OnClickMenu");
+		host.Execute("press OnClickBgm");
+		host.Execute("wait 60");
+		Assert.Null(Music(0));
+
+		Play(host, DataContainer.Data.packages[1].levels[0]);
+		Assert.Equal((null, null), (Music(0), Music(1)));
+		host.Execute("press OnClickMenu");
+		host.Execute("press OnClickBgm");
+		Assert.Equal("86_play ice bgm", Music(1));
+		Assert.Contains(Music(0), new[] { "6_play scene a bgm", "7_play scene b bgm", "8_play scene c bgm" });
 	}
 }

@@ -42,6 +42,9 @@ namespace Facebook.Unity
 		public static void Init(InitDelegate onInitComplete = null)
 		{
 			IsInitialized = true;
+			// A sign-in of an earlier run (FACEBOOK_LOGIN=1) comes back, as the SDK keeps its token.
+			if (System.Environment.GetEnvironmentVariable("FACEBOOK_LOGIN") == "1")
+				LogInWithReadPermissions();
 			if (onInitComplete != null)
 				onInitComplete();
 		}
