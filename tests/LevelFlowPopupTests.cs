@@ -1,14 +1,203 @@
 using System;
 using System.IO;
+using System.Linq;
+using PriveLio;
 using UnityEngine;
 using Xunit;
 
-public class LevelFlowPopupTests
+// The level flow's popups, played through the host's loop; then the rules they rest on.
+public class LevelFlowPopupTests : IDisposable
 {
+	// The play scene sets the board's cell size, a static the other tests read; the prefs in
+	// memory are dropped too (see Boot).
+	readonly float sizeX = Coordinate.sizeX, sizeY = Coordinate.sizeY;
+	public void Dispose()
+	{
+		Coordinate.sizeX = sizeX;
+		Coordinate.sizeY = sizeY;
+		StandIn.PrefsFile = null;
+		StandIn.Reset();
+	}
+
+	static Data.Root data => DataContainer<Data.Root>.Data;
+	// A shot aimed by dx from straight up; the game ignores an aim the same as the last shot's.
+	static string Shot(int dx = 0) => string.Format("touch 320 600;drag {0} 601;wait 5;release;wait 600", 320 + dx);
+
 	static void FreshPrefs()
 	{
 		StandIn.PrefsFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
 		StandIn.Reset();
+	}
+
+	// HostTests.Boot reloads the data before the engine's reset, i.e. from the last test's prefs
+	// still in memory: they are dropped first.
+	static GameHost Boot()
+	{
+		StandIn.PrefsFile = null;
+		StandIn.Reset();
+		return HostTests.Boot(new StringWriter());
+	}
+
+	// Boots and plays on to the world map: level 1 cleared, today's daily reward claimed.
+	static GameHost Map(Action records = null)
+	{
+		var host = Boot();
+		HostTests.Run(host, "wait 40");
+		PlayerPrefs.SetString("REWARD_START", DateTime.Today.ToString("yyyy/MM/dd"));
+		PlayerPrefs.SetInt("DAILY_REWARD_INDEX", 0);
+		data.packages[0].levels[0].record.isClear = true;
+		records?.Invoke();
+		HostTests.Run(host, "press OnClickPlay;wait 120");
+		return host;
+	}
+
+	// Taps the level on the map, as its button does, and plays it from the ready popup past its
+	// ribbon and tutorial.
+	static void Play(GameHost host, Data.Level level, string ready = "")
+	{
+		Scene.Invoke(UnityEngine.Object.FindObjectsOfType<LevelHandler>().First(l => l.level == level), "OnClick_Self", null);
+		HostTests.Run(host, "wait 30;" + ready + "press OnClickPlay;wait 300;press OnClickClose;wait 30;press OnClickClose;wait 30");
+	}
+
+	// One shot clears it: a pair of colour 0 at the top, and colour 0 to shoot.
+	static void OneShotBoard(Data.Level level)
+	{
+		level.bubbles = new[] { new Data.Bubble { x = 5, y = 0, c = 0 }, new Data.Bubble { x = 6, y = 0, c = 0 } };
+		level.boardCondition.startColor = new[] { 0, 0, 0 };
+	}
+
+	static string Text(string name) => UnityEngine.Object.FindObjectsOfType<tk2dTextMesh>().First(t => t.name == name && t.gameObject.activeInHierarchy).text;
+
+	[Fact]
+	public void ReadyPopupShowsTheMissionTakesTheWornCostumeAndAVideoAddsFiveMoves()
+	{
+		var host = Map(() => Wallet.Gain("costume02"));
+		Scene.Invoke(UnityEngine.Object.FindObjectsOfType<LevelHandler>().First(l => l.level == data.packages[0].levels[1]), "OnClick_Self", null);
+		host.Execute("wait 30");
+		Assert.Equal(("ReadyPopup", "Level 2", "Clear All the Bubbles!"), (Scene.OpenPopups.Single(), Text("levelNumber"), Text("missionText")));
+		Scene.Invoke(UnityEngine.Object.FindObjectsOfType<Costume>().First(c => c.index == 1), "OnClickWear", new object[] { null });
+		Assert.Equal(new[] { "Change", "Wearing" }, UnityEngine.Object.FindObjectsOfType<Costume>().Where(c => c.index < 2).OrderBy(c => c.index).Select(c => c.buttonName.text));
+
+		HostTests.Run(host, "press OnClickVideo;press OnClickPlay;wait 300");
+
+		Assert.Equal(("PlayScene", "25", 1), (Scene.CurrentSceneName, Text("remainCount"), UnityEngine.Object.FindObjectOfType<PuzzleCtrl>().costumeIndex));
+	}
+
+	[Fact]
+	public void ClearSavesTheRecordAndItsPopupsReplayOrGoOnToTheMap()
+	{
+		var host = Map(() => OneShotBoard(data.packages[0].levels[1]));
+		Play(host, data.packages[0].levels[1]);
+		HostTests.Run(host, Shot());
+		Assert.Equal(new[] { "ClearPopup" }, Scene.OpenPopups);
+		var record = data.packages[0].levels[1].record;
+		Assert.Equal((true, 3, 3), (record.isClear, record.starCount, Wallet.GetItemCount("star")));
+
+		HostTests.Run(host, "press OnClickReplay;wait 300;press OnClickClose;wait 30;" + Shot(-1));
+		Assert.Equal(new[] { "ClearPopup" }, Scene.OpenPopups);
+		HostTests.Run(host, "press OnClickNext;wait 300");
+
+		// Only a first clear walks the character on to the next level's ready popup.
+		Assert.Equal(("WorldMapScene", 0), (Scene.CurrentSceneName, Scene.OpenPopups.Count));
+	}
+
+	[Fact]
+	public void FailOffersAVideoContinueThenStopOpensFailPopupWhoseRetryReplays()
+	{
+		var host = Boot();
+		HostTests.Run(host, "wait 40");
+		data.packages[0].levels[0].clearCondition.moveCount = 1;
+		HostTests.Run(host, HostTests.IntoLevel1 + ";" + Shot());
+		Assert.Equal(new[] { "ContinuePopup" }, Scene.OpenPopups);
+
+		HostTests.Run(host, "press OnClickVideo;wait 200");
+		Assert.Equal(("5", 1), (Text("remainCount"), PlayerPrefs.GetInt("REWARD_COUNT")));
+		for (int i = 1; i <= 5; i++)
+			HostTests.Run(host, Shot(10 * i));
+		HostTests.Run(host, "press OnClickClose;wait 30");
+		Assert.Equal(new[] { "FailPopup" }, Scene.OpenPopups);
+		HostTests.Run(host, "press OnClickRetry;wait 300");
+
+		Assert.Equal(("PlayScene", "1", "0"), (Scene.CurrentSceneName, Text("remainCount"), Text("scoreText")));
+	}
+
+	[Fact]
+	public void BoosterWithAnEmptyWalletOpensTheStoreWhosePurchaseStaysUnpaid()
+	{
+		var host = Map(() => data.packages[0].levels[9].record.locked = false);
+		Play(host, data.packages[0].levels[9]);
+		HostTests.Run(host, "press OnClickRainbow;wait 30");
+		Assert.Equal(("ItemStorePopup", "Rainbow Paint"), (Scene.OpenPopups.Single(), Text("itemName")));
+
+		HostTests.Run(host, "press OnClickBuy;wait 5");
+		Assert.Equal(("ItemStorePopup", 0, false), (Scene.OpenPopups.Single(), Wallet.GetItemCount("rainbow"), Scene.IsLocked));
+		HostTests.Run(host, "press OnClickClose;wait 30");
+		Assert.Empty(Scene.OpenPopups);
+	}
+
+	[Fact]
+	public void FiveMovesLeftShowsTheRibbonAndMoreBubblesAddsNoneUnpaid()
+	{
+		var host = Map(() => data.packages[0].levels[1].clearCondition.moveCount = 6);
+		Play(host, data.packages[0].levels[1]);
+		HostTests.Run(host, "touch 320 600;drag 320 601;wait 5;release;wait 60");
+		Assert.Equal(("MoveLeftRibbonPopup", "5 Moves Left!"), (Scene.OpenPopups.Single(), Text("message")));
+		HostTests.Run(host, "wait 200;press OnClickAddMove;wait 30;press OnClickBuy;wait 5;press OnClickClose;wait 30");
+
+		Assert.Equal((0, "5"), (Scene.OpenPopups.Count, Text("remainCount")));
+	}
+
+	[Fact]
+	public void Level1ShowsItsDemoThenItsArrowStepsInTurn()
+	{
+		var host = Boot();
+		HostTests.Run(host, "wait 40;press OnClickPlay;wait 300");
+		Assert.Equal("TutorialActionPopup", Scene.OpenPopups.Single());
+		Assert.True(UnityEngine.Object.FindObjectOfType<TutorialPuzzleCtrl>().gameObject.activeInHierarchy);
+		var steps = new System.Collections.Generic.List<(string, int)>();
+		for (int i = 0; i < 3; i++) {
+			HostTests.Run(host, "press OnClickClose;wait 30");
+			steps.Add((string.Join(",", Scene.OpenPopups), UnityEngine.Object.FindObjectsOfType<GameObject>().Count(g => g.name == "arrow(Clone)")));
+		}
+
+		Assert.Equal(new[] { ("TutorialPopup", 2), ("TutorialPopup", 1), ("", 0) }, steps);
+	}
+
+	[Fact]
+	public void TheLevelMenuLeadsToTheExitPrompt()
+	{
+		var host = Boot();
+		HostTests.Run(host, HostTests.IntoLevel1 + ";press OnClickMenu;wait 30");
+		Assert.Equal("MenuPopup", Scene.OpenPopups.Single());
+		Assert.True(UnityEngine.Object.FindObjectOfType<MenuPopupHandler>().btnExit.activeSelf);
+
+		HostTests.Run(host, "press OnClickExit;wait 30");
+		Assert.Equal("ExitPopup", Scene.OpenPopups.Single());
+		HostTests.Run(host, "press OnClickOk;wait 120");
+		Assert.Equal("WorldMapScene", Scene.CurrentSceneName);
+	}
+
+	[Fact]
+	public void EpisodeUnlockWithTooFewStarsTellsHowManyMoreItNeeds()
+	{
+		var host = Map(() => {
+			foreach (var l in data.packages[0].levels) l.record.isClear = true;
+			data.packages[0].record.isClear = data.packages[0].record.isGainReward = true;
+			Wallet.Gain("star", 4);
+		});
+		HostTests.Run(host, "press OnClickGateUP;wait 30;press OnClickOk;wait 30");
+		Assert.Equal(new[] { "EpisodeUnlockPopup", "NeedMoreStarPopup" }, Scene.OpenPopups);
+		Assert.Equal("You need 6 more Stars!\nClear levels to earn Stars.", UnityEngine.Object.FindObjectOfType<NeedMoreStarPopupHandler>().message.text);
+		HostTests.Run(host, "press OnClickOk;wait 30;press OnClickClose;wait 30");
+		Assert.Empty(Scene.OpenPopups);
+
+		// The locked episode's own map: its first level offers the same unlock.
+		Scene.ChangeUnityScene("WorldMapScene2", "WorldMapScene", new object[] { 1, false, false, 0 });
+		HostTests.Run(host, "wait 120");
+		Scene.Invoke(UnityEngine.Object.FindObjectsOfType<LevelHandler>().First(l => l.level == data.packages[1].levels[0]), "OnClick_Self", null);
+		HostTests.Run(host, "wait 30;press OnClickOk;wait 30");
+		Assert.Equal(new[] { "EpisodeUnlockPopup", "NeedMoreStarPopup" }, Scene.OpenPopups);
+		Assert.True(data.packages[1].record.locked);
 	}
 
 	[Fact]
@@ -40,11 +229,7 @@ public class LevelFlowPopupTests
 		data.currentPackage = data.packages[0];
 		data.currentLevel = data.packages[0].levels[0];
 		var play = new GameObject("PlayScene").AddComponent<PlaySceneHandler>();
-		float sizeX = Coordinate.sizeX, sizeY = Coordinate.sizeY;
 		play.DoDataExchange();
-		// The board's cell size is a static the other tests read.
-		Coordinate.sizeX = sizeX;
-		Coordinate.sizeY = sizeY;
 		var records = new System.Collections.Generic.List<(int, int, int)>();
 
 		foreach (var (score, star) in new[] { (500, 2), (300, 3), (900, 1) }) {
