@@ -185,7 +185,8 @@ namespace UnityEngine
 		}
 
 		static bool IsObject(Type t) => typeof(Object).IsAssignableFrom(t);
-		static bool Inspector(FieldInfo f) => f.IsPublic ? !f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsDefined(typeof(HideInInspector)) : f.IsDefined(typeof(SerializeField));
+		// Public fields hidden from the inspector are still serialized, so a hidden collection comes out empty, not null.
+		static bool Inspector(FieldInfo f) => f.IsPublic ? !f.IsDefined(typeof(NonSerializedAttribute)) && (!f.IsDefined(typeof(HideInInspector)) || typeof(IList).IsAssignableFrom(f.FieldType)) : f.IsDefined(typeof(SerializeField));
 		static IEnumerable<FieldInfo> Fields(Type type)
 		{
 			for (var t = type; t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
