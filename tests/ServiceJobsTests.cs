@@ -121,21 +121,25 @@ public class ServiceJobsTests : IDisposable
 	static string Music(int channel) => BMSound.Instance.bgm.TryGetValue(channel, out var v) && BMSoundHelper.IsPlaying(v.clip) ? v.clip : null;
 
 	[Fact]
-	public void MusicFollowsTheSceneAndPackageAndTheMenuSettingTurnsItOffAndOn()
+	public void MusicFollowsTheSceneAndPackageUntilTheMenuSettingTurnsItOffForGood()
 	{
-		BMSoundHelper.EnableBGM = true;
 		var host = Boot("music");
 		Assert.Equal("1_mian bgm", Music(0));
+		DataContainer.Data.packages[0].levels[0].record.isClear = true;
+		DataContainer.Data.packages[1].record.locked = false;
+		host.Execute("press OnClickPlay");
+		host.Execute("wait 120");
+		Assert.Equal("2_level ice bgm", Music(0));
+
+		Play(host, DataContainer.Data.packages[1].levels[0]);
+		Assert.Equal("86_play ice bgm", Music(1));
+		Assert.Contains(Music(0), new[] { "6_play scene a bgm", "7_play scene b bgm", "8_play scene c bgm" });
 		host.Execute("press OnClickMenu");
 		host.Execute("press OnClickBgm");
 		host.Execute("wait 60");
-		Assert.Null(Music(0));
-
-		Play(host, DataContainer.Data.packages[1].levels[0]);
 		Assert.Equal((null, null), (Music(0), Music(1)));
-		host.Execute("press OnClickMenu");
-		host.Execute("press OnClickBgm");
-		Assert.Equal("86_play ice bgm", Music(1));
-		Assert.Contains(Music(0), new[] { "6_play scene a bgm", "7_play scene b bgm", "8_play scene c bgm" });
+		host.Execute("quit");
+		Boot("music");
+		Assert.Null(Music(0));
 	}
 }

@@ -54,10 +54,11 @@ namespace UnityEngine
 			objects.RemoveAll(g => g.destroyed);
 			Input.down.Clear();
 		}
-		// The application quits: each running MonoBehaviour gets OnApplicationQuit.
+		// The application quits: each running MonoBehaviour gets OnApplicationQuit, then PlayerPrefs are written.
 		internal static void Quit()
 		{
 			foreach (var m in Live().SelectMany(g => g.comps.OfType<MonoBehaviour>()).ToArray()) if (Running(m)) Call(m, "OnApplicationQuit");
+			PlayerPrefs.Save();
 		}
 		public static void Reset()
 		{
