@@ -13,7 +13,13 @@ public class ServiceJobsTests : IDisposable
 {
 	// The play scene sets the board's cell size, a static the other tests read.
 	readonly float sizeX = Coordinate.sizeX, sizeY = Coordinate.sizeY;
-	public void Dispose() { Coordinate.sizeX = sizeX; Coordinate.sizeY = sizeY; }
+	public void Dispose()
+	{
+		Coordinate.sizeX = sizeX;
+		Coordinate.sizeY = sizeY;
+		FB.LogOut();
+		StandIn.WwwDir = null;
+	}
 
 	static readonly string temp = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
 
@@ -58,10 +64,9 @@ public class ServiceJobsTests : IDisposable
 		foreach (var level in p0.levels)
 			level.record = new Data.LevelRecord { locked = false, isClear = level.num < 9, starCount = 2, bestScore = 500 };
 		Play(host, p0.levels[9]);
-		UnityEngine.Object.FindObjectOfType<PlaySceneHandler>().SendMessage("OnClear", new ScoreInfo { score = 900, star = 3 });
+		UnityEngine.Object.FindObjectOfType<PuzzleCtrl>().onPuzzleClear(new ScoreInfo { score = 900, star = 3 });
 
 		Boot("second");
-		FB.LogOut();
 		p0 = DataContainer.Data.packages[0];
 		Assert.Equal((false, true), (p0.record.locked, p0.record.isClear));
 		Assert.Equal((true, 2, 500), (p0.levels[8].record.isClear, p0.levels[8].record.starCount, p0.levels[8].record.bestScore));
@@ -93,12 +98,13 @@ public class ServiceJobsTests : IDisposable
 	public void AlarmsAreRegisteredOnPauseOrQuitOnlyWhileTheNoticeOptionIsOn()
 	{
 		var host = Boot("alarms");
-		GameObject.Find("1.Director").SendMessage("OnApplicationPause", true);
-		Assert.Empty(Alarm.Registered);
 		DataContainer.Data.options.record.notice = true;
-		host.Execute("quit");
+		GameObject.Find("1.Director").SendMessage("OnApplicationPause", true);
 		Assert.Equal(new[] { "Daily12", "Daily19" }, Alarm.Registered.Keys);
 		Assert.Equal(DateTime.Today.AddDays(1).AddHours(19), Alarm.Registered["Daily19"].fireTime);
+		DataContainer.Data.options.record.notice = false;
+		host.Execute("quit");
+		Assert.Empty(Alarm.Registered);
 	}
 
 	[Fact]
@@ -114,7 +120,6 @@ public class ServiceJobsTests : IDisposable
 		Assert.Empty(Scene.OpenPopups);
 		File.Delete(page);
 		Boot("no page");
-		StandIn.WwwDir = null;
 		Assert.Empty(Scene.OpenPopups);
 	}
 
