@@ -94,6 +94,7 @@ public class GameHost
 	{
 		output.WriteLine("scene: " + Scene.CurrentSceneName);
 		output.WriteLine("popups: " + string.Join(", ", Scene.OpenPopups));
+		output.WriteLine("music: " + string.Join(", ", BMSound.Instance.bgm.Values.Where(v => v.end > Time.time).Select(v => v.clip)));
 		foreach (var t in UnityEngine.Object.FindObjectsOfType<tk2dTextMesh>())
 			if (t.gameObject.activeInHierarchy && !string.IsNullOrEmpty(t.text))
 				output.WriteLine("  " + t.name + ": " + t.text);

@@ -30,8 +30,10 @@ namespace PriveLio.Context
 		public static void Run(int mode)
 		{
 			AdManager.mode = mode;
-			if ((mode & 1) != 0 && BannerInst == null)
+			if ((mode & 1) != 0 && BannerInst == null) {
 				BannerInst = new object();
+				Debug.Log("AdManager: banner shown");
+			}
 			if (runner == null) {
 				GameObject go = new GameObject("AdManager");
 				UnityEngine.Object.DontDestroyOnLoad(go);
@@ -42,6 +44,8 @@ namespace PriveLio.Context
 		public static void Stop()
 		{
 			mode = 0;
+			if (BannerInst != null)
+				Debug.Log("AdManager: banner removed");
 			BannerInst = null;
 		}
 
