@@ -3,9 +3,12 @@ using Xunit;
 
 public class CoordinateTests
 {
+	static void UnitCells() { Coordinate.sizeX = 1; Coordinate.sizeY = 0.866f; }
+
 	[Fact]
 	public void OddRowsAreShiftedHalfACellAndWorldToPuzzleUndoesPuzzleToWorld()
 	{
+		UnitCells();
 		Assert.Equal(new Vector3(-5, 0, 0), Coordinate.PuzzleToWorld(0, 0));
 		Assert.Equal(new Vector3(-4.5f, -0.866f, 0), Coordinate.PuzzleToWorld(0, 1));
 		for (int y = 0; y < Coordinate.height; y++)
@@ -20,6 +23,7 @@ public class CoordinateTests
 	[Fact]
 	public void NeighboursAreOneCellAwayEvenPastTheBoardsEdgesAndTwoRingsCoverRadiusTwo()
 	{
+		UnitCells();
 		foreach (var p in new[] { new Point(0, 0), new Point(Coordinate.width - 2, 1), new Point(Coordinate.width - 1, Coordinate.height - 1) })
 		{
 			var n = Coordinate.GetNeighborPoints(p);

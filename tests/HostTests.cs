@@ -11,6 +11,7 @@ public class HostTests
 	{
 		StandIn.PrefsFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
 		Console.SetOut(log);
+		StandIn.Reset();
 		DataContainer<Data.Root>.Reload();
 		var host = new GameHost(log);
 		host.Boot();
