@@ -10,20 +10,18 @@ public class PuzzleRulesTests
 	static PuzzleCtrl Boot(int[] shooters, params int[][] bubbles)
 	{
 		StandIn.Reset();
+		Coordinate.sizeX = 1; Coordinate.sizeY = 0.866f;
 		var level = new Data.Level { key = "T", levelNumber = 10,
 			bubbles = Array.ConvertAll(bubbles, b => new Data.Bubble { x = b[0], y = b[1], t = b[2], c = b[3] }),
 			clearCondition = new Data.ClearCondition { moveCount = 20, isAllBurst = true },
 			boardCondition = new Data.BoardCondition { color = new[] { 0, 1, 2 }, startColor = shooters, starScore = new[] { 100, 200, 300 } } };
 		DataContainer<Data.Root>.Data.currentLevel = level;
 		var pc = new GameObject("PuzzleCtrl").AddComponent<PuzzleCtrl>();
-		// The prefab's star bar holds three stars; the shooter sits 12 units below the top row.
-		var bar = pc.scoreProgress;
-		Array.Resize(ref bar.stars, 3); Array.Resize(ref bar.starEffects, 3); Array.Resize(ref bar.starEffectRoots, 3); Array.Resize(ref bar.starParticle, 3);
+		// The shooter sits 12 units below the top row.
 		pc.currentPosition.transform.position = new Vector3(0, -12, 0);
 		new GameObject("TouchArea") { tag = "_PlayTouchArea" }.AddComponent<BoxCollider>().size = new Vector3(100, 100, 100);
 		pc.LoadLevel(level);
 		StandIn.RunFrames(300);
-		pc.playCurtain.SetActive(false);
 		pc.GameStart();
 		StandIn.RunFrames(60);
 		return pc;
