@@ -186,8 +186,7 @@ namespace UnityEngine
 		}
 
 		static bool IsObject(Type t) => typeof(Object).IsAssignableFrom(t);
-		// Public fields hidden from the inspector are still serialized, so a hidden collection comes out empty, not null.
-		static bool Inspector(FieldInfo f) => f.IsPublic ? !f.IsDefined(typeof(NonSerializedAttribute)) && (!f.IsDefined(typeof(HideInInspector)) || typeof(IList).IsAssignableFrom(f.FieldType)) : f.IsDefined(typeof(SerializeField));
+		static bool Inspector(FieldInfo f) => f.IsPublic ? !f.IsDefined(typeof(NonSerializedAttribute)) : f.IsDefined(typeof(SerializeField));
 		static IEnumerable<FieldInfo> Fields(Type type)
 		{
 			for (var t = type; t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
@@ -202,7 +201,9 @@ namespace UnityEngine
 			try
 			{
 				foreach (var f in Fields(type))
-					if (Inspector(f) && f.GetValue(c) == null) f.SetValue(c, Make(f.FieldType, f.Name, c, placeholderCounts.TryGetValue(f.DeclaringType.Name + "." + f.Name, out int n) ? n : PlaceholderCount));
+					// A hidden field is serialized too, but the scene holds no object in it: only its empty array or list.
+					if (Inspector(f) && f.GetValue(c) == null && !(f.IsDefined(typeof(HideInInspector)) && IsObject(f.FieldType)))
+						f.SetValue(c, Make(f.FieldType, f.Name, c, placeholderCounts.TryGetValue(f.DeclaringType.Name + "." + f.Name, out int n) ? n : PlaceholderCount));
 			}
 			finally { filling.Remove(type); }
 		}
