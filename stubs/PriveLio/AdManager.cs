@@ -38,6 +38,7 @@ namespace PriveLio.Context
 				GameObject go = new GameObject("AdManager");
 				UnityEngine.Object.DontDestroyOnLoad(go);
 				runner = go.AddComponent<Runner>();
+				elapsed = 0f;
 			}
 		}
 
