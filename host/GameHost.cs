@@ -24,7 +24,7 @@ public class GameHost
 		Run(1);
 	}
 
-	// Runs one command line; false once the player quits.
+	// Runs one command line; false once the application has quit.
 	public bool Execute(string line)
 	{
 		string[] a = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
@@ -38,10 +38,10 @@ public class GameHost
 			case "release": StandIn.SetMouse(mouseX, mouseY, false); Run(1); break;
 			case "back": StandIn.PressKey(KeyCode.Escape); Run(1); break;
 			case "show": Show(); break;
-			case "quit": Application.Quit(); return false;
+			case "quit": Application.Quit(); break;
 			default: output.WriteLine("unknown command: " + a[0]); break;
 		}
-		return true;
+		return !StandIn.HasQuit;
 	}
 
 	void Mouse(string[] a, bool down)

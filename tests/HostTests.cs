@@ -64,7 +64,8 @@ public class HostTests
 		Run(host, "back;wait 5");
 		Assert.Empty(Scene.OpenPopups);
 		Assert.DoesNotContain("Application.Quit", log.ToString());
-		Run(host, "back;wait 20;press OnClickOk;wait 5");
+		Run(host, "back;wait 20");
+		Assert.False(host.Execute("press OnClickOk"));
 		Assert.Contains("Application.Quit", log.ToString());
 	}
 

@@ -55,13 +55,16 @@ namespace UnityEngine
 			Input.down.Clear();
 		}
 		// The application quits: each running MonoBehaviour gets OnApplicationQuit, then PlayerPrefs are written.
+		public static bool HasQuit { get; private set; }
 		internal static void Quit()
 		{
+			HasQuit = true;
 			foreach (var m in Live().SelectMany(g => g.comps.OfType<MonoBehaviour>()).ToArray()) if (Running(m)) Call(m, "OnApplicationQuit");
 			PlayerPrefs.Save();
 		}
 		public static void Reset()
 		{
+			HasQuit = false;
 			foreach (var g in objects) { g.destroyed = true; g.comps.ForEach(c => c.destroyed = true); }
 			objects.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear();
 			Frame = 0; phase = 0; Time.now = 0; Time.timeScale = 1;
