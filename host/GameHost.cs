@@ -24,7 +24,7 @@ public class GameHost
 		Run(1);
 	}
 
-	// Runs one command line; false once the player quits.
+	// Runs one command line; false once the application has quit.
 	public bool Execute(string line)
 	{
 		string[] a = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
@@ -38,10 +38,10 @@ public class GameHost
 			case "release": StandIn.SetMouse(mouseX, mouseY, false); Run(1); break;
 			case "back": StandIn.PressKey(KeyCode.Escape); Run(1); break;
 			case "show": Show(); break;
-			case "quit": Application.Quit(); return false;
+			case "quit": Application.Quit(); break;
 			default: output.WriteLine("unknown command: " + a[0]); break;
 		}
-		return true;
+		return !StandIn.HasQuit;
 	}
 
 	void Mouse(string[] a, bool down)
@@ -94,6 +94,7 @@ public class GameHost
 	{
 		output.WriteLine("scene: " + Scene.CurrentSceneName);
 		output.WriteLine("popups: " + string.Join(", ", Scene.OpenPopups));
+		output.WriteLine("music: " + string.Join(", ", BMSound.Instance.bgm.Values.Where(v => v.end > Time.time).Select(v => v.clip)));
 		foreach (var t in UnityEngine.Object.FindObjectsOfType<tk2dTextMesh>())
 			if (t.gameObject.activeInHierarchy && !string.IsNullOrEmpty(t.text))
 				output.WriteLine("  " + t.name + ": " + t.text);

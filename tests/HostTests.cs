@@ -11,6 +11,7 @@ public class HostTests
 	{
 		StandIn.PrefsFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
 		Console.SetOut(log);
+		StandIn.Reset();
 		DataContainer<Data.Root>.Reload();
 		var host = new GameHost(log);
 		host.Boot();
@@ -63,7 +64,8 @@ public class HostTests
 		Run(host, "back;wait 5");
 		Assert.Empty(Scene.OpenPopups);
 		Assert.DoesNotContain("Application.Quit", log.ToString());
-		Run(host, "back;wait 20;press OnClickOk;wait 5");
+		Run(host, "back;wait 20");
+		Assert.False(host.Execute("press OnClickOk"));
 		Assert.Contains("Application.Quit", log.ToString());
 	}
 
