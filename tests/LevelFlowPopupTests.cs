@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using PriveLio;
@@ -8,16 +9,9 @@ using Xunit;
 // The level flow's popups, played through the host's loop; then the rules they rest on.
 public class LevelFlowPopupTests : IDisposable
 {
-	// The play scene sets the board's cell size, a static the other tests read; the prefs in
-	// memory are dropped too (see Boot).
+	// The play scene sets the board's cell size, a static the other tests read.
 	readonly float sizeX = Coordinate.sizeX, sizeY = Coordinate.sizeY;
-	public void Dispose()
-	{
-		Coordinate.sizeX = sizeX;
-		Coordinate.sizeY = sizeY;
-		StandIn.PrefsFile = null;
-		StandIn.Reset();
-	}
+	public void Dispose() { Coordinate.sizeX = sizeX; Coordinate.sizeY = sizeY; }
 
 	static Data.Root data => DataContainer<Data.Root>.Data;
 	// A shot aimed by dx from straight up; the game ignores an aim the same as the last shot's.
@@ -29,19 +23,10 @@ public class LevelFlowPopupTests : IDisposable
 		StandIn.Reset();
 	}
 
-	// HostTests.Boot reloads the data before the engine's reset, i.e. from the last test's prefs
-	// still in memory: they are dropped first.
-	static GameHost Boot()
-	{
-		StandIn.PrefsFile = null;
-		StandIn.Reset();
-		return HostTests.Boot(new StringWriter());
-	}
-
 	// Boots and plays on to the world map: level 1 cleared, today's daily reward claimed.
 	static GameHost Map(Action records = null)
 	{
-		var host = Boot();
+		var host = HostTests.Boot(new StringWriter());
 		HostTests.Run(host, "wait 40");
 		PlayerPrefs.SetString("REWARD_START", DateTime.Today.ToString("yyyy/MM/dd"));
 		PlayerPrefs.SetInt("DAILY_REWARD_INDEX", 0);
@@ -51,12 +36,18 @@ public class LevelFlowPopupTests : IDisposable
 		return host;
 	}
 
-	// Taps the level on the map, as its button does, and plays it from the ready popup past its
-	// ribbon and tutorial.
-	static void Play(GameHost host, Data.Level level, string ready = "")
+	// Taps the level on the map, as its button does.
+	static void Tap(GameHost host, Data.Level level)
 	{
 		Scene.Invoke(UnityEngine.Object.FindObjectsOfType<LevelHandler>().First(l => l.level == level), "OnClick_Self", null);
-		HostTests.Run(host, "wait 30;" + ready + "press OnClickPlay;wait 300;press OnClickClose;wait 30;press OnClickClose;wait 30");
+		host.Execute("wait 30");
+	}
+
+	// Plays the level from its ready popup, past its ribbon and tutorial.
+	static void Play(GameHost host, Data.Level level)
+	{
+		Tap(host, level);
+		HostTests.Run(host, "press OnClickPlay;wait 300;press OnClickClose;wait 30;press OnClickClose;wait 30");
 	}
 
 	// One shot clears it: a pair of colour 0 at the top, and colour 0 to shoot.
@@ -72,8 +63,7 @@ public class LevelFlowPopupTests : IDisposable
 	public void ReadyPopupShowsTheMissionTakesTheWornCostumeAndAVideoAddsFiveMoves()
 	{
 		var host = Map(() => Wallet.Gain("costume02"));
-		Scene.Invoke(UnityEngine.Object.FindObjectsOfType<LevelHandler>().First(l => l.level == data.packages[0].levels[1]), "OnClick_Self", null);
-		host.Execute("wait 30");
+		Tap(host, data.packages[0].levels[1]);
 		Assert.Equal(("ReadyPopup", "Level 2", "Clear All the Bubbles!"), (Scene.OpenPopups.Single(), Text("levelNumber"), Text("missionText")));
 		Scene.Invoke(UnityEngine.Object.FindObjectsOfType<Costume>().First(c => c.index == 1), "OnClickWear", new object[] { null });
 		Assert.Equal(new[] { "Change", "Wearing" }, UnityEngine.Object.FindObjectsOfType<Costume>().Where(c => c.index < 2).OrderBy(c => c.index).Select(c => c.buttonName.text));
@@ -104,7 +94,7 @@ public class LevelFlowPopupTests : IDisposable
 	[Fact]
 	public void FailOffersAVideoContinueThenStopOpensFailPopupWhoseRetryReplays()
 	{
-		var host = Boot();
+		var host = HostTests.Boot(new StringWriter());
 		HostTests.Run(host, "wait 40");
 		data.packages[0].levels[0].clearCondition.moveCount = 1;
 		HostTests.Run(host, HostTests.IntoLevel1 + ";" + Shot());
@@ -140,7 +130,7 @@ public class LevelFlowPopupTests : IDisposable
 	{
 		var host = Map(() => data.packages[0].levels[1].clearCondition.moveCount = 6);
 		Play(host, data.packages[0].levels[1]);
-		HostTests.Run(host, "touch 320 600;drag 320 601;wait 5;release;wait 60");
+		HostTests.Run(host, Shot().Replace("wait 600", "wait 60"));
 		Assert.Equal(("MoveLeftRibbonPopup", "5 Moves Left!"), (Scene.OpenPopups.Single(), Text("message")));
 		HostTests.Run(host, "wait 200;press OnClickAddMove;wait 30;press OnClickBuy;wait 5;press OnClickClose;wait 30");
 
@@ -150,11 +140,11 @@ public class LevelFlowPopupTests : IDisposable
 	[Fact]
 	public void Level1ShowsItsDemoThenItsArrowStepsInTurn()
 	{
-		var host = Boot();
+		var host = HostTests.Boot(new StringWriter());
 		HostTests.Run(host, "wait 40;press OnClickPlay;wait 300");
 		Assert.Equal("TutorialActionPopup", Scene.OpenPopups.Single());
 		Assert.True(UnityEngine.Object.FindObjectOfType<TutorialPuzzleCtrl>().gameObject.activeInHierarchy);
-		var steps = new System.Collections.Generic.List<(string, int)>();
+		var steps = new List<(string, int)>();
 		for (int i = 0; i < 3; i++) {
 			HostTests.Run(host, "press OnClickClose;wait 30");
 			steps.Add((string.Join(",", Scene.OpenPopups), UnityEngine.Object.FindObjectsOfType<GameObject>().Count(g => g.name == "arrow(Clone)")));
@@ -166,7 +156,7 @@ public class LevelFlowPopupTests : IDisposable
 	[Fact]
 	public void TheLevelMenuLeadsToTheExitPrompt()
 	{
-		var host = Boot();
+		var host = HostTests.Boot(new StringWriter());
 		HostTests.Run(host, HostTests.IntoLevel1 + ";press OnClickMenu;wait 30");
 		Assert.Equal("MenuPopup", Scene.OpenPopups.Single());
 		Assert.True(UnityEngine.Object.FindObjectOfType<MenuPopupHandler>().btnExit.activeSelf);
@@ -194,8 +184,8 @@ public class LevelFlowPopupTests : IDisposable
 		// The locked episode's own map: its first level offers the same unlock.
 		Scene.ChangeUnityScene("WorldMapScene2", "WorldMapScene", new object[] { 1, false, false, 0 });
 		HostTests.Run(host, "wait 120");
-		Scene.Invoke(UnityEngine.Object.FindObjectsOfType<LevelHandler>().First(l => l.level == data.packages[1].levels[0]), "OnClick_Self", null);
-		HostTests.Run(host, "wait 30;press OnClickOk;wait 30");
+		Tap(host, data.packages[1].levels[0]);
+		HostTests.Run(host, "press OnClickOk;wait 30");
 		Assert.Equal(new[] { "EpisodeUnlockPopup", "NeedMoreStarPopup" }, Scene.OpenPopups);
 		Assert.True(data.packages[1].record.locked);
 	}
@@ -206,7 +196,7 @@ public class LevelFlowPopupTests : IDisposable
 		FreshPrefs();
 		RewardVideoAd.Init();
 		PlayerPrefs.SetInt("REWARD_COUNT", 9);
-		var results = new System.Collections.Generic.List<object>();
+		var results = new List<object>();
 
 		for (int i = 0; i < 2; i++) {
 			Scene.QueuePopup("ContinuePopup", 0, r => results.Add(r));
@@ -225,17 +215,16 @@ public class LevelFlowPopupTests : IDisposable
 		FreshPrefs();
 		DataContainer<Data.Root>.SetPostfix("A");
 		DataContainer<Data.Root>.Reload();
-		var data = DataContainer<Data.Root>.Data;
 		data.currentPackage = data.packages[0];
 		data.currentLevel = data.packages[0].levels[0];
 		var play = new GameObject("PlayScene").AddComponent<PlaySceneHandler>();
 		play.DoDataExchange();
-		var records = new System.Collections.Generic.List<(int, int, int)>();
+		var records = new List<(int, int, int)>();
 
 		foreach (var (score, star) in new[] { (500, 2), (300, 3), (900, 1) }) {
 			Scene.Invoke(play, "OnClear", new object[] { new ScoreInfo { score = score, star = star } });
 			var r = data.currentLevel.record;
-			records.Add((r.bestScore, r.starCount, PriveLio.Wallet.GetItemCount("star")));
+			records.Add((r.bestScore, r.starCount, Wallet.GetItemCount("star")));
 		}
 		// Each clear queues its ribbon, which closes itself and queues ClearPopup behind the others.
 		StandIn.RunFrames(3 * 150);
