@@ -79,6 +79,15 @@ public class GameHost
 	// slots on it, and the touch area over the board.
 	static void LayOut(Component added)
 	{
+		var demo = added as TutorialPuzzleCtrl;
+		if (demo != null)
+		{
+			// The demo board: its top row under the top marker, the shooter and the drop line below it.
+			demo.board.transform.localPosition = new Vector3(0, 4, 0);
+			demo.top.localPosition = new Vector3(0, 4.5f, 0);
+			demo.shooterPosition1.transform.localPosition = demo.shooterPosition2.transform.localPosition = new Vector3(0, -5, 0);
+			demo.dropPosition1.transform.localPosition = demo.dropPosition2.transform.localPosition = new Vector3(0, -6, 0);
+		}
 		var play = added as PlaySceneHandler;
 		if (play == null) return;
 		Transform board = play.puzzleCtrl.grid.transform.parent;
