@@ -24,7 +24,7 @@ namespace UnityEngine
 		static readonly Dictionary<string, int> placeholderCounts = new Dictionary<string, int> {
 			{ "BubbleProgress.stars", 3 }, { "BubbleProgress.starEffects", 3 }, { "BubbleProgress.starEffectRoots", 3 }, { "BubbleProgress.starParticle", 3 },
 			{ "LevelHandler.star", 3 }, { "LevelHandler.emptyStar", 3 }, { "LightningArrowHandler.effects", 4 }, { "SparkHandler.tripleIdle", 3 },
-			{ "ReadyPopupHandler.costumes", 5 }, { "MatchAnimationHandler.colorBubbles", 6 }, { "WhiteBubbleFillHandler.materials", 6 },
+			{ "MatchAnimationHandler.colorBubbles", 6 }, { "WhiteBubbleFillHandler.materials", 6 },
 			{ "SplineDecorator.items", 0 }, { "PuzzleCtrl.directions", 40 }, { "TutorialPuzzleCtrl.directions", 40 } };
 
 		internal static readonly List<GameObject> objects = new List<GameObject>();
@@ -210,18 +210,18 @@ namespace UnityEngine
 			}
 			finally { filling.Remove(type); }
 		}
-		static object Make(Type type, string name, Component owner, int count = PlaceholderCount)
+		static object Make(Type type, string name, Component owner, int count = PlaceholderCount, bool element = false)
 		{
 			var item = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
 			if (item != null)
 			{
 				if (!IsObject(item)) return type.IsArray ? Array.CreateInstance(item, 0) : Activator.CreateInstance(type);
 				var list = type.IsArray ? Array.CreateInstance(item, count) : (IList)Activator.CreateInstance(type);
-				for (int i = 0; i < count; i++) if (type.IsArray) list[i] = Make(item, name + i, owner); else list.Add(Make(item, name + i, owner));
+				for (int i = 0; i < count; i++) if (type.IsArray) list[i] = Make(item, name + i, owner, element: true); else list.Add(Make(item, name + i, owner, element: true));
 				return list;
 			}
 			if (!IsObject(type) || type.IsAbstract) return null;
-			if (typeof(MonoBehaviour).IsAssignableFrom(type) && type.Assembly != typeof(Object).Assembly && !owner.gameObject.IsAsset)
+			if (!element && typeof(MonoBehaviour).IsAssignableFrom(type) && type.Assembly != typeof(Object).Assembly && !owner.gameObject.IsAsset)
 			{
 				int scene = owner.transform.root.gameObject.sceneId;
 				var found = Live().Where(g => g.transform.root.gameObject.sceneId == scene).SelectMany(g => g.comps).FirstOrDefault(x => type.IsInstanceOfType(x) && !x.destroyed);
