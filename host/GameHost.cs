@@ -17,7 +17,6 @@ public class GameHost
 
 	public void Boot()
 	{
-		StandIn.Reset();
 		StandIn.ComponentAdded = LayOut;
 		UnityEngine.SceneManagement.SceneManager.LoadScene("MainScene");
 		GameObject.Find("MainScene").AddComponent<MainSceneHandler>();

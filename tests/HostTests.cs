@@ -1,19 +1,28 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 // The jobs of the start, played through the host's own loop and commands.
 public class HostTests
 {
-	internal static GameHost Boot(StringWriter log)
+	// A fresh start of the program through the host: on the device whose PlayerPrefs file is prefsFile
+	// (a new one when null), after prefs has written what the device already held.
+	internal static GameHost Boot(TextWriter log = null, string prefsFile = null, Action prefs = null)
 	{
-		StandIn.PrefsFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
-		Console.SetOut(log);
+		StandIn.PrefsFile = prefsFile ?? Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
 		StandIn.Reset();
+		prefs?.Invoke();
+		if (log != null) Console.SetOut(log);
+		// The session's statics as a new process holds them.
 		DataContainer<Data.Root>.Reload();
-		var host = new GameHost(log);
+		AutoSync.isFinish = false;
+		Director.isShowReviewPopup = Director.isExposedRemoveAdsPopup = false;
+		Director.interstitialCount = 0;
+		typeof(PriveLio.Context.AdManager).GetField("OnClosed", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		var host = new GameHost(log ?? TextWriter.Null);
 		host.Boot();
 		return host;
 	}

@@ -7,12 +7,8 @@ using UnityEngine;
 using Xunit;
 
 // The level flow's popups, played through the host's loop; then the rules they rest on.
-public class LevelFlowPopupTests : IDisposable
+public class LevelFlowPopupTests
 {
-	// The play scene sets the board's cell size, a static the other tests read.
-	readonly float sizeX = Coordinate.sizeX, sizeY = Coordinate.sizeY;
-	public void Dispose() { Coordinate.sizeX = sizeX; Coordinate.sizeY = sizeY; }
-
 	static Data.Root data => DataContainer<Data.Root>.Data;
 	// A shot aimed by dx from straight up; the game ignores an aim the same as the last shot's.
 	static string Shot(int dx = 0) => string.Format("touch 320 600;drag {0} 601;wait 5;release;wait 600", 320 + dx);

@@ -11,12 +11,9 @@ using Xunit;
 // The jobs that reach outside services, booted through the host on their stand-ins.
 public class ServiceJobsTests : IDisposable
 {
-	// The play scene sets the board's cell size, a static the other tests read.
-	readonly float sizeX = Coordinate.sizeX, sizeY = Coordinate.sizeY;
+	// The sign-in and the store page stay behind in the stand-ins for the next test.
 	public void Dispose()
 	{
-		Coordinate.sizeX = sizeX;
-		Coordinate.sizeY = sizeY;
 		FB.LogOut();
 		StandIn.WwwDir = null;
 	}
@@ -26,15 +23,7 @@ public class ServiceJobsTests : IDisposable
 	// A fresh start of the program on a device whose PlayerPrefs file is prefs.
 	static GameHost Boot(string prefs)
 	{
-		StandIn.PrefsFile = Path.Combine(temp, prefs + ".json");
-		StandIn.Reset();
-		DataContainer<Data.Root>.Reload();
-		AutoSync.isFinish = false;
-		Director.interstitialCount = 0;
-		Director.isExposedRemoveAdsPopup = false;
-		typeof(PriveLio.Context.AdManager).GetField("OnClosed", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		var host = new GameHost(TextWriter.Null);
-		host.Boot();
+		var host = HostTests.Boot(prefsFile: Path.Combine(temp, prefs + ".json"));
 		host.Execute("wait 120");
 		return host;
 	}

@@ -14,18 +14,12 @@ public class WorldMapPopupTests
 	// records before Play.
 	static void EnterMap(Action prefs = null, Action records = null)
 	{
-		StandIn.PrefsFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
-		StandIn.Reset();
-		// The daily reward of today is claimed, unless a test says otherwise.
-		PlayerPrefs.SetString("REWARD_START", DateTime.Today.ToString("yyyy/MM/dd"));
-		PlayerPrefs.SetInt("DAILY_REWARD_INDEX", 0);
-		prefs?.Invoke();
-		// A fresh launch: the records read from these prefs, the session's counts at zero.
-		DataContainer<Data.Root>.Reload();
-		Director.isShowReviewPopup = Director.isExposedRemoveAdsPopup = false;
-		Director.interstitialCount = 0;
-		SceneManager.LoadScene("MainScene");
-		GameObject.Find("MainScene").AddComponent<MainSceneHandler>();
+		HostTests.Boot(prefs: () => {
+			// The daily reward of today is claimed, unless a test says otherwise.
+			PlayerPrefs.SetString("REWARD_START", DateTime.Today.ToString("yyyy/MM/dd"));
+			PlayerPrefs.SetInt("DAILY_REWARD_INDEX", 0);
+			prefs?.Invoke();
+		});
 		StandIn.RunFrames(60);
 		data.packages[0].levels[0].record.isClear = true;
 		records?.Invoke();
