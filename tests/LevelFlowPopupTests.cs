@@ -88,6 +88,17 @@ public class LevelFlowPopupTests
 	}
 
 	[Fact]
+	public void NextAfterAFirstClearWalksOnToTheNextLevelsReadyPopup()
+	{
+		var host = Map(() => OneShotBoard(data.packages[0].levels[1]));
+		Play(host, data.packages[0].levels[1]);
+		HostTests.Run(host, Shot() + ";press OnClickNext;wait 300");
+
+		Assert.Equal(("WorldMapScene", "ReadyPopup", "Level 3"), (Scene.CurrentSceneName, Scene.OpenPopups.Single(), Text("levelNumber")));
+		Assert.False(data.packages[0].levels[2].record.locked);
+	}
+
+	[Fact]
 	public void FailOffersAVideoContinueThenStopOpensFailPopupWhoseRetryReplays()
 	{
 		var host = HostTests.Boot(new StringWriter());
