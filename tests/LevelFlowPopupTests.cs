@@ -198,6 +198,28 @@ public class LevelFlowPopupTests
 	}
 
 	[Fact]
+	public void CheatsSwitchTheDataSetOnTheTitleAndOpenAnyLevelOnTheMap()
+	{
+		Environment.SetEnvironmentVariable("GAME_CHEAT", "1");
+		try {
+			var host = HostTests.Boot(new StringWriter());
+			HostTests.Run(host, "wait 40");
+			var title = UnityEngine.Object.FindObjectOfType<MainSceneHandler>();
+			Assert.True(title.btnDataSetB.activeSelf);
+			HostTests.Run(host, "press OnClickDataSetB");
+			Assert.Equal(("B", 25, true), (DataContainer<Data.Root>.GetPostfix(), data.packages[0].levels[0].clearCondition.moveCount, title.btnDataSetA.activeSelf));
+
+			HostTests.Run(host, "press OnClickDataSetA");
+			host = Map();
+			Tap(host, data.packages[0].levels[5]);
+			Assert.Equal(("ReadyPopup", "Level 6"), (Scene.OpenPopups.Single(), Text("levelNumber")));
+			Assert.All(data.packages[0].levels.Take(5), l => Assert.True(l.record.isClear));
+		} finally {
+			Environment.SetEnvironmentVariable("GAME_CHEAT", null);
+		}
+	}
+
+	[Fact]
 	public void VideoContinueStopsAtTheDailyCapAndCountsTowardIt()
 	{
 		FreshPrefs();

@@ -87,6 +87,18 @@ public class WorldMapPopupTests
 		Assert.True(data.tutorialdata.record.isOpendReview);
 	}
 
+	[Fact]
+	public void ReviewPromptIsAllowedTwiceADay()
+	{
+		StandIn.PrefsFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
+		StandIn.Reset();
+		var allowed = Enumerable.Range(0, 3).Select(i => Director.IsValidReviewPopup()).ToList();
+		PlayerPrefs.SetString("REVIEW_TIME", DateTime.Now.AddDays(-1).ToString("yyyy/MM/dd"));
+		allowed.Add(Director.IsValidReviewPopup());
+
+		Assert.Equal(new[] { true, true, false, true }, allowed);
+	}
+
 	[Theory]
 	[InlineData(13, null, true, true)]	// 12 hours after install: offered, with its popup
 	[InlineData(11, null, false, false)]	// too early
