@@ -28,9 +28,8 @@ namespace UnityEngine
 
 	public class Animator : Behaviour
 	{
-		string state;
 		double start;
-		public void Play(string stateName) { state = stateName; start = Time.now; }
+		public void Play(string stateName) { start = Time.now; }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { length = 1, normalizedTime = (float)(Time.now - start) };
 	}
 

@@ -24,7 +24,6 @@ namespace UnityEngine
 			return an || bn ? an && bn : ReferenceEquals(a, b);
 		}
 		public static bool operator !=(Object a, Object b) => !(a == b);
-		public static implicit operator bool(Object o) => o != null;
 		public override bool Equals(object o) => o is Object x ? this == x : o == null && destroyed;
 		public override int GetHashCode() => id;
 		public override string ToString() => name + " (" + GetType().Name + ")";
@@ -32,12 +31,9 @@ namespace UnityEngine
 		public static void Destroy(Object obj, float t = 0) { if (obj != null) StandIn.destroys.Add((obj, Time.now + t)); }
 		public static void DestroyImmediate(Object obj) => StandIn.DestroyNow(obj);
 		public static void DontDestroyOnLoad(Object target) => ((target as Component)?.gameObject ?? (GameObject)target).transform.root.gameObject.sceneId = -1;
-		public static Object Instantiate(Object original) => StandIn.Clone(original, null);
-		public static T Instantiate<T>(T original) where T : Object => (T)StandIn.Clone(original, null);
-		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)StandIn.Clone(original, parent);
+		public static T Instantiate<T>(T original) where T : Object => (T)StandIn.Clone(original);
 		public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
 		public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
-		public static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault();
 		public static Object[] FindObjectsOfType(Type type) =>
 			StandIn.Live().Where(g => g.activeInHierarchy).SelectMany(g => g.comps.Cast<Object>().Prepend(g)).Where(type.IsInstanceOfType).ToArray();
 	}
@@ -91,14 +87,12 @@ namespace UnityEngine
 			return c;
 		}
 		public T[] GetComponents<T>() => comps.OfType<T>().ToArray();
-		public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{
 			if (!includeInactive && !activeInHierarchy) return new T[0];
 			return GetComponents<T>().Concat(transform.children.SelectMany(t => t.gameObject.GetComponentsInChildren<T>(includeInactive))).ToArray();
 		}
-		public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+		public void SendMessage(string methodName, object value = null)
 		{
 			bool found = false;
 			if (activeInHierarchy)
@@ -109,27 +103,18 @@ namespace UnityEngine
 					found = true;
 					StandIn.Invoke(m, mi, mi.GetParameters().Length == 1 ? new[] { value } : null);
 				}
-			if (!found && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
+			if (!found) Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 		public static GameObject Find(string name) => StandIn.Live().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
 		public static GameObject FindWithTag(string tag) => StandIn.Live().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
 	}
-
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
 	public class Component : Object
 	{
 		internal GameObject go;
 		public GameObject gameObject => go;
 		public Transform transform => go.transform;
-		public string tag { get => go.tag; set => go.tag = value; }
-		public bool CompareTag(string tag) => go.tag == tag;
 		public T GetComponent<T>() => go.GetComponent<T>();
-		public Component GetComponent(Type type) => go.GetComponent(type);
-		public T[] GetComponents<T>() => go.GetComponents<T>();
-		public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.SendMessage(methodName, value, options);
 	}
 
 	public class Transform : Component, IEnumerable
@@ -142,15 +127,7 @@ namespace UnityEngine
 
 		public Transform parent { get => parentT; set => SetParent(value, true); }
 		public Transform root => parentT == null ? this : parentT.root;
-		public int childCount => children.Count;
-		public Transform GetChild(int index) => children[index];
 		public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
-		public Transform Find(string n)
-		{
-			Transform t = this;
-			foreach (var part in n.Split('/')) if ((t = t?.children.FirstOrDefault(c => c.name == part)) == null) return null;
-			return t;
-		}
 		public void SetParent(Transform p, bool worldPositionStays = true)
 		{
 			Vector3 pos = position, scale = lossyScale;
@@ -182,7 +159,6 @@ namespace UnityEngine
 			set => localRotation = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value;
 		}
 		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-		public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
 		public Vector3 lossyScale => parentT == null ? localScale : Vector3.Scale(parentT.lossyScale, localScale);
 		public Vector3 TransformPoint(Vector3 p)
 		{
@@ -211,7 +187,6 @@ namespace UnityEngine
 				if (this is MonoBehaviour m && m.awoken && go.activeInHierarchy && !destroyed) StandIn.Call(m, value ? "OnEnable" : "OnDisable");
 			}
 		}
-		public bool isActiveAndEnabled => on && go.activeInHierarchy;
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -229,9 +204,6 @@ namespace UnityEngine
 		public void StopCoroutine(Coroutine routine) => StandIn.StopCoroutines(c => ReferenceEquals(c, routine));
 		public void StopAllCoroutines() => StandIn.StopCoroutines(c => ReferenceEquals(c.owner, this));
 		public void Invoke(string methodName, float time) => StandIn.invokes.Add((this, methodName, Time.now + time));
-		public void CancelInvoke() => StandIn.invokes.RemoveAll(i => ReferenceEquals(i.m, this));
-		public void CancelInvoke(string methodName) => StandIn.invokes.RemoveAll(i => ReferenceEquals(i.m, this) && i.name == methodName);
-		public bool IsInvoking(string methodName) => StandIn.invokes.Exists(i => ReferenceEquals(i.m, this) && i.name == methodName);
 	}
 
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }

@@ -1,7 +1,6 @@
 // Stand-in for Unity's engine: time, input, screen, application, log, PlayerPrefs, Resources, WWW and scenes.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -16,10 +15,9 @@ namespace UnityEngine
 		public static float timeScale = 1;
 		public static float time => (float)now;
 		public static float deltaTime => timeScale / 60f;
-		public static float realtimeSinceStartup => StandIn.Frame / 60f;
 	}
 
-	public enum KeyCode { None = 0, Escape = 27 }
+	public enum KeyCode { Escape = 27 }
 
 	public static class Input
 	{
@@ -43,7 +41,7 @@ namespace UnityEngine
 		public static int height => 1136;
 	}
 
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+	public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
 	public static class Application
 	{
@@ -78,10 +76,8 @@ namespace UnityEngine
 		internal static void Reset() { data = null; }
 		static string Get(string key, string kind) => Data.TryGetValue(key, out var v) && v[0] == kind ? v[1] : null;
 		public static int GetInt(string key, int defaultValue = 0) => Get(key, "i") is string v ? int.Parse(v) : defaultValue;
-		public static float GetFloat(string key, float defaultValue = 0) => Get(key, "f") is string v ? float.Parse(v, CultureInfo.InvariantCulture) : defaultValue;
 		public static string GetString(string key, string defaultValue = "") => Get(key, "s") ?? defaultValue;
 		public static void SetInt(string key, int value) => Data[key] = new[] { "i", value.ToString() };
-		public static void SetFloat(string key, float value) => Data[key] = new[] { "f", value.ToString("R", CultureInfo.InvariantCulture) };
 		public static void SetString(string key, string value) => Data[key] = new[] { "s", value };
 		public static bool HasKey(string key) => Data.ContainsKey(key);
 		public static void DeleteKey(string key) => Data.Remove(key);
@@ -91,14 +87,12 @@ namespace UnityEngine
 	public class TextAsset : Object
 	{
 		public byte[] bytes;
-		public string text => Encoding.UTF8.GetString(bytes);
 	}
 
 	public static class Resources
 	{
 		internal static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
 		public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
-		public static Object Load(string path) => Load(path, File.Exists(BytesFile(path)) ? typeof(TextAsset) : typeof(GameObject));
 		static string BytesFile(string path) => Path.Combine(StandIn.ResourcesDir, path + ".bytes");
 		public static Object Load(string path, Type type)
 		{
@@ -114,7 +108,6 @@ namespace UnityEngine
 	{
 		public readonly string text = "", error;
 		public readonly byte[] bytes = new byte[0];
-		public bool isDone => true;
 		public WWW(string url)
 		{
 			string file = StandIn.WwwDir == null || !StandIn.InternetReachable ? null

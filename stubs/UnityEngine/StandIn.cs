@@ -11,11 +11,10 @@ namespace UnityEngine
 	{
 		static string Env(string name) => Environment.GetEnvironmentVariable(name);
 		public static string PrefsFile { get; set; } = Env("UNITY_PREFS_FILE");
-		public static string ResourcesDir { get; set; } = Env("UNITY_RESOURCES_DIR") ?? System.IO.Path.Combine(AppContext.BaseDirectory, "Resources");
-		static int seed = int.TryParse(Env("UNITY_RANDOM_SEED"), out int s) ? s : 0;
-		public static int RandomSeed { get => seed; set { seed = value; Random.Reset(); } }
+		public static string ResourcesDir { get; } = Env("UNITY_RESOURCES_DIR") ?? System.IO.Path.Combine(AppContext.BaseDirectory, "Resources");
+		public static int RandomSeed { get; } = int.TryParse(Env("UNITY_RANDOM_SEED"), out int s) ? s : 0;
 		public static string WwwDir { get; set; } = Env("UNITY_WWW_DIR");
-		public static bool InternetReachable { get; set; } = Env("UNITY_OFFLINE") != "1";
+		public static bool InternetReachable { get; } = Env("UNITY_OFFLINE") != "1";
 		public static int Frame { get; private set; }
 		// Raised when a component is added, its inspector fields filled and before its Awake: the host lays out what the scenes held.
 		public static Action<Component> ComponentAdded;
@@ -233,7 +232,7 @@ namespace UnityEngine
 			return type == typeof(GameObject) ? go : go.GetComponent(type);
 		}
 
-		internal static Object Clone(Object original, Transform parent)
+		internal static Object Clone(Object original)
 		{
 			var src = original as GameObject ?? ((Component)original).gameObject;
 			var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
@@ -246,7 +245,6 @@ namespace UnityEngine
 						if (Inspector(f) || f.DeclaringType.Assembly == typeof(Object).Assembly) f.SetValue(b, Copy(f.GetValue(a), map));
 				}
 			root.name = src.name + "(Clone)";
-			if (parent != null) root.transform.SetParent(parent, false);
 			if (root.activeInHierarchy) Activate(root, true);
 			return map[original];
 		}
