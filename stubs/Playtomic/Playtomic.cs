@@ -35,7 +35,7 @@ namespace Playtomic
 
 	public static class Playtomic
 	{
-		// The keys and address are kept, but no call ever reaches the address.
+		// The keys and address go unused: no call ever reaches the address.
 		public static void Initialize(string publicKey, string privateKey, string apiURL)
 		{
 			Debug.Log("Playtomic: local scores in " + Leaderboards.Dir);

@@ -6,7 +6,7 @@ namespace PriveLio
 {
 	public class AdManager
 	{
-		public enum AdType { BANNER, INTERSTITIAL, VIDEO }
+		public enum AdType { INTERSTITIAL, VIDEO }
 	}
 }
 
@@ -15,7 +15,7 @@ namespace PriveLio.Context
 	public class AdManager
 	{
 		// Seconds of game time between two interstitials while they run (Run with AdManagerMode.Interstitial).
-		public static float InterstitialInterval = 60f;
+		const float InterstitialInterval = 60f;
 
 		public static event Action<global::PriveLio.AdManager.AdType> OnClosed;
 

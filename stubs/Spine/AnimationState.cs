@@ -54,11 +54,8 @@ namespace Spine
 
 	public class Skeleton
 	{
-		public string skin;
-
 		public void SetSkin(string skinName)
 		{
-			skin = skinName;
 		}
 	}
 }
