@@ -11,8 +11,8 @@ namespace PriveLio.Store
 
 	public class UncleBill
 	{
-		// A paying user: false; only a test's own call may set it.
-		public static bool IsRich { get; set; }
+		// A paying user: never.
+		public static bool IsRich { get; }
 
 		public static ShopItem GetShopItemByID(string id)
 		{
