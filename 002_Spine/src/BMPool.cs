@@ -47,9 +47,7 @@ public static class BMPool
 
 	public static T GetItem<T>(string poolName, Transform parent) where T : Component
 	{
-		GameObject item = GetItem(poolName, parent);
-		T c = item.GetComponent<T>();
-		return c != null ? c : item.AddComponent<T>();
+		return GetItem(poolName, parent).GetComponent<T>();
 	}
 
 	/// <summary>Puts a handed-out item back; anything else (dead, already abandoned, not pooled) is left alone.</summary>

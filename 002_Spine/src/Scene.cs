@@ -20,8 +20,7 @@ public static class Scene
 	public static float LoadingProgress { get; private set; }
 	/// <summary>True while Lock holds or a scene change runs: input to buttons is ignored.</summary>
 	public static bool IsLocked { get { return S.locked || S.changes.Count > 0; } }
-	public static string LockIndicator { get { return S.lockIndicator; } }
-	public static float PopupTransitionTime = 0.3f;
+	const float PopupTransitionTime = 0.3f;
 
 	internal class Wnd
 	{
@@ -48,11 +47,9 @@ public static class Scene
 		internal readonly Queue<Wnd> queue = new Queue<Wnd>();
 		internal readonly List<Wnd> overlays = new List<Wnd>();
 		internal readonly Queue<object[]> changes = new Queue<object[]>();
-		internal readonly List<string> history = new List<string>();
 		internal GameObject current;
 		internal MonoBehaviour sceneHandler;
 		internal bool locked;
-		internal string lockIndicator;
 
 		void Update()
 		{
@@ -91,7 +88,6 @@ public static class Scene
 		while (S.changes.Count > 0) {
 			object[] c = S.changes.Peek();
 			string unityScene = (string)c[0], sceneName = (string)c[1], loadingName = (string)c[3];
-			S.history.Add(sceneName);
 			IGameScene old = S.sceneHandler as IGameScene;
 			if (old != null) old.OnLeaveScene();
 			GameObject loading = null;
@@ -140,9 +136,9 @@ public static class Scene
 		return child.transform.root.gameObject;
 	}
 
+	// No scene history is kept: nothing goes back through it.
 	public static void ClearHistory()
 	{
-		S.history.Clear();
 	}
 
 	//--- popups
@@ -241,13 +237,11 @@ public static class Scene
 	public static void Lock(string indicator = null)
 	{
 		S.locked = true;
-		S.lockIndicator = indicator;
 	}
 
 	public static void Unlock()
 	{
 		S.locked = false;
-		S.lockIndicator = null;
 	}
 
 	/// <summary>Calls method on the open scene, popup or overlay handler of type T, if there is one.</summary>
@@ -275,8 +269,7 @@ public static class Scene
 	/// <summary>A root object named name, from the prefab of that name.</summary>
 	static GameObject Create(string name)
 	{
-		GameObject prefab = Resources.Load<GameObject>(name);
-		GameObject go = prefab != null ? (GameObject)Object.Instantiate(prefab) : new GameObject();
+		GameObject go = (GameObject)Object.Instantiate(Resources.Load<GameObject>(name));
 		go.name = name;
 		return go;
 	}
@@ -288,7 +281,6 @@ public static class Scene
 			Debug.LogWarning("Scene: no class " + handlerName);
 			return null;
 		}
-		Component c = go.GetComponent(t);
-		return (MonoBehaviour)(c != null ? c : go.AddComponent(t));
+		return (MonoBehaviour)go.GetComponent(t);
 	}
 }

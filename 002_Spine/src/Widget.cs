@@ -17,7 +17,6 @@ public static class Widget
 		GameObject go = (GameObject)Object.Instantiate(Resources.Load<GameObject>(name));
 		go.name = name;
 		T widget = go.GetComponent<T>();
-		if (widget == null) widget = go.AddComponent<T>();
 		widget.DoDataExchange();
 		return widget;
 	}

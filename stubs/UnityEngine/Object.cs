@@ -46,7 +46,6 @@ namespace UnityEngine
 		internal bool active = true;
 		public string tag = "Untagged";
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name)
 		{
 			this.name = name;
