@@ -209,7 +209,7 @@ public static class Scene
 
 	//--- overlays
 
-	public static void ShowOverlay(string name, object param = null)
+	public static void ShowOverlay(string name)
 	{
 		if (S.overlays.Exists(o => o.name == name)) return;
 		Wnd w = new Wnd { name = name, root = Create(name) };
@@ -218,7 +218,7 @@ public static class Scene
 		IUIOverlay overlay = w.handler as IUIOverlay;
 		if (overlay != null) {
 			overlay.DoDataExchange();
-			overlay.OnEnterUIOveray(param);
+			overlay.OnEnterUIOveray(null);
 		}
 	}
 

@@ -1,6 +1,4 @@
 // Stand-in for the Facebook SDK (Facebook.Unity): initialises at once and signs in a local user when asked; /me answers that user.
-using System.Collections.Generic;
-
 namespace Facebook.Unity
 {
 	public delegate void InitDelegate();
@@ -54,7 +52,7 @@ namespace Facebook.Unity
 		}
 
 		// The sign-in a player would make: the local user is logged in.
-		public static void LogInWithReadPermissions(IEnumerable<string> permissions = null)
+		public static void LogInWithReadPermissions()
 		{
 			AccessToken.CurrentAccessToken = new AccessToken { UserId = LocalUserId };
 		}

@@ -86,10 +86,10 @@ namespace UnityEngine
 			return c;
 		}
 		public T[] GetComponents<T>() => comps.OfType<T>().ToArray();
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+		public T[] GetComponentsInChildren<T>()
 		{
-			if (!includeInactive && !activeInHierarchy) return new T[0];
-			return GetComponents<T>().Concat(transform.children.SelectMany(t => t.gameObject.GetComponentsInChildren<T>(includeInactive))).ToArray();
+			if (!activeInHierarchy) return new T[0];
+			return GetComponents<T>().Concat(transform.children.SelectMany(t => t.gameObject.GetComponentsInChildren<T>())).ToArray();
 		}
 		public void SendMessage(string methodName, object value = null)
 		{
@@ -192,11 +192,11 @@ namespace UnityEngine
 	{
 		internal bool awoken, started;
 		public Coroutine StartCoroutine(IEnumerator routine) => StandIn.StartCoroutine(this, routine, null);
-		public Coroutine StartCoroutine(string methodName, object value = null)
+		public Coroutine StartCoroutine(string methodName)
 		{
-			var mi = StandIn.Method(GetType(), methodName, value == null ? 0 : 1);
+			var mi = StandIn.Method(GetType(), methodName, 0);
 			if (mi == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-			return StandIn.StartCoroutine(this, (IEnumerator)StandIn.Invoke(this, mi, mi.GetParameters().Length == 1 ? new[] { value } : null), methodName);
+			return StandIn.StartCoroutine(this, (IEnumerator)StandIn.Invoke(this, mi, mi.GetParameters().Length == 1 ? new object[1] : null), methodName);
 		}
 		public void StopCoroutine(string methodName) => StandIn.StopCoroutines(c => ReferenceEquals(c.owner, this) && c.method == methodName);
 		public void StopCoroutine(IEnumerator routine) => StandIn.StopCoroutines(c => ReferenceEquals(c.owner, this) && c.routine == routine);

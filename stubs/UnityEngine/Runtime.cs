@@ -92,15 +92,14 @@ namespace UnityEngine
 	public static class Resources
 	{
 		internal static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
-		public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
 		static string BytesFile(string path) => Path.Combine(StandIn.ResourcesDir, path + ".bytes");
-		public static Object Load(string path, Type type)
+		public static T Load<T>(string path) where T : Object
 		{
-			if (type == typeof(TextAsset))
-				return File.Exists(BytesFile(path)) ? new TextAsset { name = Path.GetFileName(path), bytes = File.ReadAllBytes(BytesFile(path)) } : null;
+			if (typeof(T) == typeof(TextAsset))
+				return File.Exists(BytesFile(path)) ? new TextAsset { name = Path.GetFileName(path), bytes = File.ReadAllBytes(BytesFile(path)) } as T : null;
 			if (!prefabs.TryGetValue(path, out var go) || go == null)
 				prefabs[path] = go = new GameObject(Path.GetFileName(path)) { placeholder = true, sceneId = 0 };
-			return type == typeof(GameObject) ? go : typeof(Component).IsAssignableFrom(type) ? go.GetComponent(type) : null;
+			return go as T;
 		}
 	}
 
