@@ -44,12 +44,6 @@ namespace Spine
 			if (Complete != null)
 				Complete(this, 0, entry.loops);
 		}
-
-		// As in the Spine runtime, the names of the animations playing.
-		public override string ToString()
-		{
-			return current == null ? "<none>" : current.name;
-		}
 	}
 
 	public class Skeleton

@@ -26,7 +26,6 @@ namespace UnityEngine
 		public static bool operator !=(Object a, Object b) => !(a == b);
 		public override bool Equals(object o) => o is Object x ? this == x : o == null && destroyed;
 		public override int GetHashCode() => id;
-		public override string ToString() => name + " (" + GetType().Name + ")";
 
 		public static void Destroy(Object obj, float t = 0) { if (obj != null) StandIn.destroys.Add((obj, Time.now + t)); }
 		public static void DestroyImmediate(Object obj) => StandIn.DestroyNow(obj);
