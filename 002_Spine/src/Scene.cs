@@ -31,8 +31,6 @@ public static class Scene
 		public MonoBehaviour handler;
 	}
 
-	static Driver driver;
-
 	// Loading screens are not named after their handlers: the splash shows the load progress,
 	// the one between scenes a tip.
 	static readonly Dictionary<string, string> loadingHandlers = new Dictionary<string, string>() {
@@ -41,7 +39,7 @@ public static class Scene
 	};
 
 	/// <summary>The hidden per-frame driver. When it has died (everything destroyed), the state goes with it.</summary>
-	public class Driver : MonoBehaviour
+	public class Driver : SingletonMonoBehaviour<Driver>
 	{
 		internal readonly List<Wnd> popups = new List<Wnd>();
 		internal readonly Queue<Wnd> queue = new Queue<Wnd>();
@@ -58,17 +56,7 @@ public static class Scene
 		}
 	}
 
-	static Driver S
-	{
-		get {
-			if (driver == null) {
-				GameObject go = new GameObject("~Scene");
-				Object.DontDestroyOnLoad(go);
-				driver = go.AddComponent<Driver>();
-			}
-			return driver;
-		}
-	}
+	static Driver S { get { return Driver.Instance; } }
 
 	//--- scenes
 
