@@ -11,7 +11,7 @@ namespace Holoville.HOTween.Plugins
 		internal abstract object At(float e);
 	}
 
-	// A plain end value (or start value, for From): float, int, Vector3 or Color.
+	// A plain end value (or start value, for From): float, Vector3 or Color.
 	internal class PlugValue : ABSTweenPlugin
 	{
 		object a, b;
@@ -20,7 +20,6 @@ namespace Holoville.HOTween.Plugins
 
 		internal override void Init(object current, bool isFrom)
 		{
-			if (b is System.IConvertible && b.GetType() != current.GetType()) b = System.Convert.ChangeType(b, current.GetType());
 			a = current;
 			if (isFrom) { a = b; b = current; }
 		}
@@ -28,7 +27,6 @@ namespace Holoville.HOTween.Plugins
 		internal override object At(float e)
 		{
 			if (a is float) return (float)a + ((float)b - (float)a) * e;
-			if (a is int) return (int)System.Math.Round((int)a + ((int)b - (int)a) * e);
 			if (a is Vector3) return (Vector3)a + ((Vector3)b - (Vector3)a) * e;
 			if (a is Color)
 			{
