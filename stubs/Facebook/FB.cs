@@ -1,18 +1,11 @@
 // Stand-in for the Facebook SDK (Facebook.Unity): initialises at once and signs in a local user when asked; /me answers that user.
 namespace Facebook.Unity
 {
-	public delegate void InitDelegate();
-	public delegate void FacebookDelegate<T>(T result) where T : IResult;
-
 	public enum HttpMethod { GET }
 
-	public interface IResult
+	public interface IGraphResult
 	{
 		string RawResult { get; }
-	}
-
-	public interface IGraphResult : IResult
-	{
 	}
 
 	class GraphResult : IGraphResult
@@ -37,14 +30,13 @@ namespace Facebook.Unity
 			get { return AccessToken.CurrentAccessToken != null; }
 		}
 
-		public static void Init(InitDelegate onInitComplete = null)
+		public static void Init(System.Action onInitComplete)
 		{
 			IsInitialized = true;
 			// A sign-in of an earlier run (FACEBOOK_LOGIN=1) comes back, as the SDK keeps its token.
 			if (System.Environment.GetEnvironmentVariable("FACEBOOK_LOGIN") == "1")
 				LogInWithReadPermissions();
-			if (onInitComplete != null)
-				onInitComplete();
+			onInitComplete();
 		}
 
 		public static void ActivateApp()
@@ -62,10 +54,9 @@ namespace Facebook.Unity
 			AccessToken.CurrentAccessToken = null;
 		}
 
-		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null)
+		public static void API(string query, HttpMethod method, System.Action<IGraphResult> callback)
 		{
-			if (callback != null)
-				callback(new GraphResult { RawResult = "{\"id\":\"" + LocalUserId + "\",\"first_name\":\"Local\",\"last_name\":\"User\",\"picture\":{\"data\":{\"url\":\"\",\"is_silhouette\":true}}}" });
+			callback(new GraphResult { RawResult = "{\"id\":\"" + LocalUserId + "\",\"first_name\":\"Local\",\"last_name\":\"User\",\"picture\":{\"data\":{\"url\":\"\",\"is_silhouette\":true}}}" });
 		}
 	}
 }

@@ -112,8 +112,6 @@ namespace Holoville.HOTween
 
 namespace Holoville.HOTween.Core
 {
-	public interface IHOTweenComponent { }
-
 	public static class TweenDelegate
 	{
 		public delegate void TweenCallback();

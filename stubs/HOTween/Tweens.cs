@@ -8,7 +8,7 @@ using Holoville.HOTween.Plugins;
 
 namespace Holoville.HOTween
 {
-	public abstract class ABSTweenComponent : IHOTweenComponent
+	public abstract class ABSTweenComponent
 	{
 		internal string id;
 		internal int loops = 1, loop;
@@ -135,14 +135,13 @@ namespace Holoville.HOTween
 			HOTween.Add(this);
 		}
 
-		public float Append(IHOTweenComponent p_twMember) { return Insert(duration, p_twMember); }
+		public float Append(ABSTweenComponent p_twMember) { return Insert(duration, p_twMember); }
 
 		public float AppendInterval(float p_duration) { return duration += p_duration; }
 
 		// The member leaves HOTween's own list: from now on only this sequence plays it.
-		public float Insert(float p_time, IHOTweenComponent p_twMember)
+		public float Insert(float p_time, ABSTweenComponent c)
 		{
-			ABSTweenComponent c = (ABSTweenComponent)p_twMember;
 			HOTween.tweens.Remove(c);
 			int i = items.FindLastIndex(x => x.Key <= p_time) + 1;
 			items.Insert(i, new KeyValuePair<float, ABSTweenComponent>(p_time, c));

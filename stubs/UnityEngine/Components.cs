@@ -54,13 +54,9 @@ namespace UnityEngine
 		public Bounds bounds => new Bounds(transform.position, Vector3.zero);
 	}
 
-	public class Collider : Component
+	public class BoxCollider : Component
 	{
 		public bool enabled = true;
-	}
-
-	public class BoxCollider : Collider
-	{
 		public Vector3 center, size = Vector3.one;
 	}
 

@@ -172,7 +172,7 @@ namespace UnityEngine
 
 	public struct RaycastHit
 	{
-		public Collider collider;
+		public BoxCollider collider;
 		public float distance;
 	}
 }
