@@ -90,7 +90,7 @@ public class ServiceJobsTests : IDisposable
 		DataContainer.Data.options.record.notice = true;
 		GameObject.Find("1.Director").SendMessage("OnApplicationPause", true);
 		Assert.Equal(new[] { "Daily12", "Daily19" }, Alarm.Registered.Keys);
-		Assert.Equal(DateTime.Today.AddDays(1).AddHours(19), Alarm.Registered["Daily19"].fireTime);
+		Assert.Equal(DateTime.Today.AddDays(1).AddHours(19), Alarm.Registered["Daily19"]);
 		DataContainer.Data.options.record.notice = false;
 		host.Execute("quit");
 		Assert.Empty(Alarm.Registered);

@@ -13,15 +13,15 @@ namespace PriveLio
 		}
 	}
 
-	// Local notifications: kept by id, nothing fires.
+	// Local notifications: the fire time kept by id, nothing fires.
 	public static class Alarm
 	{
-		public static readonly Dictionary<string, (string title, string message, DateTime fireTime)> Registered = new Dictionary<string, (string, string, DateTime)>();
+		public static readonly Dictionary<string, DateTime> Registered = new Dictionary<string, DateTime>();
 
 		public static void Register(string id, string title, string message, DateTime fireTime)
 		{
 			Debug.Log("Alarm: " + id + " at " + fireTime.ToString("yyyy/MM/dd HH:mm"));
-			Registered[id] = (title, message, fireTime);
+			Registered[id] = fireTime;
 		}
 
 		public static void AllUnregister()
