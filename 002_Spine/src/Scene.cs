@@ -80,9 +80,8 @@ public static class Scene
 			if (old != null) old.OnLeaveScene();
 			GameObject loading = null;
 			if (loadingName != null) {
-				string handler;
 				loading = Create(loadingName);
-				AddHandler(loading, loadingHandlers.TryGetValue(loadingName, out handler) ? handler : loadingName + "Handler");
+				AddHandler(loading, loadingHandlers[loadingName]);
 				Object.DontDestroyOnLoad(loading);
 			}
 			LoadingProgress = 0f;
