@@ -88,6 +88,27 @@ public class WorldMapPopupTests
 	}
 
 	[Fact]
+	public void EpisodeRewardIsDoubledByAVideoOnlineThenOpensTheNextEpisodesUnlock()
+	{
+		EnterMap(records: () => {
+			foreach (var l in data.packages[0].levels) l.record.isClear = true;
+			data.packages[0].record.isClear = true;
+		});
+		Until("RewardPopup");
+		StandIn.InternetReachable = false;
+		Press("OnClickRewardVideo");
+		StandIn.InternetReachable = true;
+		Assert.Equal(new[] { "RewardPopup", "AlertPopup" }, Scene.OpenPopups);
+		Press("OnClickOk");
+
+		Press("OnClickRewardVideo");
+		Press("OnClickOk");
+		StandIn.RunFrames(200);
+		Assert.Equal((200, true), (Wallet.GetItemCount("bunnycoin"), data.packages[0].record.isGainReward));
+		Assert.Equal(new[] { "EpisodeUnlockPopup" }, Scene.OpenPopups);
+	}
+
+	[Fact]
 	public void ReviewPromptIsAllowedTwiceADay()
 	{
 		StandIn.PrefsFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
