@@ -14,7 +14,7 @@ namespace UnityEngine
 		public static string ResourcesDir { get; } = Env("UNITY_RESOURCES_DIR") ?? System.IO.Path.Combine(AppContext.BaseDirectory, "Resources");
 		public static int RandomSeed { get; } = int.TryParse(Env("UNITY_RANDOM_SEED"), out int s) ? s : 0;
 		public static string WwwDir { get; set; } = Env("UNITY_WWW_DIR");
-		public static bool InternetReachable { get; } = Env("UNITY_OFFLINE") != "1";
+		public static bool InternetReachable { get; set; } = Env("UNITY_OFFLINE") != "1";
 		public static int Frame { get; private set; }
 		// Raised when a component is added, its inspector fields filled and before its Awake: the host lays out what the scenes held.
 		public static Action<Component> ComponentAdded;
