@@ -1,4 +1,4 @@
-// Stand-in for Unity's engine: camera, animator, particles, renderer, colliders, audio listener and physics rays.
+// Stand-in for Unity's engine: camera, animator, particles, renderer, box collider, audio listener and physics rays.
 using System;
 using System.Collections.Generic;
 using System.Linq;
