@@ -32,9 +32,8 @@ namespace UnityEngine
 		public static void DontDestroyOnLoad(Object target) => ((target as Component)?.gameObject ?? (GameObject)target).transform.root.gameObject.sceneId = -1;
 		public static T Instantiate<T>(T original) where T : Object => (T)StandIn.Clone(original);
 		public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
-		public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
-		public static Object[] FindObjectsOfType(Type type) =>
-			StandIn.Live().Where(g => g.activeInHierarchy).SelectMany(g => g.comps.Cast<Object>().Prepend(g)).Where(type.IsInstanceOfType).ToArray();
+		public static T[] FindObjectsOfType<T>() where T : Object =>
+			StandIn.Live().Where(g => g.activeInHierarchy).SelectMany(g => g.comps.Cast<Object>().Prepend(g)).OfType<T>().ToArray();
 	}
 
 	public sealed class GameObject : Object
@@ -84,11 +83,10 @@ namespace UnityEngine
 			if (c == null && placeholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract) c = AddComponent(type);
 			return c;
 		}
-		public T[] GetComponents<T>() => comps.OfType<T>().ToArray();
 		public T[] GetComponentsInChildren<T>()
 		{
 			if (!activeInHierarchy) return new T[0];
-			return GetComponents<T>().Concat(transform.children.SelectMany(t => t.gameObject.GetComponentsInChildren<T>())).ToArray();
+			return comps.OfType<T>().Concat(transform.children.SelectMany(t => t.gameObject.GetComponentsInChildren<T>())).ToArray();
 		}
 		public void SendMessage(string methodName, object value = null)
 		{
