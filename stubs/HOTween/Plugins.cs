@@ -1,5 +1,4 @@
 // Small working replacement of HOTween (Holoville.HOTween.Plugins): plain values, paths and Euler rotations.
-using Holoville.HOTween;
 using UnityEngine;
 
 namespace Holoville.HOTween.Plugins
