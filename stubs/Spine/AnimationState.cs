@@ -44,6 +44,12 @@ namespace Spine
 			if (Complete != null)
 				Complete(this, 0, entry.loops);
 		}
+
+		// As in the Spine runtime, the name of the animation playing: the game's Complete handlers compare it.
+		public override string ToString()
+		{
+			return current == null ? "<none>" : current.name;
+		}
 	}
 
 	public class Skeleton
