@@ -201,7 +201,8 @@ public class WorldMapPopupTests
 		Press("OnClickButton", item);
 		StandIn.RunFrames(60);
 
-		Assert.Equal(("WorldMapScene", 0), (Scene.CurrentSceneName, WorldMapSceneHandler.packageIndex));
+		// The episode shown is the current one, whose levels the map lays out.
+		Assert.Equal(("WorldMapScene", 0, 0), (Scene.CurrentSceneName, WorldMapSceneHandler.packageIndex, data.currentPackage.index));
 		Assert.Equal("WorldMapScene2", SceneManager.GetActiveScene().name);
 	}
 }

@@ -72,6 +72,8 @@ public class MinimapItem : BMRecycler
         
         UnityEngine.SceneManagement.Scene curScene = SceneManager.GetActiveScene();
         Debug.Log("Active scene is '" + curScene.name + "'.");
+        DataContainer<Data.Root>.Data.currentPackage = DataContainer<Data.Root>.Data.packages[newPackageIndex];
+        DataContainer<Data.Root>.Data.currentLevel = DataContainer<Data.Root>.Data.currentPackage.levels[0];
 
         var data = new object[] { newPackageIndex, false, false, 0 };
         // Reloads whichever world-map scene is not active, alternating between the two, so the
