@@ -87,6 +87,14 @@ public class GameHost
 			demo.shooterPosition1.transform.localPosition = demo.shooterPosition2.transform.localPosition = new Vector3(0, -5, 0);
 			demo.dropPosition1.transform.localPosition = demo.dropPosition2.transform.localPosition = new Vector3(0, -6, 0);
 		}
+		if (added is IPopupWnd)
+		{
+			// A popup's backdrop lies over the whole screen in front of the board, so a tap on it reaches no play.
+			var backdrop = new GameObject("Backdrop");
+			backdrop.transform.SetParent(added.transform, false);
+			backdrop.transform.localPosition = new Vector3(0, 0, 1);
+			backdrop.AddComponent<BoxCollider>().size = new Vector3(30, 30, 1);
+		}
 		var play = added as PlaySceneHandler;
 		if (play == null) return;
 		Transform board = play.puzzleCtrl.grid.transform.parent;
@@ -95,6 +103,7 @@ public class GameHost
 			slot.transform.SetParent(play.shooter.transform, false);
 		var area = new GameObject("TouchArea") { tag = "_PlayTouchArea" };
 		area.transform.SetParent(board, false);
+		area.transform.localPosition = new Vector3(0, 0, 2);
 		area.AddComponent<BoxCollider>().size = new Vector3(30, 24, 1);
 	}
 

@@ -107,7 +107,8 @@ public class LevelFlowPopupTests
 		HostTests.Run(host, HostTests.IntoLevel1 + ";" + Shot());
 		Assert.Equal(new[] { "ContinuePopup" }, Scene.OpenPopups);
 
-		HostTests.Run(host, "press OnClickVideo;wait 200");
+		// A tap on the popup does not reach the board behind it.
+		HostTests.Run(host, Shot(10) + ";press OnClickVideo;wait 200");
 		Assert.Equal(("5", 1), (Text("remainCount"), PlayerPrefs.GetInt("REWARD_COUNT")));
 		for (int i = 1; i <= 5; i++)
 			HostTests.Run(host, Shot(10 * i));
