@@ -66,7 +66,10 @@ public class GameHost
 	// A button method takes no argument or the clicked tk2dUIItem.
 	static bool Click(MonoBehaviour target, string method)
 	{
-		return Scene.Invoke(target, method, null) || Scene.Invoke(target, method, new object[] { null });
+		if (Scene.Invoke(target, method, null)) return true;
+		var button = new GameObject(method).AddComponent<tk2dUIItem>();
+		UnityEngine.Object.Destroy(button.gameObject);
+		return Scene.Invoke(target, method, new object[] { button });
 	}
 
 	void Run(int frames)

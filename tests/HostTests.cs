@@ -96,6 +96,18 @@ public class HostTests
 	}
 
 	[Fact]
+	public void AButtonTakingItsItemGetsTheClickedItem()
+	{
+		var log = new StringWriter();
+		var host = Boot(log, prefs: () => { PlayerPrefs.SetString("REWARD_START", DateTime.Today.ToString("yyyy/MM/dd")); PlayerPrefs.SetInt("DAILY_REWARD_INDEX", 0); });
+		Run(host, "wait 40");
+		DataContainer<Data.Root>.Data.packages[0].levels[0].record.isClear = true;
+		Run(host, "press OnClickPlay;wait 120;press LeftSideOpenAnimation;wait 60");
+		Assert.True(UnityEngine.Object.FindObjectOfType<WorldMapSceneHandler>().isLeftSideOpened);
+		Assert.DoesNotContain("Error:", log.ToString());
+	}
+
+	[Fact]
 	public void TheSwapButtonSwapsTheTwoShooters()
 	{
 		var host = Boot(new StringWriter());
