@@ -59,7 +59,9 @@ public class GameHost
 		// With no popup open, an open overlay (the world map's settings) takes the buttons the scene lacks.
 		var targets = Scene.OpenPopups.Count > 0 ? new[] { target } :
 			new[] { target }.Concat(UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(m => m is IUIOverlay));
-		if (!targets.Any(t => Click(t, method))) output.WriteLine("no button " + method + " on " + target.GetType().Name);
+		// As in Unity, an exception in a button's method is logged and the game goes on.
+		try { if (!targets.Any(t => Click(t, method))) output.WriteLine("no button " + method + " on " + target.GetType().Name); }
+		catch (Exception e) { Debug.LogError(e); }
 		Run(1);
 	}
 

@@ -228,6 +228,17 @@ public class LevelFlowPopupTests
 		PlayerPrefs.SetInt("REWARD_COUNT", 9);
 		var results = new List<object>();
 
+		// Offline, the video button only tells so.
+		StandIn.InternetReachable = false;
+		Scene.QueuePopup("ContinuePopup", 0, r => results.Add(r));
+		StandIn.RunFrames(30);
+		Scene.Invoke(Scene.TopHandler, "OnClickVideo", null);
+		StandIn.InternetReachable = true;
+		Assert.Equal(new[] { "ContinuePopup", "AlertPopup" }, Scene.OpenPopups);
+		Scene.Invoke(Scene.TopHandler, "OnClickOk", null);
+		Scene.Invoke(Scene.TopHandler, "OnClickClose", null);
+		results.Clear();
+
 		for (int i = 0; i < 2; i++) {
 			Scene.QueuePopup("ContinuePopup", 0, r => results.Add(r));
 			StandIn.RunFrames(30);

@@ -53,6 +53,12 @@ public class ContinuePopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 
 		BMSoundHelper.Play( "64_common button" );
 
+		if (Application.internetReachability == NetworkReachability.NotReachable)
+		{
+			Scene.ShowPopup("AlertPopup");
+			return;
+		}
+
 		// Input stays locked until the video callback runs; a view counts toward today's cap.
 		Scene.Lock();
 		RewardVideoAd.ShowVideo(true, (result) =>
