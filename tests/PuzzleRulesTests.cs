@@ -131,9 +131,10 @@ public class PuzzleRulesTests
 			new[] { 8, 0, 0, 1 }, new[] { 9, 0, 0, 2 }, new[] { 10, 0, 0, 1 });
 		Assert.Equal((4, 0, 1), (pc.grid.GetDovePoint().x, pc.grid.GetDovePoint().y, cleared));
 
-		// The shot lands beside a triple spark: three sparks take the wolf's three lives.
-		pc = PlayGoal(new Data.ClearCondition { isKillWolf = true, wolfLife = 3 }, -1, 0, out cleared,
-			new[] { 5, 0, 1100, 0 }, new[] { 2, 0, 0, 0 }, new[] { 3, 0, 23, 0 }, new[] { 9, 1, 0, 2 });
+		// The shot lands at 1,0 beside a triple spark (three sparks, three lives) and matches a firecracker pointing
+		// right at the wolf (two lives).
+		pc = PlayGoal(new Data.ClearCondition { isKillWolf = true, wolfLife = 5 }, -4, 0, out cleared,
+			new[] { 5, 0, 1100, 0 }, new[] { 0, 0, 23, 0 }, new[] { 2, 0, 0, 0 }, new[] { 3, 0, (int)BubbleType.Arrow180, 0 }, new[] { 9, 1, 0, 2 });
 		Assert.Equal((0, 1), (pc.WolfLife, cleared));
 	}
 
