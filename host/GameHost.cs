@@ -3,6 +3,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 public class GameHost
@@ -31,7 +32,7 @@ public class GameHost
 		switch (a[0])
 		{
 			case "wait": Run(a.Length > 1 ? int.Parse(a[1]) : 1); break;
-			case "press": Press(a[1]); break;
+			case "press": Press(a[1], a.Length > 2 ? int.Parse(a[2]) : 0); break;
 			case "touch": Mouse(a, true); break;
 			case "drag": Mouse(a, true); break;
 			case "release": StandIn.SetMouse(mouseX, mouseY, false); Run(1); break;
@@ -51,7 +52,7 @@ public class GameHost
 		Run(1);
 	}
 
-	void Press(string method)
+	void Press(string method, int n)
 	{
 		MonoBehaviour target = Scene.TopHandler;
 		if (target == null) { output.WriteLine("nothing to press"); return; }
@@ -60,9 +61,24 @@ public class GameHost
 		var targets = Scene.OpenPopups.Count > 0 ? new[] { target } :
 			new[] { target }.Concat(UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(m => m is IUIOverlay));
 		// As in Unity, an exception in a button's method is logged and the game goes on.
-		try { if (!targets.Any(t => Click(t, method))) output.WriteLine("no button " + method + " on " + target.GetType().Name); }
+		try
+		{
+			if (!targets.Any(t => Click(t, method)) && !(n > 0 && Click(Buttons(method).ElementAtOrDefault(n - 1), method)))
+				output.WriteLine("no button " + method + " on " + target.GetType().Name);
+		}
 		catch (Exception e) { Debug.LogError(e); }
 		Run(1);
+	}
+
+	// The active objects of the game's own making that take method (the map's levels, the cards), in the order
+	// they were laid out: under the top popup, with none open under the scene and its overlay. One whose
+	// collider is off (a locked minimap item) takes no tap.
+	static MonoBehaviour[] Buttons(string method)
+	{
+		var roots = Scene.OpenPopups.Count > 0 ? new[] { Scene.TopHandler.transform } :
+			UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null);
+		return roots.SelectMany(r => r.gameObject.GetComponentsInChildren<MonoBehaviour>())
+			.Where(m => m.gameObject.GetComponentsInChildren<BoxCollider>().All(b => b.enabled) && m.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Any(x => x.Name == method)).ToArray();
 	}
 
 	// A button method takes no argument or the clicked tk2dUIItem.

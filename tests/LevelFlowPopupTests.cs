@@ -32,11 +32,10 @@ public class LevelFlowPopupTests
 		return host;
 	}
 
-	// Taps the level on the map, as its button does.
+	// Taps the level on the map, its episode's level items being laid out in level order.
 	static void Tap(GameHost host, Data.Level level)
 	{
-		Scene.Invoke(UnityEngine.Object.FindObjectsOfType<LevelHandler>().First(l => l.level == level), "OnClick_Self", null);
-		host.Execute("wait 30");
+		HostTests.Run(host, "press OnClick_Self " + (level.num + 1) + ";wait 30");
 	}
 
 	// Plays the level from its ready popup, past its ribbon and tutorial.
@@ -61,7 +60,7 @@ public class LevelFlowPopupTests
 		var host = Map(() => Wallet.Gain("costume02"));
 		Tap(host, data.packages[0].levels[1]);
 		Assert.Equal(("ReadyPopup", "Level 2", "Clear All the Bubbles!"), (Scene.OpenPopups.Single(), Text("levelNumber"), Text("missionText")));
-		Scene.Invoke(UnityEngine.Object.FindObjectsOfType<Costume>().First(c => c.index == 1), "OnClickWear", new object[] { null });
+		HostTests.Run(host, "press OnClickWear 2");
 		Assert.Equal(new[] { "Change", "Wearing" }, UnityEngine.Object.FindObjectsOfType<Costume>().Where(c => c.index < 2).OrderBy(c => c.index).Select(c => c.buttonName.text));
 
 		HostTests.Run(host, "press OnClickVideo;press OnClickPlay;wait 300");

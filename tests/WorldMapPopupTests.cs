@@ -9,12 +9,13 @@ using Xunit;
 public class WorldMapPopupTests
 {
 	static Data.Root data => DataContainer<Data.Root>.Data;
+	static GameHost host;
 
 	// Boots from the title and plays on to the world map, as a player would: prefs before the boot,
 	// records before Play.
 	static void EnterMap(Action prefs = null, Action records = null)
 	{
-		HostTests.Boot(prefs: () => {
+		host = HostTests.Boot(prefs: () => {
 			// The daily reward of today is claimed, unless a test says otherwise.
 			PlayerPrefs.SetString("REWARD_START", DateTime.Today.ToString("yyyy/MM/dd"));
 			PlayerPrefs.SetInt("DAILY_REWARD_INDEX", 0);
@@ -31,6 +32,13 @@ public class WorldMapPopupTests
 	{
 		target = target ?? Scene.TopHandler;
 		Assert.True(Scene.Invoke(target, button, null) || Scene.Invoke(target, button, new object[] { null }), button);
+		StandIn.RunFrames(30);
+	}
+
+	// Taps the n-th of the buttons the game laid out (the cards, the minimap items), through the host.
+	static void Tap(string button, int n)
+	{
+		host.Execute("press " + button + " " + n);
 		StandIn.RunFrames(30);
 	}
 
@@ -178,7 +186,7 @@ public class WorldMapPopupTests
 		var card = UnityEngine.Object.FindObjectsOfType<Costume>().Single(c => c.index == index);
 		Wallet.Gain(currency, price - 1);
 
-		Press("OnClickWear", card);
+		Tap("OnClickWear", index + 1);
 		Press("OnClickBuy");
 		Assert.Equal("BuyingCostumePopup", Scene.OpenPopups.Single());
 		Wallet.Gain(currency, 1);
@@ -214,12 +222,11 @@ public class WorldMapPopupTests
 	[Fact]
 	public void MinimapTakesThePlayerToAnotherEpisode()
 	{
-		EnterMap(records: () => data.packages[1].record.locked = false);
+		// Episode 2 is open and reviewed (no review prompt over the map).
+		EnterMap(records: () => { data.packages[1].record.locked = false; data.tutorialdata.record.isOpendReview = true; });
 		Until(null);
 		Press("OnClickMinimap", Find<SettingOverlayHandler>());
-		var item = UnityEngine.Object.FindObjectsOfType<MinimapItem>().Single(m => m.packageName.text == data.packages[0].name);
-
-		Press("OnClickButton", item);
+		Tap("OnClickButton", 1);
 		StandIn.RunFrames(60);
 
 		// The episode shown is the current one, whose levels the map lays out.
