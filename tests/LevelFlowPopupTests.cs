@@ -63,7 +63,12 @@ public class LevelFlowPopupTests
 		HostTests.Run(host, "press OnClickWear 2");
 		Assert.Equal(new[] { "Change", "Wearing" }, UnityEngine.Object.FindObjectsOfType<Costume>().Where(c => c.index < 2).OrderBy(c => c.index).Select(c => c.buttonName.text));
 
-		HostTests.Run(host, "press OnClickVideo;press OnClickPlay;wait 300");
+		// Offline, the video only tells so; online it adds its moves.
+		StandIn.InternetReachable = false;
+		HostTests.Run(host, "press OnClickVideo");
+		StandIn.InternetReachable = true;
+		Assert.Equal(new[] { "ReadyPopup", "AlertPopup" }, Scene.OpenPopups);
+		HostTests.Run(host, "press OnClickOk;wait 30;press OnClickVideo;press OnClickPlay;wait 300");
 
 		Assert.Equal(("PlayScene", "25", 1), (Scene.CurrentSceneName, Text("remainCount"), UnityEngine.Object.FindObjectOfType<PuzzleCtrl>().costumeIndex));
 	}
@@ -227,10 +232,10 @@ public class LevelFlowPopupTests
 		PlayerPrefs.SetInt("REWARD_COUNT", 9);
 		var results = new List<object>();
 
-		// Offline, the video button only tells so.
-		StandIn.InternetReachable = false;
+		// Gone offline once the popup shows, the video button only tells so.
 		Scene.QueuePopup("ContinuePopup", 0, r => results.Add(r));
 		StandIn.RunFrames(30);
+		StandIn.InternetReachable = false;
 		Scene.Invoke(Scene.TopHandler, "OnClickVideo", null);
 		StandIn.InternetReachable = true;
 		Assert.Equal(new[] { "ContinuePopup", "AlertPopup" }, Scene.OpenPopups);

@@ -62,7 +62,8 @@ public class ReadyPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 		}
 		missionText.Commit();
 
-		btnVideo.SetActive(RewardVideoAd.IsPossibleToShowVideo());
+		// Offered on every opening; offline its press only tells so.
+		btnVideo.SetActive(true);
 
 		// One card an outfit, in the order of selectedCostume; the wallet keys are costume01..05.
 		for (int i = 0; i < Costume.costumeNames.Count; i++)
@@ -99,11 +100,17 @@ public class ReadyPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 
 	void OnClickVideo()
 	{
-		// The button is hidden once the video has been watched, or when none can be shown.
+		// The button is hidden once the video has been watched.
 		if (btnVideo.activeSelf == false)
 			return;
 
 		BMSoundHelper.Play( "64_common button" );
+
+		if (Application.internetReachability == NetworkReachability.NotReachable)
+		{
+			Scene.ShowPopup("AlertPopup");
+			return;
+		}
 
 		// Input stays locked until the video callback runs.
 		Scene.Lock();

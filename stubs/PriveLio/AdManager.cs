@@ -1,4 +1,4 @@
-// Stand-in for the maker's ad service (PriveLio.AdManager, façade PriveLio.Context.AdManager): banner, interstitials on its own schedule, a rewarded video that ends watched.
+// Stand-in for the maker's ad service (PriveLio.AdManager, façade PriveLio.Context.AdManager): banner, interstitials on its own schedule, a rewarded video that ends watched; offline no video or interstitial is served.
 using System;
 using UnityEngine;
 
@@ -62,11 +62,16 @@ namespace PriveLio.Context
 
 		public static bool IsPossibleToShowVideo()
 		{
-			return true;
+			return Application.internetReachability != NetworkReachability.NotReachable;
 		}
 
 		public static void ShowVideo(string zone, Action<bool> callback)
 		{
+			if (!IsPossibleToShowVideo()) {
+				Debug.Log("AdManager: no video " + zone + " offline");
+				callback(false);
+				return;
+			}
 			Debug.Log("AdManager: video " + zone + " watched");
 			Closed(global::PriveLio.AdManager.AdType.VIDEO);
 			callback(true);
@@ -92,6 +97,8 @@ namespace PriveLio.Context
 				if (elapsed < InterstitialInterval)
 					return;
 				elapsed = 0f;
+				if (!IsPossibleToShowVideo())
+					return;
 				Debug.Log("AdManager: interstitial shown and closed");
 				Closed(global::PriveLio.AdManager.AdType.INTERSTITIAL);
 			}
