@@ -64,6 +64,38 @@ public class ServiceJobsTests : IDisposable
 	}
 
 	[Fact]
+	public void OverlaySignInSavesAClearThatANewDeviceGetsBackAfterItsOwnSignIn()
+	{
+		Environment.SetEnvironmentVariable("PLAYTOMIC_DIR", Path.Combine(temp, "overlay playtomic"));
+		StandIn.PrefsFile = Path.Combine(temp, "overlay first.json");
+		Wallet.Gain("adfree");
+		Wallet.Save();
+		// Past level 1, from the title to the world map and its settings overlay.
+		GameHost OnTheMap(string prefs)
+		{
+			var host = Boot(prefs);
+			DataContainer.Data.packages[0].levels[0].record.isClear = true;
+			HostTests.Run(host, "press OnClickPlay;wait 120;back;wait 60;back;wait 60;press OnClickFacebook");
+			return host;
+		}
+		var host = OnTheMap("overlay first");
+		Assert.True(FacebookSync.IsLogin());
+		var level = DataContainer.Data.packages[0].levels[1];
+		Play(host, level);
+		UnityEngine.Object.FindObjectOfType<PuzzleCtrl>().onPuzzleClear(new ScoreInfo { score = 900, star = 3 });
+		// A new device: the SDK holds no sign-in.
+		FB.LogOut();
+
+		host = OnTheMap("overlay second");
+		level = DataContainer.Data.packages[0].levels[1];
+		Assert.Equal((true, 3, 900), (level.record.isClear, level.record.starCount, level.record.bestScore));
+		Assert.Equal((1, 3), (Wallet.GetItemCount("adfree"), Wallet.GetItemCount("star")));
+		// A second press signs out.
+		host.Execute("press OnClickFacebook");
+		Assert.False(FacebookSync.IsLogin());
+	}
+
+	[Fact]
 	public void BannerShowsWhileNotRichAndTwoInterstitialClosesBringTheRemoveAdsOfferOnTheMap()
 	{
 		var host = Boot("ads");

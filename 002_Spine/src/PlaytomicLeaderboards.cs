@@ -224,12 +224,54 @@ public class PlaytomicLeaderboard : SingletonMonoBehaviour<PlaytomicLeaderboard>
     {
         if (string.IsNullOrEmpty(AccessToken.CurrentAccessToken.UserId))
             return;
+
+        // The consumable items held, each with its count: "star:12,bunnycoin:300,".
+        string snsItemString = string.Empty;
+        foreach (InventoryItem item in Wallet.inventory)
+        {
+            if (item.consumable && item.count > 0)
+                snsItemString = snsItemString + item.id + ":" + item.count + ",";
+        }
+
+        PlayerScore playerScore = new PlayerScore()
+        {
+            playername = PlayerPrefs.GetString("DATASYNC_FB_USERID", string.Empty),
+            playerid = PlayerPrefs.GetString("DATASYNC_FB_USERID", string.Empty),
+            table = "userdata",
+            fields = new PDictionary { {"item", snsItemString} }
+        };
+
+        Leaderboards.Save(playerScore, delegate(PResponse response) { });
     }
 
     public void SyncUserDataInfo(Action<bool> callback = null)
     {
         if (string.IsNullOrEmpty(AccessToken.CurrentAccessToken.UserId))
             return;
+
+        PLeaderboardOptions options = new PLeaderboardOptions()
+        {
+            table = "userdata",
+            playerid = PlayerPrefs.GetString("DATASYNC_FB_USERID", string.Empty)
+        };
+
+        Leaderboards.List(options, delegate(List<PlayerScore> scores, int numscores, PResponse response) {
+            if (response.success == true && scores.Count > 0)
+            {
+                // Only the items this device holds none of come back, with their saved counts.
+                string[] snsItemArray = scores[0].fields["item"].ToString().Split(',');
+                for (int i = 0; i < snsItemArray.Length - 1; i++)
+                {
+                    string[] item = snsItemArray[i].Split(':');
+                    if (Wallet.GetItemCount(item[0]) <= 0)
+                        Wallet.Gain(item[0], Convert.ToInt32(item[1]));
+                }
+                Wallet.Save();
+            }
+
+            if (callback != null)
+                callback(response.success);
+        });
     }
 
     public void SavePurchasedInfo()

@@ -3,8 +3,9 @@ using UnityEngine;
 using PriveLio;
 
 /// <summary>
-/// The world map's overlay: a settings panel (music, notices, the social page, the privacy
-/// notice), the costume cards and the minimap of the episodes. One panel is open at a time.
+/// The world map's overlay: a settings panel (music, notices, the Facebook sign-in, the social
+/// page, the privacy notice), the costume cards and the minimap of the episodes. One panel is
+/// open at a time.
 /// </summary>
 public class SettingOverlayHandler : MonoBehaviour, IUIOverlay
 {
@@ -20,6 +21,7 @@ public class SettingOverlayHandler : MonoBehaviour, IUIOverlay
 
 	public tk2dTextMesh bgmText;
 	public tk2dTextMesh noticeText;
+	public tk2dTextMesh facebookText;
 	public tk2dTextMesh starCount;
 
 	List<Costume> costumes = new List<Costume>();
@@ -60,6 +62,8 @@ public class SettingOverlayHandler : MonoBehaviour, IUIOverlay
 		bgmText.Commit();
 		noticeText.text = DataContainer<Data.Root>.Data.options.record.notice ? "ON" : "OFF";
 		noticeText.Commit();
+		facebookText.text = FacebookSync.IsLogin() ? "LOGOUT" : "LOGIN";
+		facebookText.Commit();
 		// The coins for the like are given once.
 		btnFacebookLike.SetActive(DataContainer<Data.Root>.Data.tutorialdata.record.isOpendFacebookLike == false);
 	}
@@ -164,6 +168,30 @@ public class SettingOverlayHandler : MonoBehaviour, IUIOverlay
 		DataContainer<Data.Root>.Data.options.record.notice = !DataContainer<Data.Root>.Data.options.record.notice;
 		DataContainer<Data.Root>.Data.options.SaveContext();
 		SetOptionText();
+	}
+
+	/// <summary>
+	/// Signs in, and then AutoSync runs again: it keeps the Facebook user id and syncs the cloud save.
+	/// Signed in, the press signs out.
+	/// </summary>
+	void OnClickFacebook()
+	{
+		BMSoundHelper.Play( "64_common button" );
+		if (FacebookSync.IsLogin())
+		{
+			FacebookSync.LogOut();
+			SetOptionText();
+			return;
+		}
+		Facebook.Unity.FB.LogInWithReadPermissions(new List<string> { "public_profile" }, (result) =>
+			{
+				if (Facebook.Unity.FB.IsLoggedIn)
+				{
+					AutoSync.isFinish = false;
+					FindObjectOfType<AutoSync>().StartCoroutine("CoDataSync");
+				}
+				SetOptionText();
+			});
 	}
 
 	/// <summary>

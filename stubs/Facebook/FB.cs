@@ -13,6 +13,14 @@ namespace Facebook.Unity
 		public string RawResult { get; set; }
 	}
 
+	public interface ILoginResult
+	{
+	}
+
+	class LoginResult : ILoginResult
+	{
+	}
+
 	public class AccessToken
 	{
 		public static AccessToken CurrentAccessToken { get; internal set; }
@@ -43,10 +51,12 @@ namespace Facebook.Unity
 		{
 		}
 
-		// The sign-in a player would make: the local user is logged in.
-		public static void LogInWithReadPermissions()
+		// The sign-in a player would make: the local user is logged in, whatever the permissions.
+		public static void LogInWithReadPermissions(System.Collections.Generic.IEnumerable<string> permissions = null, System.Action<ILoginResult> callback = null)
 		{
 			AccessToken.CurrentAccessToken = new AccessToken { UserId = LocalUserId };
+			if (callback != null)
+				callback(new LoginResult());
 		}
 
 		public static void LogOut()
