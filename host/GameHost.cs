@@ -86,8 +86,10 @@ public class GameHost
 		var demo = added as TutorialPuzzleCtrl;
 		if (demo != null)
 		{
-			// The demo board: its top row under the top marker, the shooter and the drop line below it.
+			// The demo board: its top row under the top marker, the shooter and the drop line below it,
+			// and the hand in the board's space, where the demo's aims point up at the board.
 			demo.board.transform.localPosition = new Vector3(0, 4, 0);
+			demo.hand.transform.SetParent(demo.board.transform, false);
 			demo.top.localPosition = new Vector3(0, 4.5f, 0);
 			demo.shooterPosition1.transform.localPosition = demo.shooterPosition2.transform.localPosition = new Vector3(0, -5, 0);
 			demo.dropPosition1.transform.localPosition = demo.dropPosition2.transform.localPosition = new Vector3(0, -6, 0);

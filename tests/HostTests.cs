@@ -21,6 +21,7 @@ public class HostTests
 		AutoSync.isFinish = false;
 		Director.isShowReviewPopup = Director.isExposedRemoveAdsPopup = false;
 		Director.interstitialCount = 0;
+		PriveLio.Wallet.itemChangedCallback = null;
 		typeof(PriveLio.Context.AdManager).GetField("OnClosed", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		var host = new GameHost(log ?? TextWriter.Null);
 		host.Boot();

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using PriveLio;
 using UnityEngine;
 using Xunit;
@@ -159,6 +160,50 @@ public class LevelFlowPopupTests
 		}
 
 		Assert.Equal(new[] { ("TutorialPopup", 2), ("TutorialPopup", 1), ("", 0) }, steps);
+	}
+
+	// A demo board's cells and the bubbles in them (type, colour); "dove" while the dove is at the top.
+	static Dictionary<string, (int, int)> DemoCells(TutorialPuzzleCtrl demo)
+	{
+		var grid = (BubbleHandler[,])typeof(TutorialPuzzleCtrl).GetField("grid", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(demo);
+		var cells = new Dictionary<string, (int, int)>();
+		foreach (var b in grid) if (b != null) cells[b.bubbleInfo.x + "," + b.bubbleInfo.y] = (b.bubbleInfo.t, b.bubbleInfo.c);
+		var dove = UnityEngine.Object.FindObjectsOfType<BubbleHandler>().FirstOrDefault(b => b.name == "Dove" && b.transform.parent == demo.board.transform);
+		if (dove != null && Mathf.Abs(dove.transform.localPosition.y) < 0.01f) cells["dove"] = (0, 0);
+		return cells;
+	}
+
+	[Fact]
+	public void EachLevelsDemoPopsOrMovesWhatItShows()
+	{
+		// By level: the cells its demo's shots pop or change (README: the demo boards), and the dove's flight.
+		var shows = new Dictionary<int, string> {
+			{ 1, "2,2 3,2" }, { 3, "4,2 5,2" }, { 4, "3,2" }, { 5, "3,2 3,1 3,0" }, { 6, "2,2 3,2" }, { 7, "3,2 5,4" }, { 8, "3,2" },
+			{ 9, "3,2" }, { 10, "2,2 5,2" }, { 12, "3,2 3,1 4,0 dove" }, { 17, "3,2" }, { 20, "3,2" }, { 25, "1,3 2,3 4,3 5,3" }, { 30, "3,2 4,1 5,2" } };
+		// Play numbers the levels and opens level 1; each level is then opened as its ready popup does.
+		var log = new StringWriter();
+		var host = HostTests.Boot(log);
+		HostTests.Run(host, "wait 40;press OnClickPlay;wait 60");
+		var missed = new List<string>();
+		foreach (var (number, cells) in shows) {
+			data.currentLevel = data.packages.SelectMany(p => p.levels).ElementAt(number - 1);
+			data.currentPackage = data.packages.First(p => p.levels.Contains(data.currentLevel));
+			Scene.ChangeUnityScene("PlayScene", "PlayScene", new Dictionary<string, object> { { "isEdit", false }, { "addMoveCount", 0 } });
+			for (int i = 0; i < 600 && !Scene.OpenPopups.Contains("TutorialActionPopup"); i++) host.Execute("wait 1");
+			host.Execute("wait 1");
+			var demo = UnityEngine.Object.FindObjectOfType<TutorialPuzzleCtrl>();
+			var start = DemoCells(demo);
+			var changed = new HashSet<string>();
+			for (int i = 0; i < 420; i++) {
+				host.Execute("wait 1");
+				var now = DemoCells(demo);
+				changed.UnionWith(start.Keys.Union(now.Keys).Where(k => !start.ContainsKey(k) || !now.ContainsKey(k) || start[k] != now[k]));
+			}
+			missed.AddRange(cells.Split(' ').Where(c => !changed.Contains(c)).Select(c => number + ": " + c));
+			host.Execute("press OnClickClose");
+		}
+		Assert.Empty(missed);
+		Assert.DoesNotContain("Error", log.ToString());
 	}
 
 	[Fact]
