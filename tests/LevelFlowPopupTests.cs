@@ -58,11 +58,11 @@ public class LevelFlowPopupTests
 	[Fact]
 	public void ReadyPopupShowsTheMissionTakesTheWornCostumeAndAVideoAddsFiveMoves()
 	{
-		var host = Map(() => Wallet.Gain("costume02"));
+		var host = Map(() => Wallet.Gain("costume03"));
 		Tap(host, data.packages[0].levels[1]);
 		Assert.Equal(("ReadyPopup", "Level 2", "Clear All the Bubbles!"), (Scene.OpenPopups.Single(), Text("levelNumber"), Text("missionText")));
-		HostTests.Run(host, "press OnClickWear 2");
-		Assert.Equal(new[] { "Change", "Wearing" }, UnityEngine.Object.FindObjectsOfType<Costume>().Where(c => c.index < 2).OrderBy(c => c.index).Select(c => c.buttonName.text));
+		HostTests.Run(host, "press OnClickWear 3");
+		Assert.Equal(new[] { "Change", "Wearing" }, UnityEngine.Object.FindObjectsOfType<Costume>().Where(c => c.index != 1 && c.index < 3).OrderBy(c => c.index).Select(c => c.buttonName.text));
 
 		// Offline, the video only tells so; online it adds its moves.
 		StandIn.InternetReachable = false;
@@ -71,7 +71,9 @@ public class LevelFlowPopupTests
 		Assert.Equal(new[] { "ReadyPopup", "AlertPopup" }, Scene.OpenPopups);
 		HostTests.Run(host, "press OnClickOk;wait 30;press OnClickVideo;press OnClickPlay;wait 300");
 
-		Assert.Equal(("PlayScene", "25", 1), (Scene.CurrentSceneName, Text("remainCount"), UnityEngine.Object.FindObjectOfType<PuzzleCtrl>().costumeIndex));
+		Assert.Equal(("PlayScene", "25", 2), (Scene.CurrentSceneName, Text("remainCount"), UnityEngine.Object.FindObjectOfType<PuzzleCtrl>().costumeIndex));
+		// The hat's top half is in front of the shooter, as every costume's is.
+		Assert.Equal("adv_bblbox_03_top", UnityEngine.Object.FindObjectOfType<PlaySceneHandler>().hatFront.spriteName);
 	}
 
 	[Fact]

@@ -68,6 +68,14 @@ public class PuzzleRulesTests
 	}
 
 	[Fact]
+	public void ABubbleLeftOnTheGridsLastLineDropsAfterAShot()
+	{
+		var pc = Boot(new[] { 0, 1 }, new[] { 4, 0, 0, 0 }, new[] { 9, 0, 0, 2 }, new[] { 5, 99, 0, 1 });
+		Shoot(pc, -2, 0);
+		Assert.DoesNotContain("5,99", Board(pc));
+	}
+
+	[Fact]
 	public void PopComboAtItsCapScoresWithTheLastMultiplier()
 	{
 		var pc = Boot(new[] { 0, 1, 1 }, new[] { 4, 0, 0, 0 }, new[] { 5, 0, 0, 0 }, new[] { 9, 0, 0, 2 });

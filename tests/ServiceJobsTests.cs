@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using Facebook.Unity;
 using PriveLio;
 using UnityEngine;
@@ -61,6 +62,13 @@ public class ServiceJobsTests : IDisposable
 		Assert.Equal((true, 2, 500), (p0.levels[8].record.isClear, p0.levels[8].record.starCount, p0.levels[8].record.bestScore));
 		Assert.Equal((true, 3, 900), (p0.levels[9].record.isClear, p0.levels[9].record.starCount, p0.levels[9].record.bestScore));
 		Assert.Equal(1, Wallet.GetItemCount("adfree"));
+
+		// A record saved before an update added the episode's last level comes back too.
+		string file = Path.Combine(temp, "playtomic", "scores.json");
+		File.WriteAllText(file, Regex.Replace(File.ReadAllText(file), "(\"level_\\w+\":\"[^\"]*),[^,\"]*\"", "$1\""));
+		Boot("third");
+		p0 = DataContainer.Data.packages[0];
+		Assert.Equal((true, true, 500), (p0.record.isClear, p0.levels[8].record.isClear, p0.levels[8].record.bestScore));
 	}
 
 	[Fact]
@@ -133,7 +141,7 @@ public class ServiceJobsTests : IDisposable
 	{
 		StandIn.WwwDir = Directory.CreateDirectory(Path.Combine(temp, "www")).FullName;
 		string page = Path.Combine(StandIn.WwwDir, "play.google.com_store_apps_details_id_com.privelio.go.bunnypopbubble2_hl_en");
-		File.WriteAllText(page, "<div>Current Version<div><span>2.0.0</span></div>".PadRight(120, ' '));
+		File.WriteAllText(page, "<div>Current Version<div><span>2.0.0</span></div>");
 		var host = Boot("update");
 		Assert.Equal(new[] { "UpdatePopup" }, Scene.OpenPopups);
 		host.Execute("press OnClickNotNow");

@@ -875,8 +875,8 @@ public class BubbleGrid : MonoBehaviour
     }
 
     /// <summary>
-    /// Finds bubbles no longer held up. Bubbles on line 0 in Stay, and every Ice, Wolf and
-    /// EventTypeAfterRemainHarmfulIce bubble, act as anchors. Every other bubble starts as Unlink,
+    /// Finds bubbles no longer held up. Bubbles on line 0 in Stay, and every Ice (not in Match),
+    /// Wolf and EventTypeAfterRemainHarmfulIce bubble, act as anchors. Every other bubble starts as Unlink,
     /// and a flood from the anchors turns it back to Link. Match bubbles keep their state and are
     /// neither anchored nor reported.
     /// </summary>
@@ -889,7 +889,7 @@ public class BubbleGrid : MonoBehaviour
         int limit = (lastCols > parkingY) ? lastCols : parkingY;
 
         int count;
-        for (int x = 0; x <= cols; ++x)
+        for (int x = 0; x < cols; ++x)
         {
             count = 0;
             for (int y = 0; y < rows; ++y)
@@ -908,7 +908,7 @@ public class BubbleGrid : MonoBehaviour
                     grid[y, 0].state = BubbleState.Link;
                 }
                 // ice는 링크로 만들고 배열에 넣어둔다.
-                else if (grid[y, x].bubbleInfo.t == (int)BubbleType.Ice)
+                else if (grid[y, x].bubbleInfo.t == (int)BubbleType.Ice && grid[y, x].state != BubbleState.Match)
                 {
                     checkPoint.Add(grid[y, x]);
                     grid[y, x].state = BubbleState.Link;
@@ -958,7 +958,7 @@ public class BubbleGrid : MonoBehaviour
         // anchor.
         var unlinkList = new List<BubbleHandler>();
 
-        for (int x = 0; x <= cols; ++x)
+        for (int x = 0; x < cols; ++x)
         {
             count = 0;
             for (int y = 0; y < rows; ++y)
@@ -978,7 +978,7 @@ public class BubbleGrid : MonoBehaviour
 
         // Clears the temporary Link and Unlink marks back to Stay, so later searches by state see
         // the board as before. Match and other states are left as they were.
-        for (int x = 0; x <= cols; ++x)
+        for (int x = 0; x < cols; ++x)
         {
             count = 0;
             for (int y = 0; y < rows; ++y)
@@ -1268,7 +1268,7 @@ public class BubbleGrid : MonoBehaviour
 
         var result = new List<BubbleHandler>();
 
-        for (int x = 0; x <= cols; ++x)
+        for (int x = 0; x < cols; ++x)
         {
             int count = 0;
             for (int y = 0; y < rows; ++y)

@@ -213,9 +213,8 @@ public class LevelHandler : BMRecycler
 	}
 	private bool AnimatorIsPlaying(Animator animator)
 	{
-		// Compares normalizedTime with the clip length in seconds, not with 1, so the result
-		// depends on the clip length.
-		return animator.GetCurrentAnimatorStateInfo(0).length > animator.GetCurrentAnimatorStateInfo(0).normalizedTime;
+		// normalizedTime counts the clip's loops, so the clip has ended once it reaches 1.
+		return 1f > animator.GetCurrentAnimatorStateInfo(0).normalizedTime;
 	}
 
 	void OnClick_Self ()

@@ -121,7 +121,9 @@ public class MainSceneHandler : MonoBehaviour, IGameScene, IHandlerBase {
 
 		if (www.error == null) {
 			int index = www.text.IndexOf ("Current Version");
-			string _cmp = www.text.Substring (index, 100);
+			if (index < 0)
+				yield break;
+			string _cmp = www.text.Substring (index, Mathf.Min (100, www.text.Length - index));
 
 			// The markup markers become separators, so the version text ends up in element 1 of
 			// the comma split.

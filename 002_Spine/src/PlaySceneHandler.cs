@@ -317,8 +317,8 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
                 this.hatBack.spriteName = "winter_bblbox_02_btm";
                 break;
             case 2:
-                this.hatFront.spriteName = "adv_bblbox_03_btm";
-                this.hatBack.spriteName = "adv_bblbox_03_top";
+                this.hatFront.spriteName = "adv_bblbox_03_top";
+                this.hatBack.spriteName = "adv_bblbox_03_btm";
                 break;
             case 3:
                 this.hatFront.spriteName = "pilot_bblbox_04_top";

@@ -19,7 +19,7 @@ public class PlaytomicLeaderboard : SingletonMonoBehaviour<PlaytomicLeaderboard>
 {
     public void SaveAllPackageLevelClearInfo()
     {
-        if (string.IsNullOrEmpty(AccessToken.CurrentAccessToken.UserId))
+        if (string.IsNullOrEmpty(AccessToken.CurrentAccessToken?.UserId))
             return;
         
         Data.Package[] tempPackage = DataContainer.Data.packages;
@@ -31,7 +31,7 @@ public class PlaytomicLeaderboard : SingletonMonoBehaviour<PlaytomicLeaderboard>
 
     public void SavePackageLevelClearInfo(Data.Package package)
     {
-        if (string.IsNullOrEmpty(AccessToken.CurrentAccessToken.UserId))
+        if (string.IsNullOrEmpty(AccessToken.CurrentAccessToken?.UserId))
             return;
         
         if (package == null)
@@ -114,7 +114,7 @@ public class PlaytomicLeaderboard : SingletonMonoBehaviour<PlaytomicLeaderboard>
 
     public void SyncAllPackageLevelClearInfo(Action<SYNC_MESSAGE, Data.Package> callback = null)
     {
-        if (string.IsNullOrEmpty(AccessToken.CurrentAccessToken.UserId))
+        if (string.IsNullOrEmpty(AccessToken.CurrentAccessToken?.UserId))
             return;
         
         Data.Package[] tempPackage = DataContainer.Data.packages;
@@ -126,7 +126,7 @@ public class PlaytomicLeaderboard : SingletonMonoBehaviour<PlaytomicLeaderboard>
 
     public void SyncPackageLevelClearInfo(Data.Package package, Action<SYNC_MESSAGE, Data.Package> callback = null)
     {
-        if (string.IsNullOrEmpty(AccessToken.CurrentAccessToken.UserId))
+        if (string.IsNullOrEmpty(AccessToken.CurrentAccessToken?.UserId))
             return;
         
         string snsTableName = BMPlatform.appID + "_" + package.fileName;
@@ -164,7 +164,7 @@ public class PlaytomicLeaderboard : SingletonMonoBehaviour<PlaytomicLeaderboard>
 
     private void SyncLevelClearInfo(Data.Package package, List<PlayerScore> scores, Action<SYNC_MESSAGE, Data.Package> callback = null)
     {
-        if (string.IsNullOrEmpty(AccessToken.CurrentAccessToken.UserId))
+        if (string.IsNullOrEmpty(AccessToken.CurrentAccessToken?.UserId))
             return;
         
         string[] levelLockedArray = scores[0].fields["level_locked"].ToString().Split(',');
@@ -177,7 +177,7 @@ public class PlaytomicLeaderboard : SingletonMonoBehaviour<PlaytomicLeaderboard>
 
         Data.Level[] tempStageArray = package.levels;
         int saveStageCount = 0;
-        for (int j = 0; j < tempStageArray.Length; j++)
+        for (int j = 0; j < tempStageArray.Length && j < levelLockedArray.Length; j++)
         {
             bool locked = (levelLockedArray[j].Equals("1") ? true : false);
             bool isClear = (levelIsClearArray[j].Equals("1") ? true : false);
@@ -222,7 +222,7 @@ public class PlaytomicLeaderboard : SingletonMonoBehaviour<PlaytomicLeaderboard>
     
     public void SaveUserDataInfo()
     {
-        if (string.IsNullOrEmpty(AccessToken.CurrentAccessToken.UserId))
+        if (string.IsNullOrEmpty(AccessToken.CurrentAccessToken?.UserId))
             return;
 
         // The consumable items held, each with its count: "star:12,bunnycoin:300,".
@@ -246,7 +246,7 @@ public class PlaytomicLeaderboard : SingletonMonoBehaviour<PlaytomicLeaderboard>
 
     public void SyncUserDataInfo(Action<bool> callback = null)
     {
-        if (string.IsNullOrEmpty(AccessToken.CurrentAccessToken.UserId))
+        if (string.IsNullOrEmpty(AccessToken.CurrentAccessToken?.UserId))
             return;
 
         PLeaderboardOptions options = new PLeaderboardOptions()
@@ -276,7 +276,7 @@ public class PlaytomicLeaderboard : SingletonMonoBehaviour<PlaytomicLeaderboard>
 
     public void SavePurchasedInfo()
     {
-        if (string.IsNullOrEmpty(AccessToken.CurrentAccessToken.UserId))
+        if (string.IsNullOrEmpty(AccessToken.CurrentAccessToken?.UserId))
             return;
         
         string snsItemString = string.Empty;
@@ -330,7 +330,7 @@ public class PlaytomicLeaderboard : SingletonMonoBehaviour<PlaytomicLeaderboard>
 
     public void SyncPurchasedInfo(Action<bool> callback = null)
     {
-        if (string.IsNullOrEmpty(AccessToken.CurrentAccessToken.UserId))
+        if (string.IsNullOrEmpty(AccessToken.CurrentAccessToken?.UserId))
             return;
 
         string snsTableName = "purchase";

@@ -26,10 +26,10 @@ public class ScoreInfo
 	public int dropScore;
 
 	/// <summary>
-	/// This is the pop-combo multiplier for each combo step. SetPopCombo caps the step at 6, the
-	/// last index.
+	/// This is the pop-combo multiplier for each combo step: step n takes entry n - 1. SetPopCombo
+	/// caps the step at 6, the last entry.
 	/// </summary>
-	public int[] popComboMultiple = {1, 4, 7, 10, 15, 30, 30};
+	public int[] popComboMultiple = {1, 4, 7, 10, 15, 30};
 	public int popCombo;
 
 	public List<Vector3> popComboPositions = new List<Vector3>();
@@ -3848,7 +3848,7 @@ public class PuzzleCtrl : MonoBehaviour
 	{
 		yield return new WaitForSeconds(returnTime);
 
-		int comboScore = scoreInfo.popScore * scoreInfo.popComboMultiple[scoreInfo.popCombo];
+		int comboScore = scoreInfo.popScore * scoreInfo.popComboMultiple[scoreInfo.popCombo - 1];
 		Vector3 position = GetComboPosition(scoreInfo.popComboPositions);
 
 		var bubbleComboScore = BMPool.GetItem<BubbleComboScoreHandler>("BubbleComboScore", transform.parent);
@@ -3874,8 +3874,6 @@ public class PuzzleCtrl : MonoBehaviour
 
 		bubbleComboScore.SetData(comboMessage);
 
-		// The score added uses the multiplier one step below the one shown in the label. For
-		// example, step 2 with popScore 100 labels 700 but adds 400.
 		scoreInfo.score = scoreInfo.score + (scoreInfo.popScore * scoreInfo.popComboMultiple[scoreInfo.popCombo - 1]);
 		scoreProgress.SetProgress(scoreInfo);
 		scoreText.text = (scoreInfo.score == 0) ? "0" : string.Format("{0:#,###}", scoreInfo.score);
@@ -4825,7 +4823,7 @@ public class PuzzleCtrl : MonoBehaviour
 		{
 			prevShooterDirection = shooterDirection;
 			// The last dot reached is not counted, so the line stops short of the collision.
-			directionCount = i - 1;
+			directionCount = Mathf.Max(0, i - 1);
 			SetDestPosition();
 			bool isBubbleGuideArea = ShowGuideArea(parkingStateInfo.destPoint);
 

@@ -1107,14 +1107,14 @@ public class TutorialPuzzleCtrl : MonoBehaviour
         position.z                          = 0f;
 
         // Type 11 becomes a normal two-colour bubble. The two colours are drawn without repeats
-        // and encoded as larger*10 + smaller, so colours 1 and 3 give 31. The drawn colour is
-        // removed from this.colors itself, so every such bubble shrinks the list for later draws.
-        // The list needs at least two entries here.
+        // from a copy of this.colors and encoded as larger*10 + smaller, so colours 1 and 3 give
+        // 31. The list needs at least two entries here.
         if(bubbleInfo.t == 11)
         {
-            int color1                      = this.colors[UnityEngine.Random.Range(0, this.colors.Count)];
-            this.colors.Remove(color1);
-            int color2                      = this.colors[UnityEngine.Random.Range(0, this.colors.Count)];
+            List<int> colors                = new List<int>(this.colors);
+            int color1                      = colors[UnityEngine.Random.Range(0, colors.Count)];
+            colors.Remove(color1);
+            int color2                      = colors[UnityEngine.Random.Range(0, colors.Count)];
             if(color1 > color2)
             {
                 bubbleInfo.c                = color1 * 10 + color2;

@@ -33,10 +33,12 @@ namespace TMPro
 		
 		public void Call()
 		{
-			// Calls run in the order they were added. Next is read after each call, and a removed
-			// node's Next is null. So if a callback removes itself, the loop ends there.
-			for (var current = delegates.First; current != null; current = current.Next) {
+			// Calls run in the order they were added. Next is read before each call, so a callback
+			// that removes itself does not end the loop.
+			for (var current = delegates.First; current != null; ) {
+				var next = current.Next;
 				current.Value();
+				current = next;
 			}
 		}
 	}
@@ -67,8 +69,10 @@ namespace TMPro
 		
 		public void Call(A a)
 		{
-			for (var current = delegates.First; current != null; current = current.Next) {
+			for (var current = delegates.First; current != null; ) {
+				var next = current.Next;
 				current.Value(a);
+				current = next;
 			}
 		}
 	}
@@ -99,8 +103,10 @@ namespace TMPro
 		
 		public void Call(A a, B b)
 		{
-			for (var current = delegates.First; current != null; current = current.Next) {
+			for (var current = delegates.First; current != null; ) {
+				var next = current.Next;
 				current.Value(a, b);
+				current = next;
 			}
 		}
 	}
@@ -131,8 +137,10 @@ namespace TMPro
 		
 		public void Call(A a, B b, C c)
 		{
-			for (var current = delegates.First; current != null; current = current.Next) {
+			for (var current = delegates.First; current != null; ) {
+				var next = current.Next;
 				current.Value(a, b, c);
+				current = next;
 			}
 		}
 	}
