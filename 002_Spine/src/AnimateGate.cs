@@ -9,11 +9,11 @@ public class AnimateGate : MonoBehaviour
     public float animateSec = 2.0f;
     private void OnEnable()
     {
-        StartCoroutine(CoAnimateGate());
+        StartCoroutine("CoAnimateGate");
     }
     private void OnDisable()
     {
-        StopCoroutine(CoAnimateGate());
+        StopCoroutine("CoAnimateGate");
     }
     IEnumerator CoAnimateGate()
     {

@@ -120,6 +120,7 @@ public class ComboProgress : MonoBehaviour
         this.costumeIndex = _costumeIndex;
 
         this.gaugeRoot.SetActive(true);
+        this.gaugeItem.SetActive(true);
         this.gaugeFull.SetActive(false);
         bubbleSwap.SetActive(false);
 

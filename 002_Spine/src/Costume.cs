@@ -97,6 +97,7 @@ public class Costume : MonoBehaviour
             wear.SetActive(true);
             buy.SetActive(false);
             buttonName.text = "Wearing";
+            buttonName.Commit();
             costume.color = new Color(1, 1, 1, 1);
             head.color = new Color(1, 1, 1, 1);
         }

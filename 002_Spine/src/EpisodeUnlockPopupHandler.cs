@@ -162,14 +162,14 @@ public class EpisodeUnlockPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 
 		yield return new WaitForSeconds(3.0f);
 
-		// Closes with true to report the unlock; close and escape report false.
+		// Closes with true to report the unlock; close and escape report whether the unlock was made.
 		Scene.ClosePopup("EpisodeUnlockPopup", true);
 	}
 
 	void OnClickClose()
 	{
 		BMSoundHelper.Play( "64_common button" );
-		Scene.ClosePopup("EpisodeUnlockPopup", false);
+		Scene.ClosePopup("EpisodeUnlockPopup", !nextPackage.record.locked);
 	}
 
 	void OnEscape()
@@ -180,7 +180,7 @@ public class EpisodeUnlockPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 		}
 		else
 		{
-			Scene.ClosePopup("EpisodeUnlockPopup", false);
+			Scene.ClosePopup("EpisodeUnlockPopup", !nextPackage.record.locked);
 		}
 	}
 }

@@ -2665,7 +2665,7 @@ public class PuzzleCtrl : MonoBehaviour
 								nextBubble[0].Add(changeBubble);
 								resultMatch.Add(changeBubble);
 
-								changeBubble.state = BubbleState.WaterStreamMatch;
+								changeBubble.state = BubbleState.PaperplaneMatch;
 								changeBubble.effectTime = offsetTime + offsetWidth + baseOffsetTime[i - 1];
 							}
 						}
@@ -3572,10 +3572,10 @@ public class PuzzleCtrl : MonoBehaviour
 				endPos.z = -10f;
 				// Control points a third of the way along are offset sideways by up to two cells,
 				// so each spark curves differently.
-				var midPos = (startPos + endPos * 2f) / 3f;
+				var midPos = (startPos * 2f + endPos) / 3f;
 				var posOffset = Coordinate.sizeX * 2;
 				midPos.x = midPos.x + Random.Range(-posOffset, posOffset);
-				var midPos2 = (startPos * 2f + endPos) / 3f;
+				var midPos2 = (startPos + endPos * 2f) / 3f;
 				midPos2.x = midPos2.x + Random.Range(-posOffset, posOffset);
 
 				path[0] = startPos;
@@ -4415,7 +4415,8 @@ public class PuzzleCtrl : MonoBehaviour
 	}
 
 	/// <summary>
-	/// These Change methods animate every bubble of one kind and report 0.3 s to the pump.
+	/// These Change methods animate every bubble of one kind and report 0.3 s to the pump, or 0
+	/// when the board holds none.
 	/// </summary>
 	public void ChangeMorphBubble(System.Action<float> returnTime)
 	{
@@ -4423,6 +4424,7 @@ public class PuzzleCtrl : MonoBehaviour
 		if(morphes.Count <= 0)
 		{
 			returnTime(0f);
+			return;
 		}
 
 		for(int i = 0; i < morphes.Count; ++i)
@@ -4442,6 +4444,7 @@ public class PuzzleCtrl : MonoBehaviour
 		if(arrows.Count <= 0)
 		{
 			returnTime(0f);
+			return;
 		}
 
 		for(int i = 0; i < arrows.Count; ++i)
@@ -4461,6 +4464,7 @@ public class PuzzleCtrl : MonoBehaviour
 		if(spikes.Count <= 0)
 		{
 			returnTime(0f);
+			return;
 		}
 
 		for(int i = 0; i < spikes.Count; ++i)
@@ -4480,6 +4484,7 @@ public class PuzzleCtrl : MonoBehaviour
 		if(ghosts.Count <= 0)
 		{
 			returnTime(0f);
+			return;
 		}
 
 		for(int i = 0; i < ghosts.Count; ++i)

@@ -2074,9 +2074,9 @@ public class TutorialPuzzleCtrl : MonoBehaviour
                 pos0.z                      = -10;
                 Vector3 pos4                = bubbles[0].transform.position;
                 pos4.z                      = -10;
-                Vector3 pos2                = (pos0 * 1f + pos4 * 2f) / 3f;
+                Vector3 pos2                = (pos0 * 2f + pos4 * 1f) / 3f;
                 pos2.x                      += UnityEngine.Random.Range(this.sizeX * -2, this.sizeX * 2);
-                Vector3 pos3                = (pos0 * 2f + pos4 * 1f) / 3f;
+                Vector3 pos3                = (pos0 * 1f + pos4 * 2f) / 3f;
                 pos3.x                      += UnityEngine.Random.Range(this.sizeX * -2, this.sizeX * 2);
                 paths[0]                    = pos0;
                 paths[1]                    = pos2;
@@ -2277,7 +2277,7 @@ public class TutorialPuzzleCtrl : MonoBehaviour
                         {
                             nextMatchBubbles[0].Add(temp);
                             matchBubbles.Add(temp);
-                            temp.state                                          = BubbleState.WaterStreamMatch;
+                            temp.state                                          = BubbleState.PaperplaneMatch;
                             temp.effectTime                                     = offsetTime + timeOffset + times1[i - 1];
                         }
                     }

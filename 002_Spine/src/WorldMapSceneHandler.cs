@@ -351,7 +351,7 @@ public class WorldMapSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
             if (lastPackage != null && lastLevel == null)
             {
                 lastLevel = lastPackage.levels[0];
-                if (lastLevel.record.locked == true)
+                if (lastLevel.record.locked == true && packageIndex == lastPackage.index)
                 {
                     packageItem.levelItems[0].ShowOpenState();
                     StartCoroutine(CoShowRatePopup(lastLevel));
@@ -362,8 +362,8 @@ public class WorldMapSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
             {
                 Level nextLevel = LevelInfo.NextLevel(lastPackage, lastLevel);
                 // A cleared level followed by a locked one plays the next level's unlock
-                // animation, and the character stands on that next level.
-                if (nextLevel != null && lastLevel.record.isClear == true && nextLevel.record.locked == true)
+                // animation on that episode's map, and the character stands on that next level.
+                if (packageIndex == lastPackage.index && nextLevel != null && lastLevel.record.isClear == true && nextLevel.record.locked == true)
                 {
                     packageItem.levelItems[nextLevel.num].ShowOpenState();
                     lastLevel = nextLevel;
