@@ -876,9 +876,9 @@ public class BubbleGrid : MonoBehaviour
 
     /// <summary>
     /// Finds bubbles no longer held up. Bubbles on line 0 in Stay, and every Ice (not in Match),
-    /// Wolf and EventTypeAfterRemainHarmfulIce bubble, act as anchors. Every other bubble starts as Unlink,
-    /// and a flood from the anchors turns it back to Link. Match bubbles keep their state and are
-    /// neither anchored nor reported.
+    /// Wolf and EventTypeAfterRemainHarmfulIce bubble, act as anchors. Every other bubble starts as
+    /// Unlink, and a flood from the anchors turns it back to Link. Match bubbles keep their state and
+    /// are neither anchored nor reported.
     /// </summary>
     public List<BubbleHandler> GetUnLinkBubble(int parkingY)
     {

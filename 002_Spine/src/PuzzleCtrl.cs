@@ -3874,7 +3874,7 @@ public class PuzzleCtrl : MonoBehaviour
 
 		bubbleComboScore.SetData(comboMessage);
 
-		scoreInfo.score = scoreInfo.score + (scoreInfo.popScore * scoreInfo.popComboMultiple[scoreInfo.popCombo - 1]);
+		scoreInfo.score = scoreInfo.score + comboScore;
 		scoreProgress.SetProgress(scoreInfo);
 		scoreText.text = (scoreInfo.score == 0) ? "0" : string.Format("{0:#,###}", scoreInfo.score);
 	}
