@@ -30,7 +30,7 @@ object obj;
 int num;
 // The exact runtime type must match. A subclass throws, because its extra members would have no
 // field numbers and would be lost.
-if( (object)instance.GetType() != (object)typeof(Data.Achievement) ) { ThrowUnexpectedSubtype(typeof(Data.Achievement), instance.GetType()); }
+if( instance.GetType() != typeof(Data.Achievement) ) { ThrowUnexpectedSubtype(typeof(Data.Achievement), instance.GetType()); }
 obj = instance.title;
 if( obj != null ){
 ProtoWriter.WriteFieldHeader(1, WireType.String, writer);
@@ -47,10 +47,10 @@ ProtoWriter.WriteString((string) obj, writer);}
 // absent field at whatever the instance already holds, which is the constructor default for a new
 // object.
 num = instance.successcount;
-if( num != (int)0 ){
+if( num != 0 ){
 ProtoWriter.WriteFieldHeader(4, WireType.Variant, writer);
 // Negative numbers are encoded as 10-byte varints under protobuf int32 rules, not zigzag-encoded.
-ProtoWriter.WriteInt32((int) num, writer);}
+ProtoWriter.WriteInt32(num, writer);}
 obj = instance.achievementkey;
 if( obj != null ){
 ProtoWriter.WriteFieldHeader(5, WireType.String, writer);
@@ -113,24 +113,24 @@ return instance;
 	}
 	private static void Write(Data.BoardCondition instance, ProtoWriter writer){
 int[] arr;
-if( (object)instance.GetType() != (object)typeof(Data.BoardCondition) ) { ThrowUnexpectedSubtype(typeof(Data.BoardCondition), instance.GetType()); }
+if( instance.GetType() != typeof(Data.BoardCondition) ) { ThrowUnexpectedSubtype(typeof(Data.BoardCondition), instance.GetType()); }
 arr = instance.color;
 // Each element gets its own header, which is the unpacked form. A null array writes nothing, and
 // so does an empty one, which means both come back as null when read into a new instance.
 if( arr != null ) {foreach(int item in arr){
-ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer);ProtoWriter.WriteInt32((int) item, writer);}}
+ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer);ProtoWriter.WriteInt32(item, writer);}}
 arr = instance.startColor;
 if( arr != null ) {foreach(int item in arr){
-ProtoWriter.WriteFieldHeader(2, WireType.Variant, writer);ProtoWriter.WriteInt32((int) item, writer);}}
+ProtoWriter.WriteFieldHeader(2, WireType.Variant, writer);ProtoWriter.WriteInt32(item, writer);}}
 arr = instance.starScore;
 if( arr != null ) {foreach(int item in arr){
-ProtoWriter.WriteFieldHeader(3, WireType.Variant, writer);ProtoWriter.WriteInt32((int) item, writer);}}
+ProtoWriter.WriteFieldHeader(3, WireType.Variant, writer);ProtoWriter.WriteInt32(item, writer);}}
 arr = instance.item;
 if( arr != null ) {foreach(int item in arr){
-ProtoWriter.WriteFieldHeader(4, WireType.Variant, writer);ProtoWriter.WriteInt32((int) item, writer);}}
+ProtoWriter.WriteFieldHeader(4, WireType.Variant, writer);ProtoWriter.WriteInt32(item, writer);}}
 arr = instance.bossMapBubbleProbability;
 if( arr != null ) {foreach(int item in arr){
-ProtoWriter.WriteFieldHeader(5, WireType.Variant, writer);ProtoWriter.WriteInt32((int) item, writer);}}
+ProtoWriter.WriteFieldHeader(5, WireType.Variant, writer);ProtoWriter.WriteInt32(item, writer);}}
 	}
 	private static Data.BoardCondition Read(Data.BoardCondition instance, ProtoReader reader){
 int field;
@@ -249,23 +249,23 @@ return instance;
 	}
 	private static void Write(Data.Bubble instance, ProtoWriter writer){
 int num;
-if( (object)instance.GetType() != (object)typeof(Data.Bubble) ) { ThrowUnexpectedSubtype(typeof(Data.Bubble), instance.GetType()); }
+if( instance.GetType() != typeof(Data.Bubble) ) { ThrowUnexpectedSubtype(typeof(Data.Bubble), instance.GetType()); }
 num = instance.x;
-if( num != (int)0 ){
+if( num != 0 ){
 ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer);
-ProtoWriter.WriteInt32((int) num, writer);}
+ProtoWriter.WriteInt32(num, writer);}
 num = instance.y;
-if( num != (int)0 ){
+if( num != 0 ){
 ProtoWriter.WriteFieldHeader(2, WireType.Variant, writer);
-ProtoWriter.WriteInt32((int) num, writer);}
+ProtoWriter.WriteInt32(num, writer);}
 num = instance.c;
-if( num != (int)0 ){
+if( num != 0 ){
 ProtoWriter.WriteFieldHeader(3, WireType.Variant, writer);
-ProtoWriter.WriteInt32((int) num, writer);}
+ProtoWriter.WriteInt32(num, writer);}
 num = instance.t;
-if( num != (int)0 ){
+if( num != 0 ){
 ProtoWriter.WriteFieldHeader(4, WireType.Variant, writer);
-ProtoWriter.WriteInt32((int) num, writer);}
+ProtoWriter.WriteInt32(num, writer);}
 	}
 	private static Data.Bubble Read(Data.Bubble instance, ProtoReader reader){
 int field;
@@ -297,50 +297,50 @@ return instance;
 	private static void Write(Data.ClearCondition instance, ProtoWriter writer){
 int num;
 bool boo;
-if( (object)instance.GetType() != (object)typeof(Data.ClearCondition) ) { ThrowUnexpectedSubtype(typeof(Data.ClearCondition), instance.GetType()); }
+if( instance.GetType() != typeof(Data.ClearCondition) ) { ThrowUnexpectedSubtype(typeof(Data.ClearCondition), instance.GetType()); }
 num = instance.moveCount;
-if( num != (int)0 ){
+if( num != 0 ){
 ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer);
-ProtoWriter.WriteInt32((int) num, writer);}
+ProtoWriter.WriteInt32(num, writer);}
 // Booleans are written only when true. False and absent read back the same way.
 boo = instance.isAllBurst;
 if( boo ){
 ProtoWriter.WriteFieldHeader(2, WireType.Variant, writer);
-ProtoWriter.WriteBoolean((bool) boo, writer);}
+ProtoWriter.WriteBoolean(boo, writer);}
 boo = instance.isBirdRescue;
 if( boo ){
 ProtoWriter.WriteFieldHeader(3, WireType.Variant, writer);
-ProtoWriter.WriteBoolean((bool) boo, writer);}
+ProtoWriter.WriteBoolean(boo, writer);}
 num = instance.getBirdCount;
-if( num != (int)0 ){
+if( num != 0 ){
 ProtoWriter.WriteFieldHeader(4, WireType.Variant, writer);
-ProtoWriter.WriteInt32((int) num, writer);}
+ProtoWriter.WriteInt32(num, writer);}
 boo = instance.isKillWolf;
 if( boo ){
 ProtoWriter.WriteFieldHeader(5, WireType.Variant, writer);
-ProtoWriter.WriteBoolean((bool) boo, writer);}
+ProtoWriter.WriteBoolean(boo, writer);}
 num = instance.wolfLife;
-if( num != (int)0 ){
+if( num != 0 ){
 ProtoWriter.WriteFieldHeader(6, WireType.Variant, writer);
-ProtoWriter.WriteInt32((int) num, writer);}
+ProtoWriter.WriteInt32(num, writer);}
 // Field 7 is neither written nor read by this type. If it appears in input, it goes to the default
 // case and is skipped.
 boo = instance.isGetCarrot;
 if( boo ){
 ProtoWriter.WriteFieldHeader(8, WireType.Variant, writer);
-ProtoWriter.WriteBoolean((bool) boo, writer);}
+ProtoWriter.WriteBoolean(boo, writer);}
 num = instance.getCarrotCount;
-if( num != (int)0 ){
+if( num != 0 ){
 ProtoWriter.WriteFieldHeader(9, WireType.Variant, writer);
-ProtoWriter.WriteInt32((int) num, writer);}
+ProtoWriter.WriteInt32(num, writer);}
 num = instance.carrotTotalCount;
-if( num != (int)0 ){
+if( num != 0 ){
 ProtoWriter.WriteFieldHeader(10, WireType.Variant, writer);
-ProtoWriter.WriteInt32((int) num, writer);}
+ProtoWriter.WriteInt32(num, writer);}
 boo = instance.isLeadTheDove;
 if( boo ){
 ProtoWriter.WriteFieldHeader(11, WireType.Variant, writer);
-ProtoWriter.WriteBoolean((bool) boo, writer);}
+ProtoWriter.WriteBoolean(boo, writer);}
 	}
 	private static Data.ClearCondition Read(Data.ClearCondition instance, ProtoReader reader){
 int field;
@@ -396,35 +396,35 @@ return instance;
 	}
 	private static void Write(Data.Conveyor instance, ProtoWriter writer){
 int num;
-if( (object)instance.GetType() != (object)typeof(Data.Conveyor) ) { ThrowUnexpectedSubtype(typeof(Data.Conveyor), instance.GetType()); }
+if( instance.GetType() != typeof(Data.Conveyor) ) { ThrowUnexpectedSubtype(typeof(Data.Conveyor), instance.GetType()); }
 num = instance.x;
-if( num != (int)0 ){
+if( num != 0 ){
 ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer);
-ProtoWriter.WriteInt32((int) num, writer);}
+ProtoWriter.WriteInt32(num, writer);}
 num = instance.y;
-if( num != (int)0 ){
+if( num != 0 ){
 ProtoWriter.WriteFieldHeader(2, WireType.Variant, writer);
-ProtoWriter.WriteInt32((int) num, writer);}
+ProtoWriter.WriteInt32(num, writer);}
 num = instance.inX;
-if( num != (int)0 ){
+if( num != 0 ){
 ProtoWriter.WriteFieldHeader(3, WireType.Variant, writer);
-ProtoWriter.WriteInt32((int) num, writer);}
+ProtoWriter.WriteInt32(num, writer);}
 num = instance.inY;
-if( num != (int)0 ){
+if( num != 0 ){
 ProtoWriter.WriteFieldHeader(4, WireType.Variant, writer);
-ProtoWriter.WriteInt32((int) num, writer);}
+ProtoWriter.WriteInt32(num, writer);}
 num = instance.outX;
-if( num != (int)0 ){
+if( num != 0 ){
 ProtoWriter.WriteFieldHeader(5, WireType.Variant, writer);
-ProtoWriter.WriteInt32((int) num, writer);}
+ProtoWriter.WriteInt32(num, writer);}
 num = instance.outY;
-if( num != (int)0 ){
+if( num != 0 ){
 ProtoWriter.WriteFieldHeader(6, WireType.Variant, writer);
-ProtoWriter.WriteInt32((int) num, writer);}
+ProtoWriter.WriteInt32(num, writer);}
 num = instance.group;
-if( num != (int)0 ){
+if( num != 0 ){
 ProtoWriter.WriteFieldHeader(7, WireType.Variant, writer);
-ProtoWriter.WriteInt32((int) num, writer);}
+ProtoWriter.WriteInt32(num, writer);}
 	}
 	private static Data.Conveyor Read(Data.Conveyor instance, ProtoReader reader){
 int field;
@@ -468,11 +468,11 @@ return instance;
 	private static void Write(Data.Level instance, ProtoWriter writer){
 object obj;
 int num;
-if( (object)instance.GetType() != (object)typeof(Data.Level) ) { ThrowUnexpectedSubtype(typeof(Data.Level), instance.GetType()); }
+if( instance.GetType() != typeof(Data.Level) ) { ThrowUnexpectedSubtype(typeof(Data.Level), instance.GetType()); }
 num = instance.num;
-if( num != (int)0 ){
+if( num != 0 ){
 ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer);
-ProtoWriter.WriteInt32((int) num, writer);}
+ProtoWriter.WriteInt32(num, writer);}
 Data.Bubble[] ary = instance.bubbles;
 SubItemToken tok;
 // Null elements are skipped without a placeholder. An array such as bubble, null, bubble comes
@@ -594,7 +594,7 @@ return instance;
 	}
 	private static void Write(Data.Options instance, ProtoWriter writer){
 object obj;
-if( (object)instance.GetType() != (object)typeof(Data.Options) ) { ThrowUnexpectedSubtype(typeof(Data.Options), instance.GetType()); }
+if( instance.GetType() != typeof(Data.Options) ) { ThrowUnexpectedSubtype(typeof(Data.Options), instance.GetType()); }
 obj = instance.key;
 if( obj != null ){
 ProtoWriter.WriteFieldHeader(100, WireType.String, writer);
@@ -621,7 +621,7 @@ return instance;
 object obj;
 int num;
 bool boo;
-if( (object)instance.GetType() != (object)typeof(Data.Package) ) { ThrowUnexpectedSubtype(typeof(Data.Package), instance.GetType()); }
+if( instance.GetType() != typeof(Data.Package) ) { ThrowUnexpectedSubtype(typeof(Data.Package), instance.GetType()); }
 obj = instance.fileName;
 if( obj != null ){
 ProtoWriter.WriteFieldHeader(1, WireType.String, writer);
@@ -631,17 +631,17 @@ if( obj != null ){
 ProtoWriter.WriteFieldHeader(2, WireType.String, writer);
 ProtoWriter.WriteString((string) obj, writer);}
 num = instance.unLockStarCount;
-if( num != (int)0 ){
+if( num != 0 ){
 ProtoWriter.WriteFieldHeader(3, WireType.Variant, writer);
-ProtoWriter.WriteInt32((int) num, writer);}
+ProtoWriter.WriteInt32(num, writer);}
 num = instance.rewardCoin;
-if( num != (int)0 ){
+if( num != 0 ){
 ProtoWriter.WriteFieldHeader(4, WireType.Variant, writer);
-ProtoWriter.WriteInt32((int) num, writer);}
+ProtoWriter.WriteInt32(num, writer);}
 boo = instance.isLive;
 if( boo ){
 ProtoWriter.WriteFieldHeader(5, WireType.Variant, writer);
-ProtoWriter.WriteBoolean((bool) boo, writer);}
+ProtoWriter.WriteBoolean(boo, writer);}
 Data.Level[] ary = instance.levels;
 if( ary != null ) { int i; for( i = 0 ; i < ary.Length ; ++i){
 Data.Level item = ary[i];
@@ -720,7 +720,7 @@ return instance;
 	/// </summary>
 	private static void Write(Data.Root instance, ProtoWriter writer){
 object obj;
-if( (object)instance.GetType() != (object)typeof(Data.Root) ) { ThrowUnexpectedSubtype(typeof(Data.Root), instance.GetType()); }
+if( instance.GetType() != typeof(Data.Root) ) { ThrowUnexpectedSubtype(typeof(Data.Root), instance.GetType()); }
 obj = instance.options;
 if( obj != null ){
 ProtoWriter.WriteFieldHeader(1, WireType.String, writer);
@@ -861,7 +861,7 @@ return instance;
 	}
 	private static void Write(Data.TutorialData instance, ProtoWriter writer){
 object obj;
-if( (object)instance.GetType() != (object)typeof(Data.TutorialData) ) { ThrowUnexpectedSubtype(typeof(Data.TutorialData), instance.GetType()); }
+if( instance.GetType() != typeof(Data.TutorialData) ) { ThrowUnexpectedSubtype(typeof(Data.TutorialData), instance.GetType()); }
 obj = instance.key;
 if( obj != null ){
 ProtoWriter.WriteFieldHeader(100, WireType.String, writer);
@@ -887,11 +887,11 @@ return instance;
 	private static void Write(Data.TutorialLevel instance, ProtoWriter writer){
 object obj;
 int num;
-if( (object)instance.GetType() != (object)typeof(Data.TutorialLevel) ) { ThrowUnexpectedSubtype(typeof(Data.TutorialLevel), instance.GetType()); }
+if( instance.GetType() != typeof(Data.TutorialLevel) ) { ThrowUnexpectedSubtype(typeof(Data.TutorialLevel), instance.GetType()); }
 num = instance.num;
-if( num != (int)0 ){
+if( num != 0 ){
 ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer);
-ProtoWriter.WriteInt32((int) num, writer);}
+ProtoWriter.WriteInt32(num, writer);}
 // shooters and bubbles share the Bubble type but use different field numbers, 2 and 3. Swapping
 // those numbers would swap the two lists on read.
 Data.Bubble[] ary = instance.shooters;
@@ -971,7 +971,7 @@ return instance;
 	/// </summary>
 	private static void Write(Data.UserData instance, ProtoWriter writer){
 object obj;
-if( (object)instance.GetType() != (object)typeof(Data.UserData) ) { ThrowUnexpectedSubtype(typeof(Data.UserData), instance.GetType()); }
+if( instance.GetType() != typeof(Data.UserData) ) { ThrowUnexpectedSubtype(typeof(Data.UserData), instance.GetType()); }
 obj = instance.key;
 if( obj != null ){
 ProtoWriter.WriteFieldHeader(100, WireType.String, writer);
