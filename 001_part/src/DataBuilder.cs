@@ -473,12 +473,12 @@ num = instance.num;
 if( num != 0 ){
 ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer);
 ProtoWriter.WriteInt32(num, writer);}
-Data.Bubble[] ary = instance.bubbles;
+Data.Bubble[] bubbles = instance.bubbles;
 SubItemToken tok;
 // Null elements are skipped without a placeholder. An array such as bubble, null, bubble comes
 // back with 2 entries, and later indexes shift down by one.
-if( ary != null ) { int i; for( i = 0 ; i < ary.Length ; ++i){
-Data.Bubble item = ary[i];
+if( bubbles != null ) { int i; for( i = 0 ; i < bubbles.Length ; ++i){
+Data.Bubble item = bubbles[i];
 if( item != null ){
 ProtoWriter.WriteFieldHeader(2, WireType.String, writer);
 // StartSubItem and EndSubItem wrap the nested message with its length prefix. The two calls must
@@ -487,9 +487,9 @@ tok = ProtoWriter.StartSubItem(item, writer);
 Write(item, writer);
 ProtoWriter.EndSubItem(tok, writer);}
 } }
-Data.Conveyor[] arc = instance.conveyors;
-if( arc != null ) { int i; for( i = 0 ; i < arc.Length ; ++i){
-Data.Conveyor item = arc[i];
+Data.Conveyor[] conveyors = instance.conveyors;
+if( conveyors != null ) { int i; for( i = 0 ; i < conveyors.Length ; ++i){
+Data.Conveyor item = conveyors[i];
 if( item != null ){
 ProtoWriter.WriteFieldHeader(3, WireType.String, writer);
 tok = ProtoWriter.StartSubItem(item, writer);
@@ -558,10 +558,9 @@ if(instance == null){instance = new Data.Level();ProtoReader.NoteObject(instance
 // The existing clearCondition is passed in, so a repeated field 4 merges into the same object
 // field by field instead of replacing it. Fields that are absent in the later occurrence keep
 // their earlier values.
-Data.ClearCondition token0 = instance.clearCondition;
-SubItemToken tk0 = ProtoReader.StartSubItem(reader);
-Data.ClearCondition value = Read(token0, reader);
-ProtoReader.EndSubItem(tk0, reader);
+SubItemToken tok = ProtoReader.StartSubItem(reader);
+Data.ClearCondition value = Read(instance.clearCondition, reader);
+ProtoReader.EndSubItem(tok, reader);
 // Read never returns null, so this always assigns. It keeps the same reference when merging.
 if( value != null) {
 instance.clearCondition = value;
@@ -571,10 +570,9 @@ continue;
 case 5:
 if(instance == null){instance = new Data.Level();ProtoReader.NoteObject(instance, reader);}
 {
-Data.BoardCondition token0 = instance.boardCondition;
-SubItemToken tk0 = ProtoReader.StartSubItem(reader);
-Data.BoardCondition value = Read(token0, reader);
-ProtoReader.EndSubItem(tk0, reader);
+SubItemToken tok = ProtoReader.StartSubItem(reader);
+Data.BoardCondition value = Read(instance.boardCondition, reader);
+ProtoReader.EndSubItem(tok, reader);
 if( value != null) {
 instance.boardCondition = value;
 }
@@ -642,9 +640,9 @@ boo = instance.isLive;
 if( boo ){
 ProtoWriter.WriteFieldHeader(5, WireType.Variant, writer);
 ProtoWriter.WriteBoolean(boo, writer);}
-Data.Level[] ary = instance.levels;
-if( ary != null ) { int i; for( i = 0 ; i < ary.Length ; ++i){
-Data.Level item = ary[i];
+Data.Level[] levels = instance.levels;
+if( levels != null ) { int i; for( i = 0 ; i < levels.Length ; ++i){
+Data.Level item = levels[i];
 if( item != null ){
 // Levels use field 50 and key uses field 100. Numbers in between are unused here and would be
 // skipped on read.
@@ -741,27 +739,27 @@ ProtoWriter.WriteFieldHeader(3, WireType.String, writer);
 SubItemToken tok = ProtoWriter.StartSubItem(obj, writer);
 Write((Data.UserData)obj, writer);
 ProtoWriter.EndSubItem(tok, writer);}
-Data.Package[] aryc = instance.packages;
-if( aryc != null ) { int i; for( i = 0 ; i < aryc.Length ; ++i){
-Data.Package item = aryc[i];
+Data.Package[] packages = instance.packages;
+if( packages != null ) { int i; for( i = 0 ; i < packages.Length ; ++i){
+Data.Package item = packages[i];
 if( item != null ){
 ProtoWriter.WriteFieldHeader(10, WireType.String, writer);
 SubItemToken tok = ProtoWriter.StartSubItem(item, writer);
 Write(item, writer);
 ProtoWriter.EndSubItem(tok, writer);}
 } }
-Data.Achievement[] arc = instance.achievements;
-if( arc != null ) { int i; for( i = 0 ; i < arc.Length ; ++i){
-Data.Achievement item = arc[i];
+Data.Achievement[] achievements = instance.achievements;
+if( achievements != null ) { int i; for( i = 0 ; i < achievements.Length ; ++i){
+Data.Achievement item = achievements[i];
 if( item != null ){
 ProtoWriter.WriteFieldHeader(20, WireType.String, writer);
 SubItemToken tok = ProtoWriter.StartSubItem(item, writer);
 Write(item, writer);
 ProtoWriter.EndSubItem(tok, writer);}
 } }
-Data.TutorialLevel[] artl = instance.tutorialLevels;
-if( artl != null ) { int i; for( i = 0 ; i < artl.Length ; ++i){
-Data.TutorialLevel item = artl[i];
+Data.TutorialLevel[] tutorialLevels = instance.tutorialLevels;
+if( tutorialLevels != null ) { int i; for( i = 0 ; i < tutorialLevels.Length ; ++i){
+Data.TutorialLevel item = tutorialLevels[i];
 if( item != null ){
 ProtoWriter.WriteFieldHeader(30, WireType.String, writer);
 SubItemToken tok = ProtoWriter.StartSubItem(item, writer);
@@ -778,10 +776,9 @@ if(instance == null){instance = new Data.Root();ProtoReader.NoteObject(instance,
 {
 // This merges into an existing Options object if there is one. Options carries only key, so a
 // later occurrence overwrites that key.
-Data.Options token0 = instance.options;
-SubItemToken tk0 = ProtoReader.StartSubItem(reader);
-Data.Options value = Read(token0, reader);
-ProtoReader.EndSubItem(tk0, reader);
+SubItemToken tok = ProtoReader.StartSubItem(reader);
+Data.Options value = Read(instance.options, reader);
+ProtoReader.EndSubItem(tok, reader);
 if( value != null) {
 instance.options = value;
 }
@@ -790,10 +787,9 @@ continue;
 case 2:
 if(instance == null){instance = new Data.Root();ProtoReader.NoteObject(instance, reader);}
 {
-Data.TutorialData token0 = instance.tutorialdata;
-SubItemToken tk0 = ProtoReader.StartSubItem(reader);
-Data.TutorialData value = Read(token0, reader);
-ProtoReader.EndSubItem(tk0, reader);
+SubItemToken tok = ProtoReader.StartSubItem(reader);
+Data.TutorialData value = Read(instance.tutorialdata, reader);
+ProtoReader.EndSubItem(tok, reader);
 if( value != null) {
 instance.tutorialdata = value;
 }
@@ -802,10 +798,9 @@ continue;
 case 3:
 if(instance == null){instance = new Data.Root();ProtoReader.NoteObject(instance, reader);}
 {
-Data.UserData token0 = instance.userdata;
-SubItemToken tk0 = ProtoReader.StartSubItem(reader);
-Data.UserData value = Read(token0, reader);
-ProtoReader.EndSubItem(tk0, reader);
+SubItemToken tok = ProtoReader.StartSubItem(reader);
+Data.UserData value = Read(instance.userdata, reader);
+ProtoReader.EndSubItem(tok, reader);
 if( value != null) {
 instance.userdata = value;
 }
@@ -894,19 +889,19 @@ ProtoWriter.WriteFieldHeader(1, WireType.Variant, writer);
 ProtoWriter.WriteInt32(num, writer);}
 // shooters and bubbles share the Bubble type but use different field numbers, 2 and 3. Swapping
 // those numbers would swap the two lists on read.
-Data.Bubble[] ary = instance.shooters;
+Data.Bubble[] shooters = instance.shooters;
 SubItemToken tok;
-if( ary != null ) { int i; for( i = 0 ; i < ary.Length ; ++i){
-Data.Bubble item = ary[i];
+if( shooters != null ) { int i; for( i = 0 ; i < shooters.Length ; ++i){
+Data.Bubble item = shooters[i];
 if( item != null ){
 ProtoWriter.WriteFieldHeader(2, WireType.String, writer);
 tok = ProtoWriter.StartSubItem(item, writer);
 Write(item, writer);
 ProtoWriter.EndSubItem(tok, writer);}
 } }
-Data.Bubble[] arc = instance.bubbles;
-if( arc != null ) { int i; for( i = 0 ; i < arc.Length ; ++i){
-Data.Bubble item = arc[i];
+Data.Bubble[] bubbles = instance.bubbles;
+if( bubbles != null ) { int i; for( i = 0 ; i < bubbles.Length ; ++i){
+Data.Bubble item = bubbles[i];
 if( item != null ){
 ProtoWriter.WriteFieldHeader(3, WireType.String, writer);
 tok = ProtoWriter.StartSubItem(item, writer);
