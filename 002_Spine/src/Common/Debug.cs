@@ -1,6 +1,0 @@
-namespace Common
-{
-	public class Debug
-	{
-	}
-}
