@@ -1,4 +1,3 @@
-using phase1;
 using UnityEngine;
 
 public abstract class GamePump

@@ -5,7 +5,6 @@ using UnityEngine;
 using PriveLio;
 using PriveLio.Store;
 using Holoville.HOTween;
-using Debug = Common.Debug;
 
 public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 {
