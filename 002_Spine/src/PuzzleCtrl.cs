@@ -3231,11 +3231,11 @@ public class PuzzleCtrl : MonoBehaviour
 
 		if(isStart)
 		{
-			Vector3 temp = shooterBoard.transform.position;
-			Vector3 temp2 = grid.transform.position;
-			temp2.y -= Coordinate.sizeY * (highY + 8);
-			shooterBoard.transform.position = new Vector3(shooterBoard.transform.position.x, temp2.y, shooterBoard.transform.position.z);
-			HOTween.To(shooterBoard.transform, time, new TweenParms().Prop("position", temp));
+			Vector3 shooterBoardPosition = shooterBoard.transform.position;
+			Vector3 shooterBoardStart = grid.transform.position;
+			shooterBoardStart.y -= Coordinate.sizeY * (highY + 8);
+			shooterBoard.transform.position = new Vector3(shooterBoard.transform.position.x, shooterBoardStart.y, shooterBoard.transform.position.z);
+			HOTween.To(shooterBoard.transform, time, new TweenParms().Prop("position", shooterBoardPosition));
 		}
 		HOTween.To(grid.transform, time, new TweenParms().Prop("localPosition", destPosition));
 
@@ -3844,9 +3844,9 @@ public class PuzzleCtrl : MonoBehaviour
 	/// The combo label is built from popScore times the multiplier for the current step, capped at
 	/// 6 by SetPopCombo. Labels above 500 also show a banner.
 	/// </summary>
-	IEnumerator CoPopComboAnimation(float returnTime)
+	IEnumerator CoPopComboAnimation(float delayTime)
 	{
-		yield return new WaitForSeconds(returnTime);
+		yield return new WaitForSeconds(delayTime);
 
 		int comboScore = scoreInfo.popScore * scoreInfo.popComboMultiple[scoreInfo.popCombo - 1];
 		Vector3 position = GetComboPosition(scoreInfo.popComboPositions);
@@ -4159,9 +4159,9 @@ public class PuzzleCtrl : MonoBehaviour
 			yield return new WaitForSeconds(0.5f);
 	}
 
-	IEnumerator CoDropComboAnimation(float returnTime)
+	IEnumerator CoDropComboAnimation(float delayTime)
 	{
-		yield return new WaitForSeconds(returnTime);
+		yield return new WaitForSeconds(delayTime);
 
 		int comboScore = scoreInfo.dropScore;
 
@@ -4737,7 +4737,7 @@ public class PuzzleCtrl : MonoBehaviour
 		Vector3 start = shooter.gameObject.transform.position + (next * offset) + Vector3.forward * 5f;
 
 		bool isReflect = false;
-		int damdObstruction = 0;
+		int dotsAfterReflect = 0;
 		bool isVerticalEnd = false;
 		float dotsGap = 1f;
 
@@ -4799,7 +4799,7 @@ public class PuzzleCtrl : MonoBehaviour
 
 			if(isReflect && !isPosChanged)
 			{
-				damdObstruction++;
+				dotsAfterReflect++;
 			}
 
 			if(IsCollidingBubble(start, end) || isVerticalEnd)
@@ -5046,13 +5046,13 @@ public class PuzzleCtrl : MonoBehaviour
 
 		var visibleBubbles = grid.GetBubblesInScreen(-1);
 		Vector3 linePos;
-		Vector3 lineDir = currentPosition.transform.position;
-		Vector3 lineDir2 = currentPosition.transform.position + shooterDirection * 20f;
+		Vector3 lineStart = currentPosition.transform.position;
+		Vector3 lineEnd = currentPosition.transform.position + shooterDirection * 20f;
 
 		for(int i = 0, cnt = visibleBubbles.Count; i < cnt; i++)
 		{
 			linePos = visibleBubbles[i].transform.position;
-			float distance = CalcDistance(lineDir, lineDir2, linePos);
+			float distance = CalcDistance(lineStart, lineEnd, linePos);
 
 			if(distance <= 1f)
 			{
@@ -5077,8 +5077,8 @@ public class PuzzleCtrl : MonoBehaviour
 		float ca = Vector3.Distance(c, a);
 		// 삼각형의 둘레의 절반길이를 구함 
 		float s = (ab + bc + ca) / 2;
-		float sin = Mathf.Sqrt(s * (s - ab) * (s - bc) * (s - ca));
-		float d = (2 * sin / ab);
+		float area = Mathf.Sqrt(s * (s - ab) * (s - bc) * (s - ca));
+		float d = (2 * area / ab);
 		return d;
 	}
 
@@ -5503,9 +5503,9 @@ public class PuzzleCtrl : MonoBehaviour
 		}
 		shooterState = ShooterState.None;
 
-		Data.Bubble lineBursterInfo = new Data.Bubble();
-		lineBursterInfo.t = (int)BubbleType.TwinkleBomb;
-		CreateItemShooter(lineBursterInfo);
+		Data.Bubble twinkleBombInfo = new Data.Bubble();
+		twinkleBombInfo.t = (int)BubbleType.TwinkleBomb;
+		CreateItemShooter(twinkleBombInfo);
 
 		shooterState = ShooterState.Stay;
 		comboShooter.SetActive(true);
@@ -5520,9 +5520,9 @@ public class PuzzleCtrl : MonoBehaviour
 		}
 		shooterState = ShooterState.None;
 
-		Data.Bubble lineBursterInfo = new Data.Bubble();
-		lineBursterInfo.t = (int)BubbleType.RainbowPaint;
-		CreateItemShooter(lineBursterInfo);
+		Data.Bubble rainbowInfo = new Data.Bubble();
+		rainbowInfo.t = (int)BubbleType.RainbowPaint;
+		CreateItemShooter(rainbowInfo);
 
 		shooterState = ShooterState.Stay;
 		comboShooter.SetActive(true);
