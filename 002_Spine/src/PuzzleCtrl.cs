@@ -282,7 +282,7 @@ public class PuzzleCtrl : MonoBehaviour
 
 					// Type 19 is the twinkle bomb, which uses cell targeting instead of a shot
 					// path.
-					if(shooter.bubbleInfo.t == 19)
+					if(shooter.bubbleInfo.t == (int)BubbleType.TwinkleBomb)
 					{
 						MouseTouchForTwinkleBomb();
 					}
@@ -306,7 +306,7 @@ public class PuzzleCtrl : MonoBehaviour
 						curScreenTopY = grid.GetHighY() - 11;
 					}
 
-					if(shooter.bubbleInfo.t == 19)
+					if(shooter.bubbleInfo.t == (int)BubbleType.TwinkleBomb)
 					{
 						ShootForTwinkleBomb();
 					}
@@ -683,7 +683,7 @@ public class PuzzleCtrl : MonoBehaviour
 			// Wolf levels place only the wolf cells (1100, 1101) at start.
 			for(int i = 0; i < currentLevel.bubbles.Length; i++)
 			{
-				if(currentLevel.bubbles[i].t == 1100 || currentLevel.bubbles[i].t == 1101)
+				if(currentLevel.bubbles[i].t == (int)BubbleType.Wolf || currentLevel.bubbles[i].t == (int)BubbleType.WolfNeighbor)
 				{
 					grid.Create(currentLevel.bubbles[i], currentLevel.boardCondition.color, false);
 				}
@@ -1515,13 +1515,13 @@ public class PuzzleCtrl : MonoBehaviour
 						if(IsWolf(hitBubble.bubbleInfo.t))
 						{
 						}
-						else if(hitBubble.bubbleInfo.t == 1200)
+						else if(hitBubble.bubbleInfo.t == (int)BubbleType.Carrot)
 						{
 							missionCtrl.SetGetCarrotMission(hitBubble);
 							BMPool.Abandon(hitBubble.gameObject);
 							grid.Set(parkingStateInfo.destPoint, moveShooter);
 						}
-						else if(hitBubble.bubbleInfo.t == 1000)
+						else if(hitBubble.bubbleInfo.t == (int)BubbleType.RescueBird)
 						{
 							BunnyBirdHandler bunnyBird = BMPool.GetItem<BunnyBirdHandler>("BunnyBird", transform);
 							bunnyBird.transform.position = hitBubble.transform.position + Vector3.back;
@@ -1617,7 +1617,7 @@ public class PuzzleCtrl : MonoBehaviour
 	/// </summary>
 	IEnumerator CoShoot(float time)
 	{
-		if(moveShooter.bubbleInfo.t == 18)//bubble beam
+		if(moveShooter.bubbleInfo.t == (int)BubbleType.BubbleBeam)//bubble beam
 		{
 			Vector3 pos = moveShooter.transform.position;
 			pos.z = pos.z - 5f;
@@ -1697,13 +1697,13 @@ public class PuzzleCtrl : MonoBehaviour
 	{
 		switch(type)
 		{
-			case 8:
+			case (int)BubbleType.RainbowPaint:
 				BMSoundHelper.Play("80_item rainbow paint_shoot", false);
 				break;
-			case 19:
+			case (int)BubbleType.TwinkleBomb:
 				BMSoundHelper.Play("81_item twinkle bomb_shoot", false);
 				break;
-			case 5:
+			case (int)BubbleType.LineBurster:
 				BMSoundHelper.Play("82_item line burster_shoot", false);
 				break;
 			default:
@@ -1865,7 +1865,7 @@ public class PuzzleCtrl : MonoBehaviour
 				if(IsSpecialBubble(nextMatchBubbles[i][j].bubbleInfo.t))
 				{
 					// Bubble beam (t 18) stays on the grid while its own effect plays.
-					if(nextMatchBubbles[i][j].bubbleInfo.t != 18)
+					if(nextMatchBubbles[i][j].bubbleInfo.t != (int)BubbleType.BubbleBeam)
 					{
 						grid.Destroy(new Point(x, y));
 					}
@@ -1888,7 +1888,7 @@ public class PuzzleCtrl : MonoBehaviour
 						}
 					}));
 
-					if(nextMatchBubbles[i][j].bubbleInfo.t == 23)
+					if(nextMatchBubbles[i][j].bubbleInfo.t == (int)BubbleType.TripleSpark)
 					{
 						StartCoroutine(CoSparkBubble(nextMatchBubbles[i][j], matchBubbles, nextMatchBubbles[i][j].effectTime));
 					}
@@ -1914,7 +1914,7 @@ public class PuzzleCtrl : MonoBehaviour
 				{
 					isDestroy = true;
 
-					if(nextMatchBubbles[i][j].bubbleInfo.t == 8)//rainbow paint
+					if(nextMatchBubbles[i][j].bubbleInfo.t == (int)BubbleType.RainbowPaint)//rainbow paint
 					{
 						BMSoundHelper.Play("27_item rainbow paint", false);
 					}
@@ -1945,7 +1945,7 @@ public class PuzzleCtrl : MonoBehaviour
 							}));
 						}
 					}
-					else if(nextMatchBubbles[i][j].bubbleInfo.t == 62)//locked color
+					else if(nextMatchBubbles[i][j].bubbleInfo.t == (int)BubbleType.Paint)//locked color
 					{
 						var neighbors = Coordinate.GetNeighborPoints(new Point(x, y));
 						var changeColors = grid.GetRemainColor(10);
@@ -1962,7 +1962,7 @@ public class PuzzleCtrl : MonoBehaviour
 							StartCoroutine(targetBubble.CoChangePaintBubble(nextMatchBubbles[i][j].effectTime, changeColors));
 						}
 					}
-					else if(nextMatchBubbles[i][j].bubbleInfo.t == 10) // stone
+					else if(nextMatchBubbles[i][j].bubbleInfo.t == (int)BubbleType.Stone) // stone
 					{
 						isDestroy = false;
 
@@ -2010,7 +2010,7 @@ public class PuzzleCtrl : MonoBehaviour
 							grid.Destroy(new Point(x, y));
 						}
 					}
-					else if(nextMatchBubbles[i][j].bubbleInfo.t == 2) // ice
+					else if(nextMatchBubbles[i][j].bubbleInfo.t == (int)BubbleType.Ice) // ice
 					{
 						isDestroy = false;
 						grid.RemoveIce(nextMatchBubbles[i][j]);
@@ -2058,7 +2058,7 @@ public class PuzzleCtrl : MonoBehaviour
 							}));
 						}
 					}
-					else if(nextMatchBubbles[i][j].bubbleInfo.t == 25) // white
+					else if(nextMatchBubbles[i][j].bubbleInfo.t == (int)BubbleType.White) // white
 					{
 						if(scoreInfo.matchBubbles.Contains(nextMatchBubbles[i][j]))
 						{
@@ -2082,7 +2082,7 @@ public class PuzzleCtrl : MonoBehaviour
 							SetWhiteBubble(nextMatchBubbles[i][j], hitBubble);
 						}
 					}
-					else if(nextMatchBubbles[i][j].bubbleInfo.t == 1 || nextMatchBubbles[i][j].bubbleInfo.t == 3 || nextMatchBubbles[i][j].bubbleInfo.t == 30 || nextMatchBubbles[i][j].bubbleInfo.t == 31) // iron and lock
+					else if(nextMatchBubbles[i][j].bubbleInfo.t == (int)BubbleType.Metal || nextMatchBubbles[i][j].bubbleInfo.t == (int)BubbleType.Spike || nextMatchBubbles[i][j].bubbleInfo.t == (int)BubbleType.SpikeEnable || nextMatchBubbles[i][j].bubbleInfo.t == (int)BubbleType.SpikeDisable) // iron and lock
 					{
 						StartCoroutine(nextMatchBubbles[i][j].CoAnimationIron(nextMatchBubbles[i][j].effectTime, new Point(x, y), 1, true, (handler, _score) =>
 						{
@@ -2125,7 +2125,7 @@ public class PuzzleCtrl : MonoBehaviour
 					{
 						// Type 13 fires sparks once its pop animation ends. isTryBoardPosition is
 						// raised only if the match phase has already passed.
-						if(handler.bubbleInfo.t == 13)
+						if(handler.bubbleInfo.t == (int)BubbleType.Spark)
 						{
 							if(Pump != matchPump)
 							{
@@ -2138,11 +2138,11 @@ public class PuzzleCtrl : MonoBehaviour
 						{
 							missionCtrl.SetAllBurstMission(handler, grid.GetRemainNormalBubbleCount());
 						}
-						else if(handler.bubbleInfo.t == 1000)
+						else if(handler.bubbleInfo.t == (int)BubbleType.RescueBird)
 						{
 							missionCtrl.SetRescueBirdMission(handler);
 						}
-						else if(handler.bubbleInfo.t == 1200)
+						else if(handler.bubbleInfo.t == (int)BubbleType.Carrot)
 						{
 							missionCtrl.SetGetCarrotMission(handler);
 						}
@@ -2450,7 +2450,7 @@ public class PuzzleCtrl : MonoBehaviour
 						stepMatchBubbles[loopIndex].Add(neighbors[j]);
 						neighbors[j].effectTime = loopIndex * 0.1f;
 					}
-					else if(isContainWhiteBubble && !linkedBubblesTotal.Contains(neighbors[j]) && neighbors[j].bubbleInfo.t == 25)//white bubble
+					else if(isContainWhiteBubble && !linkedBubblesTotal.Contains(neighbors[j]) && neighbors[j].bubbleInfo.t == (int)BubbleType.White)//white bubble
 					{
 						if(stepMatchBubbles.Count <= loopIndex)
 						{
@@ -2511,7 +2511,7 @@ public class PuzzleCtrl : MonoBehaviour
 
 	public bool IsWolf(int type)
 	{
-		return (type == 1100 || type == 1101 || type == 1102);
+		return (type == (int)BubbleType.Wolf || type == (int)BubbleType.WolfNeighbor || type == (int)BubbleType.WolfHat);
 	}
 
 	/// <summary>
@@ -3329,7 +3329,7 @@ public class PuzzleCtrl : MonoBehaviour
 		{
 			grid.SetDovePosition();
 			Data.Bubble doveData = new Data.Bubble();
-			doveData.t = 12;
+			doveData.t = (int)BubbleType.MessengerBird;
 			doveData.x = 5;
 			doveData.y = (grid.GetLastCols() + 2);
 			if(leadTheDove == null)
@@ -3734,7 +3734,7 @@ public class PuzzleCtrl : MonoBehaviour
 			animator.Play("play");
 			StartCoroutine(CoWaitAnimation(animator));
 		}
-		else if(specialBubble.bubbleInfo.t == 26)//paperplane
+		else if(specialBubble.bubbleInfo.t == (int)BubbleType.PaperPlane)//paperplane
 		{
 			Vector3 pos = specialBubble.transform.position;
 			pos.z = pos.z - 5f;
@@ -3745,7 +3745,7 @@ public class PuzzleCtrl : MonoBehaviour
 			animator.Play("play");
 			StartCoroutine(CoWaitAnimation(animator));
 		}
-		else if(specialBubble.bubbleInfo.t == 27)//fairy
+		else if(specialBubble.bubbleInfo.t == (int)BubbleType.Fairy)//fairy
 		{
 			Vector3 pos = specialBubble.transform.position;
 			pos.z = pos.z - 5f;
@@ -4337,7 +4337,7 @@ public class PuzzleCtrl : MonoBehaviour
 			case (int)BubbleType.BubbleBeam:
 			case (int)BubbleType.TwinkleBomb:
 			case (int)BubbleType.Magic:
-			case 23:
+			case (int)BubbleType.TripleSpark:
 			case (int)BubbleType.WaterStream:
 			case (int)BubbleType.PaperPlane:
 			case (int)BubbleType.Fairy:
@@ -4383,9 +4383,9 @@ public class PuzzleCtrl : MonoBehaviour
 		bool isSpikeBubble = false;
 		switch(type)
 		{
-			case 3:
-			case 30:
-			case 10:
+			case (int)BubbleType.Spike:
+			case (int)BubbleType.SpikeEnable:
+			case (int)BubbleType.Stone:
 				isSpikeBubble = true;
 				break;
 		}
@@ -4420,7 +4420,7 @@ public class PuzzleCtrl : MonoBehaviour
 	/// </summary>
 	public void ChangeMorphBubble(System.Action<float> returnTime)
 	{
-		var morphes = grid.GetBubbles(4);
+		var morphes = grid.GetBubbles((int)BubbleType.Morph);
 		if(morphes.Count <= 0)
 		{
 			returnTime(0f);
@@ -4513,7 +4513,7 @@ public class PuzzleCtrl : MonoBehaviour
 		{
 			if(isActive)
 			{
-				if(shooter.bubbleInfo.t == 5)
+				if(shooter.bubbleInfo.t == (int)BubbleType.LineBurster)
 				{
 					directions[i].GetComponent<tk2dSprite>().spriteName = "dots_guide-thunder";
 				}
@@ -4521,11 +4521,11 @@ public class PuzzleCtrl : MonoBehaviour
 				{
 					directions[i].GetComponent<tk2dSprite>().spriteName = "dots_guide-fire-cracker";
 				}
-				else if(shooter.bubbleInfo.t == 26)
+				else if(shooter.bubbleInfo.t == (int)BubbleType.PaperPlane)
 				{
 					directions[i].GetComponent<tk2dSprite>().spriteName = "dots_guide-fire-cracker";
 				}
-				else if(shooter.bubbleInfo.t == 27)
+				else if(shooter.bubbleInfo.t == (int)BubbleType.Fairy)
 				{
 					directions[i].GetComponent<tk2dSprite>().spriteName = "dots_guide-fire-cracker";
 				}
@@ -4676,7 +4676,7 @@ public class PuzzleCtrl : MonoBehaviour
 					// This walks back from the collision point to the nearest free cell. Because
 					// the index always equals the path length here, RemoveAt trims the trailing
 					// path in step.
-					if(grid.Get(resultPoints[i]) == null || grid.Get(resultPoints[i]).bubbleInfo.t == 21)
+					if(grid.Get(resultPoints[i]) == null || grid.Get(resultPoints[i]).bubbleInfo.t == (int)BubbleType.GhostBubble)
 					{
 						parkingStateInfo.destPoint = resultPoints[i];
 						break;
@@ -4910,7 +4910,7 @@ public class PuzzleCtrl : MonoBehaviour
 			guidePoints.Add(new Point(specialX - 1, specialY));
 			guidePoints.Add(new Point(specialX + 1, specialY));
 		}
-		else if(data.t == 26)//paperplane
+		else if(data.t == (int)BubbleType.PaperPlane)//paperplane
 		{
 			int specialY = point.y;
 
@@ -4924,7 +4924,7 @@ public class PuzzleCtrl : MonoBehaviour
 				}
 			}
 		}
-		else if(data.t == 27)//fairy
+		else if(data.t == (int)BubbleType.Fairy)//fairy
 		{
 			int specialY = point.y;
 			int specialX = point.x;
@@ -5087,10 +5087,10 @@ public class PuzzleCtrl : MonoBehaviour
 		bool isDestroy = false;
 		switch(type)
 		{
-			case 1:
-			case 3:
-			case 30:
-			case 31:
+			case (int)BubbleType.Metal:
+			case (int)BubbleType.Spike:
+			case (int)BubbleType.SpikeEnable:
+			case (int)BubbleType.SpikeDisable:
 			case (int)BubbleType.White:
 				isDestroy = true;
 				break;
@@ -5106,32 +5106,32 @@ public class PuzzleCtrl : MonoBehaviour
 		{
 			case (int)BubbleType.Normal:
 			case (int)BubbleType.Ice:
-			case 4:
+			case (int)BubbleType.Morph:
 			case (int)BubbleType.LineBurster:
 			case (int)BubbleType.CarrotMissile:
 			case (int)BubbleType.BubbleBurster:
 			case (int)BubbleType.RainbowPaint:
-			case 10:
-			case 11:
-			case 13:
+			case (int)BubbleType.Stone:
+			case (int)BubbleType.Duo:
+			case (int)BubbleType.Spark:
 			case (int)BubbleType.ArrowLeft:
 			case (int)BubbleType.ArrowRightDown:
 			case (int)BubbleType.ArrowLeftDown:
 			case (int)BubbleType.ArrowRight:
 			case (int)BubbleType.BubbleBeam:
 			case (int)BubbleType.TwinkleBomb:
-			case 20:
+			case (int)BubbleType.GhostEnable:
 			case (int)BubbleType.Magic:
-			case 23:
+			case (int)BubbleType.TripleSpark:
 			case (int)BubbleType.WaterStream:
 			case (int)BubbleType.PaperPlane:
 			case (int)BubbleType.Fairy:
-			case 60:
-			case 61:
-			case 62:
-			case 63:
-			case 64:
-			case 50:
+			case (int)BubbleType.Plus1:
+			case (int)BubbleType.Minus1:
+			case (int)BubbleType.Paint:
+			case (int)BubbleType.Plus2:
+			case (int)BubbleType.Minus2:
+			case (int)BubbleType.Event:
 			case (int)BubbleType.FlyBird:
 			case (int)BubbleType.Carrot:
 				isDestroy = true;
@@ -5146,22 +5146,22 @@ public class PuzzleCtrl : MonoBehaviour
 		bool isColor = false;
 		switch(type)
 		{
-			case 11:
-			case 13:
+			case (int)BubbleType.Duo:
+			case (int)BubbleType.Spark:
 			case (int)BubbleType.ArrowLeft:
 			case (int)BubbleType.ArrowRightDown:
 			case (int)BubbleType.ArrowLeftDown:
 			case (int)BubbleType.ArrowRight:
-			case 20:
-			case 60:
-			case 61:
-			case 62:
-			case 63:
-			case 64:
+			case (int)BubbleType.GhostEnable:
+			case (int)BubbleType.Plus1:
+			case (int)BubbleType.Minus1:
+			case (int)BubbleType.Paint:
+			case (int)BubbleType.Plus2:
+			case (int)BubbleType.Minus2:
 			case (int)BubbleType.Normal:
 			case (int)BubbleType.Ice:
-			case 4:
-			case 50:
+			case (int)BubbleType.Morph:
+			case (int)BubbleType.Event:
 			case (int)BubbleType.FlyBird:
 				isColor = true;
 				break;
