@@ -1948,7 +1948,7 @@ public class PuzzleCtrl : MonoBehaviour
 					else if(nextMatchBubbles[i][j].bubbleInfo.t == (int)BubbleType.Paint)//locked color
 					{
 						var neighbors = Coordinate.GetNeighborPoints(new Point(x, y));
-						var changeColors = grid.GetRemainColor(10);
+						var changeColors = grid.GetRemainColor(calculateColorLineCount);
 
 						for(int j2 = 0; j2 < neighbors.Count; j2++)
 						{
@@ -4594,7 +4594,7 @@ public class PuzzleCtrl : MonoBehaviour
 			return;
 		}
 
-		shooterDirection = new Vector3(Mathf.Cos(0.017453292f * angle), Mathf.Sin(0.017453292f * angle), 0);
+		shooterDirection = new Vector3(Mathf.Cos(Mathf.Deg2Rad * angle), Mathf.Sin(Mathf.Deg2Rad * angle), 0);
 	}
 
 	int prevMatchBubbleCount;
