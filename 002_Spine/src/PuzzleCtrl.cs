@@ -423,9 +423,9 @@ public class PuzzleCtrl : MonoBehaviour
 	{
 		if(currentLevel.clearCondition.isAllBurst)
 		{
-			int remainCount = grid.GetRemainNormalBubbleCount();
-			missionCtrl.SetAllBurstMission(remainCount);
-			if(remainCount <= 0)
+			int remainBubbleCount = grid.GetRemainNormalBubbleCount();
+			missionCtrl.SetAllBurstMission(remainBubbleCount);
+			if(remainBubbleCount <= 0)
 			{
 				missionCtrl.MissionClear();
 				return true;
