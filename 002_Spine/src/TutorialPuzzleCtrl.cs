@@ -1109,7 +1109,7 @@ public class TutorialPuzzleCtrl : MonoBehaviour
         // Type 11 becomes a normal two-colour bubble. The two colours are drawn without repeats
         // from a copy of this.colors and encoded as larger*10 + smaller, so colours 1 and 3 give
         // 31. The list needs at least two entries here.
-        if(bubbleInfo.t == 11)
+        if(bubbleInfo.t == (int)Data.BUBBLE_TYPE.duoColor)
         {
             List<int> colors                = new List<int>(this.colors);
             int color1                      = colors[UnityEngine.Random.Range(0, colors.Count)];
@@ -1124,9 +1124,9 @@ public class TutorialPuzzleCtrl : MonoBehaviour
                 bubbleInfo.c                = color2 * 10 + color1;
             }
 
-            bubbleInfo.t                    = 0;
+            bubbleInfo.t                    = (int)Data.BUBBLE_TYPE.normal;
         }
-        else if(bubbleInfo.t == 4 || bubbleInfo.c == 99)
+        else if(bubbleInfo.t == (int)Data.BUBBLE_TYPE.morph || bubbleInfo.c == 99)
         {
             bubbleInfo.c                    = this.colors[UnityEngine.Random.Range(0, this.colors.Count)];
         }
@@ -1134,7 +1134,7 @@ public class TutorialPuzzleCtrl : MonoBehaviour
         BubbleHandler bubbleHandler             = BMPool.GetItem<BubbleHandler>("Bubble", this.board.transform);
         bubbleHandler.transform.localPosition   = position;
         // Type 1100 is drawn 0.2 closer to the camera than the other bubbles.
-        if(bubbleInfo.t == 1100)
+        if(bubbleInfo.t == (int)Data.BUBBLE_TYPE.wolf)
         {
             bubbleHandler.transform.localPosition   += Vector3.back * 0.2f;
         }
