@@ -286,7 +286,7 @@ public class BossPump : GamePump {
 		UpdateConveyors ();
 
 		if (PC.currentLevel.clearCondition.isKillWolf) {
-			wolfBubble = PC.grid.GetBubbles (1100) [0];
+			wolfBubble = PC.grid.GetBubbles ((int)BubbleType.Wolf) [0];
 		}
 	}
 
@@ -389,7 +389,7 @@ public class BossPump : GamePump {
 			Data.Bubble wolfHat = new Data.Bubble ();
 			wolfHat.x = starts [i].x;
 			wolfHat.y = starts [i].y;
-			wolfHat.t = 1102;
+			wolfHat.t = (int)BubbleType.WolfHat;
 			PC.grid.Create (wolfHat, PC.currentLevel.boardCondition.color);
 		}
 	}
