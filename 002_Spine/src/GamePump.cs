@@ -80,7 +80,7 @@ public class MatchPump : GamePump
 {
     private bool isWait;
     private float waitTime;
-    private float _waitTime;
+    private float elapsedWaitTime;
 
     public System.Collections.Generic.List<BubbleHandler> whiteBubbles = new System.Collections.Generic.List<BubbleHandler>();
 
@@ -89,10 +89,10 @@ public class MatchPump : GamePump
     public void ResetWaitTime(float time)
     {
         // This extends the wait only when the time left is shorter than the new request.
-        if ((waitTime - _waitTime) < time)
+        if ((waitTime - elapsedWaitTime) < time)
         {
             waitTime = time;
-            _waitTime = 0f;
+            elapsedWaitTime = 0f;
         }
     }
 
@@ -149,7 +149,7 @@ public class MatchPump : GamePump
 
     public override void ResetPump()
     {
-        this._waitTime = 0f;
+        this.elapsedWaitTime = 0f;
         this.isWait = false;
         this.whiteBubbles.Clear();
     }
