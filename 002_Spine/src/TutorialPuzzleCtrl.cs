@@ -2162,7 +2162,7 @@ public class TutorialPuzzleCtrl : MonoBehaviour
     {
         List<BubbleHandler> matchBubbles                                        = new List<BubbleHandler>();
         List<List<BubbleHandler>> nextMatchBubbles                              = new List<List<BubbleHandler>>();
-        BubbleHandler temp;
+        BubbleHandler target;
 
         List<Point> points                                                      = new List<Point>();
         switch(bubble.bubbleInfo.t)
@@ -2179,13 +2179,13 @@ public class TutorialPuzzleCtrl : MonoBehaviour
                 neighbors.Add(new Point(bubble.bubbleInfo.x, bubble.bubbleInfo.y));
                 for(int i = 0 ; i < neighbors.Count; i++)
                 {
-                    temp                                                        = Get(neighbors[i]);
-                    if(temp != null && !IsWolf(temp.bubbleInfo.t))
+                    target                                                      = Get(neighbors[i]);
+                    if(target != null && !IsWolf(target.bubbleInfo.t))
                     {
-                        matchBubbles.Add(temp);
-                        nextMatchBubbles[0].Add(temp);
-                        temp.state                                              = BubbleState.BubbleBursterMatch;
-                        temp.effectTime                                         = offsetTime;
+                        matchBubbles.Add(target);
+                        nextMatchBubbles[0].Add(target);
+                        target.state                                            = BubbleState.BubbleBursterMatch;
+                        target.effectTime                                       = offsetTime;
                     }
                 }
                 break;
@@ -2217,13 +2217,13 @@ public class TutorialPuzzleCtrl : MonoBehaviour
 
                 for(int i = 0, cnt = points.Count; i < cnt; i++)
                 {
-                    temp                                                        = Get(points[i]);
-                    if(temp != null && !IsWolf(temp.bubbleInfo.t))
+                    target                                                      = Get(points[i]);
+                    if(target != null && !IsWolf(target.bubbleInfo.t))
                     {
-                        matchBubbles.Add(temp);
-                        nextMatchBubbles[0].Add(temp);
-                        temp.state                                              = BubbleState.CarrotMissileMatch;
-                        temp.effectTime                                         = offsetTime + times[i];
+                        matchBubbles.Add(target);
+                        nextMatchBubbles[0].Add(target);
+                        target.state                                            = BubbleState.CarrotMissileMatch;
+                        target.effectTime                                       = offsetTime + times[i];
                     }
                 }
                 break;
@@ -2243,13 +2243,13 @@ public class TutorialPuzzleCtrl : MonoBehaviour
                     // the row.
                     int cnt                                                     = tempY % 2 == 0 ? this.width : this.width - 1;
                     tempX                                                       = bubble.bubbleInfo.y % 2 == 0 ? bubble.bubbleInfo.x : i % 2 == 0 ? bubble.bubbleInfo.x : bubble.bubbleInfo.x + 1;
-                    temp                                                        = this.Get(new Point(tempX, tempY));
-                    if(temp != null && !IsWolf(temp.bubbleInfo.t))
+                    target                                                      = this.Get(new Point(tempX, tempY));
+                    if(target != null && !IsWolf(target.bubbleInfo.t))
                     {
-                        nextMatchBubbles[0].Add(temp);
-                        matchBubbles.Add(temp);
-                        temp.state                                              = BubbleState.PaperplaneMatch;
-                        temp.effectTime                                         = offsetTime + times1[i - 1];
+                        nextMatchBubbles[0].Add(target);
+                        matchBubbles.Add(target);
+                        target.state                                            = BubbleState.PaperplaneMatch;
+                        target.effectTime                                       = offsetTime + times1[i - 1];
                     }
 
                     float timeOffset                                            = 0f;
@@ -2258,13 +2258,13 @@ public class TutorialPuzzleCtrl : MonoBehaviour
                     for(int j = tempX + 1; j < cnt; j++)
                     {
                         timeOffset                                              += 0.04f;
-                        temp                                                    = this.Get(new Point(j, tempY));
-                        if(temp != null && !IsWolf(temp.bubbleInfo.t))
+                        target                                                  = this.Get(new Point(j, tempY));
+                        if(target != null && !IsWolf(target.bubbleInfo.t))
                         {
-                            nextMatchBubbles[0].Add(temp);
-                            matchBubbles.Add(temp);
-                            temp.state                                          = BubbleState.PaperplaneMatch;
-                            temp.effectTime                                     = offsetTime + timeOffset + times1[i - 1];
+                            nextMatchBubbles[0].Add(target);
+                            matchBubbles.Add(target);
+                            target.state                                        = BubbleState.PaperplaneMatch;
+                            target.effectTime                                   = offsetTime + timeOffset + times1[i - 1];
                         }
                     }
 
@@ -2272,13 +2272,13 @@ public class TutorialPuzzleCtrl : MonoBehaviour
                     for(int j = tempX - 1; j >= 0; j--)
                     {
                         timeOffset                                              += 0.04f;
-                        temp                                                    = this.Get(new Point(j, tempY));
-                        if(temp != null && !IsWolf(temp.bubbleInfo.t))
+                        target                                                  = this.Get(new Point(j, tempY));
+                        if(target != null && !IsWolf(target.bubbleInfo.t))
                         {
-                            nextMatchBubbles[0].Add(temp);
-                            matchBubbles.Add(temp);
-                            temp.state                                          = BubbleState.PaperplaneMatch;
-                            temp.effectTime                                     = offsetTime + timeOffset + times1[i - 1];
+                            nextMatchBubbles[0].Add(target);
+                            matchBubbles.Add(target);
+                            target.state                                        = BubbleState.PaperplaneMatch;
+                            target.effectTime                                   = offsetTime + timeOffset + times1[i - 1];
                         }
                     }
                 }
@@ -2322,25 +2322,25 @@ public class TutorialPuzzleCtrl : MonoBehaviour
 
                 for(int i = 0, cnt = points.Count; i < cnt; i++)
                 {
-                    temp                                                        = Get(points[i]);
-                    if(temp != null && !IsWolf(temp.bubbleInfo.t))
+                    target                                                      = Get(points[i]);
+                    if(target != null && !IsWolf(target.bubbleInfo.t))
                     {
-                        matchBubbles.Add(temp);
-                        nextMatchBubbles[0].Add(temp);
-                        temp.state                                              = BubbleState.FairyMatch;
-                        temp.effectTime                                         = offsetTime + times2[i];
+                        matchBubbles.Add(target);
+                        nextMatchBubbles[0].Add(target);
+                        target.state                                            = BubbleState.FairyMatch;
+                        target.effectTime                                       = offsetTime + times2[i];
                     }
                 }
 
                 for(int i = 0, cnt = points2.Count; i < cnt; i++)
                 {
-                    temp                                                        = Get(points2[i]);
-                    if(temp != null && !IsWolf(temp.bubbleInfo.t))
+                    target                                                      = Get(points2[i]);
+                    if(target != null && !IsWolf(target.bubbleInfo.t))
                     {
-                        matchBubbles.Add(temp);
-                        nextMatchBubbles[0].Add(temp);
-                        temp.state                                              = BubbleState.FairyMatch;
-                        temp.effectTime                                         = offsetTime + times2[7];
+                        matchBubbles.Add(target);
+                        nextMatchBubbles[0].Add(target);
+                        target.state                                            = BubbleState.FairyMatch;
+                        target.effectTime                                       = offsetTime + times2[7];
                     }
                 }
 
@@ -2356,13 +2356,13 @@ public class TutorialPuzzleCtrl : MonoBehaviour
                 List<Point> beamPoints                                          = GetBubbleBeamArea();
                 for(int i = 0, cnt = beamPoints.Count; i < cnt; i++)
                 {
-                    temp                                                        = Get(beamPoints[i]);
-                    if(temp != null && !IsWolf(temp.bubbleInfo.t))
+                    target                                                      = Get(beamPoints[i]);
+                    if(target != null && !IsWolf(target.bubbleInfo.t))
                     {
-                        matchBubbles.Add(temp);
-                        nextMatchBubbles[0].Add(temp);
-                        temp.state                                              = BubbleState.BubbleBeamMatch;
-                        temp.effectTime                                         = offsetTime;
+                        matchBubbles.Add(target);
+                        nextMatchBubbles[0].Add(target);
+                        target.state                                            = BubbleState.BubbleBeamMatch;
+                        target.effectTime                                       = offsetTime;
                     }
                 }
                 break;
@@ -2392,13 +2392,13 @@ public class TutorialPuzzleCtrl : MonoBehaviour
 
                 for(int i = 0, cnt = lineBursterPoints.Count; i < cnt; i++)
                 {
-                    temp                                                        = Get(lineBursterPoints[i]);
-                    if(temp != null && !IsWolf(temp.bubbleInfo.t))
+                    target                                                      = Get(lineBursterPoints[i]);
+                    if(target != null && !IsWolf(target.bubbleInfo.t))
                     {
-                        nextMatchBubbles[0].Add(temp);
-                        matchBubbles.Add(temp);
-                        temp.state                                              = BubbleState.LineBursterMatch;
-                        temp.effectTime                                         = offsetTime;
+                        nextMatchBubbles[0].Add(target);
+                        matchBubbles.Add(target);
+                        target.state                                            = BubbleState.LineBursterMatch;
+                        target.effectTime                                       = offsetTime;
                     }
                 }
                 break;
@@ -2411,13 +2411,13 @@ public class TutorialPuzzleCtrl : MonoBehaviour
 
                 for(int i = 0; i < width; i++)
                 {
-                    temp                                                        = Get(new Point(i, bubble.bubbleInfo.y));
-                    if(temp != null && !IsWolf(temp.bubbleInfo.t))
+                    target                                                      = Get(new Point(i, bubble.bubbleInfo.y));
+                    if(target != null && !IsWolf(target.bubbleInfo.t))
                     {
-                        nextMatchBubbles[0].Add(temp);
-                        matchBubbles.Add(temp);
-                        temp.state                                              = BubbleState.WaterStreamMatch;
-                        temp.effectTime                                         = offsetTime;
+                        nextMatchBubbles[0].Add(target);
+                        matchBubbles.Add(target);
+                        target.state                                            = BubbleState.WaterStreamMatch;
+                        target.effectTime                                       = offsetTime;
                     }
                 }
                 break;
@@ -2434,13 +2434,13 @@ public class TutorialPuzzleCtrl : MonoBehaviour
                 twinklePoints.Add(new Point(bubble.bubbleInfo.x, bubble.bubbleInfo.y - 2));
                 for(int i = 0; i < twinklePoints.Count; i++)
                 {
-                    temp                                                        = Get(twinklePoints[i]);
-                    if(temp != null && !IsWolf(temp.bubbleInfo.t))
+                    target                                                      = Get(twinklePoints[i]);
+                    if(target != null && !IsWolf(target.bubbleInfo.t))
                     {
-                        matchBubbles.Add(temp);
-                        nextMatchBubbles[0].Add(temp);
-                        temp.state                                              = BubbleState.TwinkleBombMatch;
-                        temp.effectTime                                         = offsetTime;
+                        matchBubbles.Add(target);
+                        nextMatchBubbles[0].Add(target);
+                        target.state                                            = BubbleState.TwinkleBombMatch;
+                        target.effectTime                                       = offsetTime;
                     }
                 }
                 break;
@@ -2453,13 +2453,13 @@ public class TutorialPuzzleCtrl : MonoBehaviour
                 List<Point> magicPoints                                         = Coordinate.GetNeighbor2Points(new Point(bubble.bubbleInfo.x, bubble.bubbleInfo.y), 1);
                 for(int i = 0; i < magicPoints.Count; i++)
                 {
-                    temp                                                        = Get(magicPoints[i]);
-                    if(temp != null && !IsWolf(temp.bubbleInfo.t))
+                    target                                                      = Get(magicPoints[i]);
+                    if(target != null && !IsWolf(target.bubbleInfo.t))
                     {
-                        matchBubbles.Add(temp);
-                        nextMatchBubbles[0].Add(temp);
-                        temp.state                                              = BubbleState.MagicMatch;
-                        temp.effectTime                                         = offsetTime;
+                        matchBubbles.Add(target);
+                        nextMatchBubbles[0].Add(target);
+                        target.state                                            = BubbleState.MagicMatch;
+                        target.effectTime                                       = offsetTime;
                     }
                 }
                 break;
@@ -2495,8 +2495,8 @@ public class TutorialPuzzleCtrl : MonoBehaviour
                 // the one before it.
                 for(int x = bubble.bubbleInfo.x - 1; x >= 0; x--)
                 {
-                    temp                                                        = Get(new Point(x, bubble.bubbleInfo.y));
-                    this.SetArrowMatchBubble(temp, ref nextMatchBubbles, ref matchBubbles, offsetTime);
+                    target                                                      = Get(new Point(x, bubble.bubbleInfo.y));
+                    this.SetArrowMatchBubble(target, ref nextMatchBubbles, ref matchBubbles, offsetTime);
                     offsetTime                                                  += 0.05f;
                 }
                 break;
@@ -2517,8 +2517,8 @@ public class TutorialPuzzleCtrl : MonoBehaviour
                     {
                         x1                                                      -= 1;
                     }
-                    temp                                                        = Get(new Point(x1, y1));
-                    this.SetArrowMatchBubble(temp, ref nextMatchBubbles, ref matchBubbles, offsetTime);
+                    target                                                      = Get(new Point(x1, y1));
+                    this.SetArrowMatchBubble(target, ref nextMatchBubbles, ref matchBubbles, offsetTime);
                     offsetTime                                                  += 0.05f;
                     y1--;
                 }
@@ -2539,8 +2539,8 @@ public class TutorialPuzzleCtrl : MonoBehaviour
                     {
                         x3                                                      += 1;
                     }
-                    temp                                                        = Get(new Point(x3, y3));
-                    this.SetArrowMatchBubble(temp, ref nextMatchBubbles, ref matchBubbles, offsetTime);
+                    target                                                      = Get(new Point(x3, y3));
+                    this.SetArrowMatchBubble(target, ref nextMatchBubbles, ref matchBubbles, offsetTime);
                     offsetTime                                                  += 0.05f;
                     y3--;
                 }
@@ -2553,8 +2553,8 @@ public class TutorialPuzzleCtrl : MonoBehaviour
                 nextMatchBubbles[0].Add(bubble);
                 for(int x = bubble.bubbleInfo.x + 1; x < width; x++)
                 {
-                    temp                                                        = Get(new Point(x, bubble.bubbleInfo.y));
-                    this.SetArrowMatchBubble(temp, ref nextMatchBubbles, ref matchBubbles, offsetTime);
+                    target                                                      = Get(new Point(x, bubble.bubbleInfo.y));
+                    this.SetArrowMatchBubble(target, ref nextMatchBubbles, ref matchBubbles, offsetTime);
                     offsetTime                                                  += 0.05f;
                 }
                 break;
