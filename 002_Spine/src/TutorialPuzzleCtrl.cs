@@ -1169,8 +1169,8 @@ public class TutorialPuzzleCtrl : MonoBehaviour
     private void MouseTouch()
     {
         Vector3 touchPos                        = hand.transform.position;
-        Vector3 focePos                         = this.shooter.transform.position;
-        this.SetShooterDirection(touchPos, focePos);
+        Vector3 shooterPos                      = this.shooter.transform.position;
+        this.SetShooterDirection(touchPos, shooterPos);
         this.DirectionMove();
     }
 
@@ -1260,7 +1260,7 @@ public class TutorialPuzzleCtrl : MonoBehaviour
         {
             // The shot path is walked in steps of half a row height (0.45). Every step is recorded
             // both as a world position and as a clamped grid cell.
-            Vector3 direction               = position + ray * (sizeY * 0.5f);
+            Vector3 nextPosition            = position + ray * (sizeY * 0.5f);
             bool isEnd                      = false;
 
             // Reaching half a row below the top marker ends the flight, so a shot can always stick
@@ -1271,38 +1271,38 @@ public class TutorialPuzzleCtrl : MonoBehaviour
             }
             else
             {
-                Vector3 leftPosition        = Coordinate.GetIntersectPoint(position, direction, new Vector3(minX, -100f, 0f), new Vector3(minX, 200f, 0f));
-                Vector3 rightPosition       = Coordinate.GetIntersectPoint(position, direction, new Vector3(maxX, -100f, 0f), new Vector3(maxX, 200f, 0f));
+                Vector3 leftPosition        = Coordinate.GetIntersectPoint(position, nextPosition, new Vector3(minX, -100f, 0f), new Vector3(minX, 200f, 0f));
+                Vector3 rightPosition       = Coordinate.GetIntersectPoint(position, nextPosition, new Vector3(maxX, -100f, 0f), new Vector3(maxX, 200f, 0f));
     
                 // left
                 if(position != leftPosition && leftPosition != Vector3.zero)
                 {
-                    if(this.IsCollidingBubble(position, direction))
+                    if(this.IsCollidingBubble(position, nextPosition))
                     {
                         isEnd                       = true;
                     }
-                    direction                       = leftPosition;
+                    nextPosition                    = leftPosition;
                     // Both walls are vertical, so the reflection flips only the x part of the ray.
                     ray                             = Vector3.Reflect(ray, new Vector3(1f, 0f).normalized);
                 }
                 // right
                 else if(position != rightPosition && rightPosition != Vector3.zero)
                 {
-                    if(this.IsCollidingBubble(position, direction))
+                    if(this.IsCollidingBubble(position, nextPosition))
                     {
                         isEnd                       = true;
                     }
-                    direction                       = rightPosition;
+                    nextPosition                    = rightPosition;
                     ray                             = Vector3.Reflect(ray, new Vector3(1f, 0f).normalized);
                 }
 
-                if(this.IsCollidingBubble(position, direction))
+                if(this.IsCollidingBubble(position, nextPosition))
                 {
                     isEnd                           = true;
                 }
             }
 
-            position            = direction;
+            position            = nextPosition;
             position.z          = finalZ;
             Point point         = this.WorldToPuzzle(board.transform.InverseTransformPoint(position));
             if(point.x < 0)                         point.x         = 0;
@@ -1346,8 +1346,8 @@ public class TutorialPuzzleCtrl : MonoBehaviour
     {
         // Only the midpoint of the segment is tested. A step this short (half a row) cannot skip
         // over a whole cell.
-        Vector3 directionPosition                       = (startPos + endPos) * 0.5f;
-        Point p                                         = this.WorldToPuzzle(board.transform.InverseTransformPoint(directionPosition));
+        Vector3 midPosition                             = (startPos + endPos) * 0.5f;
+        Point p                                         = this.WorldToPuzzle(board.transform.InverseTransformPoint(midPosition));
         if(this.Get(p) != null)
         {
             return true;
@@ -1437,7 +1437,7 @@ public class TutorialPuzzleCtrl : MonoBehaviour
         direction                               *= 2f / 3f;
         Vector3 startPosition                   = this.shooter.gameObject.transform.position + direction * this.offset + (Vector3.forward * 0.5f);
         bool reflect                            = false;
-        bool bottomReach                        = false;
+        bool topReached                         = false;
 
         float interval                          = 1f;
         int i                                   = 0;
@@ -1450,7 +1450,7 @@ public class TutorialPuzzleCtrl : MonoBehaviour
             // The dots stop once they pass half a row below the top marker.
             if(this.top.position.y - sizeY * 0.5f < endPosition.y)
             {
-                bottomReach                     = true;
+                topReached                      = true;
             }
             else
             {
@@ -1496,7 +1496,7 @@ public class TutorialPuzzleCtrl : MonoBehaviour
                 }
             }
 
-            if(this.IsCollidingBubble(startPosition, endPosition) || bottomReach)
+            if(this.IsCollidingBubble(startPosition, endPosition) || topReached)
             {
                 break;
             }
@@ -1721,7 +1721,7 @@ public class TutorialPuzzleCtrl : MonoBehaviour
 
         for(int i = 0, cnt = nextMatchBubbles.Count; i < cnt; i++)
         {
-            List<BubbleHandler> temp                                        = new List<BubbleHandler>();
+            List<BubbleHandler> whiteBubbles                                = new List<BubbleHandler>();
             for(int j = 0, cnt2 = nextMatchBubbles[i].Count; j < cnt2; j++)
             {
                 // matchBubbles is shared across every recursive CoMatch in one chain, so a bubble
@@ -1900,7 +1900,7 @@ public class TutorialPuzzleCtrl : MonoBehaviour
                         if(hitBubble.bubbleInfo.t == (int)Data.BUBBLE_TYPE.normal)
                         {
                             nextMatchBubbles[i][j].state                    = BubbleState.White;
-                            temp.Add(nextMatchBubbles[i][j]);
+                            whiteBubbles.Add(nextMatchBubbles[i][j]);
                             isDestroy                                       = false;
                             this.SetWhiteBubble(nextMatchBubbles[i][j], hitBubble);
                         }
@@ -2026,11 +2026,11 @@ public class TutorialPuzzleCtrl : MonoBehaviour
         });
         // The whole flight takes 0.9 to 1.1 s. The icon grows to 3x in the first half and shrinks
         // back in the second.
-        float distance                      = UnityEngine.Random.Range(0.9f, 1.1f);
-        mySequence.Insert(0, HOTween.To(missionIcon.transform, distance / 2f, new TweenParms().Prop("localScale", bigSize)));
-        mySequence.Insert(distance / 2f, HOTween.To(missionIcon.transform, distance / 2f, new TweenParms().Prop("localScale", Vector3.one)));
+        float duration                      = UnityEngine.Random.Range(0.9f, 1.1f);
+        mySequence.Insert(0, HOTween.To(missionIcon.transform, duration / 2f, new TweenParms().Prop("localScale", bigSize)));
+        mySequence.Insert(duration / 2f, HOTween.To(missionIcon.transform, duration / 2f, new TweenParms().Prop("localScale", Vector3.one)));
         // 이속
-        mySequence.Insert(0, HOTween.To(missionIcon.transform, distance, posParms));
+        mySequence.Insert(0, HOTween.To(missionIcon.transform, duration, posParms));
         mySequence.Play();
     }
 
@@ -3326,7 +3326,7 @@ public class TutorialPuzzleCtrl : MonoBehaviour
             float time                              = paths.Count * 0.1f;
             if(paths.Count > 1)
             {
-                Sequence anitmation                 = new Sequence();
+                Sequence seq                        = new Sequence();
                 leadTheDove.SetMessengerBirdAnimation("ani_fly_messenger", true);   
                 Vector3 curPos                      = this.PuzzleToWorld(paths[paths.Count - 1]);
                 Vector3[] vectorPaths               = new Vector3[paths.Count - 1];
@@ -3370,11 +3370,11 @@ public class TutorialPuzzleCtrl : MonoBehaviour
                     
                     // Beyond360 lets the relative turn wrap past a full revolution instead of
                     // snapping back.
-                    anitmation.Insert(cnt * 0.1f, HOTween.To(leadTheDove.transform, 0.1f, new TweenParms().Prop("localRotation", new PlugQuaternion(new Vector3(0f, 0f, angle - curAngle), EaseType.Linear, true).Beyond360())));
+                    seq.Insert(cnt * 0.1f, HOTween.To(leadTheDove.transform, 0.1f, new TweenParms().Prop("localRotation", new PlugQuaternion(new Vector3(0f, 0f, angle - curAngle), EaseType.Linear, true).Beyond360())));
                     curPos                          = vectorPaths[cnt];
                     curAngle                        = angle;
                 }
-                anitmation.Play();
+                seq.Play();
 
                 TweenParms parms                    = new TweenParms().Prop("localPosition", new PlugVector3Path(vectorPaths, PathType.Curved)).Ease(EaseType.Linear);
                 HOTween.To(leadTheDove.transform, time, parms);
@@ -3574,7 +3574,7 @@ public class TutorialPuzzleCtrl : MonoBehaviour
 
     private bool IsColorType(int type)
     {
-        bool isMatch                    = false;
+        bool isColor                    = false;
         
         switch(type)
         {
@@ -3595,11 +3595,11 @@ public class TutorialPuzzleCtrl : MonoBehaviour
             case (int)Data.BUBBLE_TYPE.morph:
             case (int)Data.BUBBLE_TYPE.numBubble:
             case (int)Data.BUBBLE_TYPE.fly:
-                isMatch        = true;
+                isColor        = true;
                 break;
         }
 
-        return isMatch;
+        return isColor;
     }
 
     private bool IsSpikeBubble(int type)
@@ -3682,7 +3682,7 @@ public class TutorialPuzzleCtrl : MonoBehaviour
 
     private bool IsArrowType(int type)
     {
-        bool isMatch                    = false;
+        bool isArrow                    = false;
         
         switch(type)
         {
@@ -3690,11 +3690,11 @@ public class TutorialPuzzleCtrl : MonoBehaviour
             case (int)Data.BUBBLE_TYPE.arrow2:
             case (int)Data.BUBBLE_TYPE.arrow3:
             case (int)Data.BUBBLE_TYPE.arrow4:
-                isMatch        = true;
+                isArrow        = true;
                 break;
         }
 
-        return isMatch;
+        return isArrow;
     }
 
     #endregion
