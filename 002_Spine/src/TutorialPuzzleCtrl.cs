@@ -1148,9 +1148,7 @@ public class TutorialPuzzleCtrl : MonoBehaviour
 
     private void MouseTouchForTwinkleBomb()
     {
-        // focePos is read here but not used by this method.
         Vector3 touchPos                        = hand.transform.position;
-        Vector3 focePos                         = this.shooter.transform.position;
         // The hand position is converted straight to a cell. Negative values are clamped to 0, and
         // x is capped at 7 on even rows and 6 on odd rows.
         Point puzzlePoint                       = this.WorldToPuzzle(board.transform.InverseTransformPoint(touchPos));
@@ -3024,7 +3022,6 @@ public class TutorialPuzzleCtrl : MonoBehaviour
         }
         else if(sb.t == (int)Data.BUBBLE_TYPE.tornado)
         {
-            List<BubbleHandler> tornadoPoints       = new List<BubbleHandler>();
             List<Point> neighbors                   = Coordinate.GetNeighborPoints(point);
             List<List<BubbleHandler>> bubbles       = new List<List<BubbleHandler>>();
             for(int i = 0; i < neighbors.Count; i++)
