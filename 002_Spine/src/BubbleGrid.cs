@@ -128,7 +128,7 @@ public class BubbleGrid : MonoBehaviour
                 {
                     ++check;
                 }
-                else if (grid[y, x].bubbleInfo.t == 1000)
+                else if (grid[y, x].bubbleInfo.t == (int)BubbleType.Bird)
                 {
                     ++cnt;
                 }
@@ -151,7 +151,7 @@ public class BubbleGrid : MonoBehaviour
                 {
                     ++check;
                 }
-                else if (grid[y, x].bubbleInfo.t == 1200)
+                else if (grid[y, x].bubbleInfo.t == (int)BubbleType.Carrot)
                 {
                     ++cnt;
                 }
@@ -171,7 +171,7 @@ public class BubbleGrid : MonoBehaviour
 	    {
 		if (grid[y, x] == null)
 		    ++check;
-		else if (grid[y, x].bubbleInfo.t == 1100)
+		else if (grid[y, x].bubbleInfo.t == (int)BubbleType.Wolf)
 		    return grid[y, x];
 	    } // for y
 	    if (x >= lastCols && check == rows)
@@ -1049,7 +1049,7 @@ public class BubbleGrid : MonoBehaviour
         // Type 11 becomes a Normal bubble with two distinct colours packed as higher*10+lower. For
         // example, picks 3 and 7 give c = 73. This needs at least two entries in color, because
         // the second pick comes from the list after the first is removed.
-        if (temp.t == 11)
+        if (temp.t == (int)BubbleType.Duo)
         {
             List<int> temp2 = new List<int>(color);
             int nextColorIndex = temp2[UnityEngine.Random.Range(0, temp2.Count)];
