@@ -523,7 +523,7 @@ public class BubbleHandler : BMRecycler
         // The messenger bird's clear Animator stays off until the pleasure animation. Turning it
         // on earlier would play the clear motion during idle.
         if(spineAnimator == null) {
-            spineAnimator = Instantiate(messengerbirdAnimator) as SkeletonAnimation;
+            spineAnimator = Instantiate(messengerbirdAnimator);
         }
         messengerbirdClearAnimator = spineAnimator.GetComponent<Animator>();
         messengerbirdClearAnimator.enabled = false;
@@ -609,7 +609,7 @@ public class BubbleHandler : BMRecycler
         sprite.spriteName = _bubbleName[(BubbleType)bubbleInfo.t];
         sprite.gameObject.SetActive(true);
         if(spineAnimator == null) {
-            spineAnimator = Instantiate (wolfAnimator) as SkeletonAnimation;
+            spineAnimator = Instantiate (wolfAnimator);
         }
         spineAnimator.gameObject.SetActive(true);
         spineAnimator.transform.parent = this.transform;
@@ -1428,7 +1428,7 @@ public class BubbleHandler : BMRecycler
         scoreWidget.transform.position = this.transform.position + Vector3.back * 50;
         scoreWidget.SetData (dropScore + string.Empty);
 
-        ParticleSystem ghost = (ParticleSystem)UnityEngine.Object.Instantiate(ghostParticle);
+        ParticleSystem ghost = UnityEngine.Object.Instantiate(ghostParticle);
         ghost.transform.parent = parent.parent;
         ghost.transform.position = this.transform.position + Vector3.back * 5;
         yield return new WaitForEndOfFrame();
@@ -1635,7 +1635,7 @@ public class BubbleHandler : BMRecycler
 
     public void PlaySmoke()
     {
-		ParticleSystem ps = (ParticleSystem)UnityEngine.Object.Instantiate(smokeParticle);
+		ParticleSystem ps = UnityEngine.Object.Instantiate(smokeParticle);
         ps.transform.parent = this.transform;
         ps.transform.localPosition = Vector3.zero + Vector3.back * 5;
         ps.Play();

@@ -148,6 +148,6 @@ public class Coordinate
         if (t < 0.0 || t > 1.0 || s < 0.0 || s > 1.0) return Vector3.zero;
         if (_t == 0 && _s == 0) return Vector3.zero;
 
-		return new Vector3(AP1.x + t * (float)(AP2.x - AP1.x), AP1.y + t * (float)(AP2.y - AP1.y), 0);
+		return new Vector3(AP1.x + t * (AP2.x - AP1.x), AP1.y + t * (AP2.y - AP1.y), 0);
     }
 }
