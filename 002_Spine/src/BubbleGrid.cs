@@ -72,12 +72,12 @@ public class BubbleGrid : MonoBehaviour
         int cnt = 0;
         for (int x = 0; x < cols; x++)
         {
-            int check = 0;
+            int emptyCount = 0;
             for (int y = 0; y < rows; y++)
             {
                 if (grid[y, x] == null)
                 {
-                    ++check;
+                    ++emptyCount;
                 }
                 else
                 {
@@ -87,7 +87,7 @@ public class BubbleGrid : MonoBehaviour
             // Columns are scanned in line order. The scan stops at the first fully empty line at
             // or past lastCols, so empty lines before lastCols do not cut it short. The same rule
             // is used by the other line scans below.
-            if (x >= lastCols && check == rows) break;
+            if (x >= lastCols && emptyCount == rows) break;
         }
 
         return cnt;
@@ -98,19 +98,19 @@ public class BubbleGrid : MonoBehaviour
         int cnt = 0;
         for (int x = 0; x < cols; x++)
         {
-            int check = 0;
+            int emptyCount = 0;
             for (int y = 0; y < rows; y++)
             {
                 if (grid[y, x] == null)
                 {
-                    ++check;
+                    ++emptyCount;
                 }
                 else if (grid[y, x].bubbleInfo.t == 0 && grid[y, x].state == BubbleState.Stay)
                 {
                     ++cnt;
                 }
             }
-            if (x >= lastCols && check == rows) break;
+            if (x >= lastCols && emptyCount == rows) break;
         }
 
         return cnt;
@@ -121,19 +121,19 @@ public class BubbleGrid : MonoBehaviour
         int cnt = 0;
         for (int x = 0; x < cols; x++)
         {
-            int check = 0;
+            int emptyCount = 0;
             for (int y = 0; y < rows; y++)
             {
                 if (grid[y, x] == null)
                 {
-                    ++check;
+                    ++emptyCount;
                 }
                 else if (grid[y, x].bubbleInfo.t == (int)BubbleType.Bird)
                 {
                     ++cnt;
                 }
             }
-            if (x >= lastCols && check == rows) break;
+            if (x >= lastCols && emptyCount == rows) break;
         }
 
         return cnt;
@@ -144,19 +144,19 @@ public class BubbleGrid : MonoBehaviour
         int cnt = 0;
         for (int x = 0; x < cols; x++)
         {
-            int check = 0;
+            int emptyCount = 0;
             for (int y = 0; y < rows; y++)
             {
                 if (grid[y, x] == null)
                 {
-                    ++check;
+                    ++emptyCount;
                 }
                 else if (grid[y, x].bubbleInfo.t == (int)BubbleType.Carrot)
                 {
                     ++cnt;
                 }
             }
-            if (x >= lastCols && check == rows) break;
+            if (x >= lastCols && emptyCount == rows) break;
         }
 
         return cnt;
@@ -166,15 +166,15 @@ public class BubbleGrid : MonoBehaviour
     {
 	for (int x = 0; x < cols; x++)
 	{
-	    int check = 0;
+	    int emptyCount = 0;
 	    for (int y = 0; y < rows; y++)
 	    {
 		if (grid[y, x] == null)
-		    ++check;
+		    ++emptyCount;
 		else if (grid[y, x].bubbleInfo.t == (int)BubbleType.Wolf)
 		    return grid[y, x];
 	    } // for y
-	    if (x >= lastCols && check == rows)
+	    if (x >= lastCols && emptyCount == rows)
 		break;
 	} // for x
 
@@ -686,12 +686,12 @@ public class BubbleGrid : MonoBehaviour
 
         for (int x = 0; x < cols; ++x)
         {
-            int check = 0;
+            int emptyCount = 0;
             for (int y = 0; y < rows; ++y)
             {
                 if (grid[y, x] == null)
                 {
-                    ++check;
+                    ++emptyCount;
                 }
                 else
                 {
@@ -699,7 +699,7 @@ public class BubbleGrid : MonoBehaviour
                 }
             }
 
-            if (x >= lastCols && check == rows) break;
+            if (x >= lastCols && emptyCount == rows) break;
         }
 
         return list;
@@ -833,12 +833,12 @@ public class BubbleGrid : MonoBehaviour
         int highY = 0;
         for (int x = 0; x < cols; ++x)
         {
-            int check = 0;
+            int emptyCount = 0;
             for (int y = 0; y < rows; ++y)
             {
                 if (grid[y, x] == null)
                 {
-                    ++check;
+                    ++emptyCount;
                 }
                 else if (x >= highY)
                 {
@@ -847,7 +847,7 @@ public class BubbleGrid : MonoBehaviour
 
             }
 
-            if (x >= lastCols && check == rows) break;
+            if (x >= lastCols && emptyCount == rows) break;
         }
         return highY;
     }
