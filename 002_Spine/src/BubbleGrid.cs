@@ -208,20 +208,20 @@ public class BubbleGrid : MonoBehaviour
             tp.x = x;
             if (grid[x, curY] == null && !checkedPointsUp.Contains(tp))
             {
-                Node resultNode2 = new Node();
-                resultNode2.p = tp;
-                resultNode2.parent = node;
+                Node upNode = new Node();
+                upNode.p = tp;
+                upNode.parent = node;
                 // next holds the nodes passed earlier in the same sweep, so the path can walk
                 // sideways along a line before moving on.
-                resultNode2.next = new List<Node>(parent);
-                movableNode.Add(resultNode2);
+                upNode.next = new List<Node>(parent);
+                movableNode.Add(upNode);
                 checkedPointsUp.Add(tp);
-                parent.Add(resultNode2);
+                parent.Add(upNode);
 
                 // resultNode follows the smallest line index reached so far, which is the highest
                 // point the dove can get to.
                 if (resultNode.p.y > curY)
-                    resultNode = resultNode2;
+                    resultNode = upNode;
             }
             else
             {
@@ -239,16 +239,16 @@ public class BubbleGrid : MonoBehaviour
             tp.x = x;
             if (grid[x, curY] == null && !checkedPointsUp.Contains(tp))
             {
-                Node resultNode2 = new Node();
-                resultNode2.p = tp;
-                resultNode2.parent = node;
-                resultNode2.next = new List<Node>(parent);
-                movableNode.Add(resultNode2);
+                Node upNode = new Node();
+                upNode.p = tp;
+                upNode.parent = node;
+                upNode.next = new List<Node>(parent);
+                movableNode.Add(upNode);
                 checkedPointsUp.Add(tp);
-                parent.Add(resultNode2);
+                parent.Add(upNode);
 
                 if (resultNode.p.y > curY)
-                    resultNode = resultNode2;
+                    resultNode = upNode;
             }
             else
             {
@@ -489,37 +489,37 @@ public class BubbleGrid : MonoBehaviour
         // Stored, so the next search starts where this path ends.
         dovePoint = resultNode.p;
 
-        Node tempNode = null;
+        Node prevNode = null;
         // Walks from the result back to the start through parent links. When the line index grows
         // compared with the node before, the node is written before its sideways steps. Otherwise
         // the sideways steps in next are written first, newest first.
-        for (Node temp = resultNode; temp != null; temp = temp.parent)
+        for (Node node = resultNode; node != null; node = node.parent)
         {
             //중복을 허용하지 않고 경로를 탐색.
-            if (temp.parent != null)
+            if (node.parent != null)
             {
-                if (tempNode == null || tempNode.p.y < temp.p.y)
+                if (prevNode == null || prevNode.p.y < node.p.y)
                 {
-                    dovePathList.Add(temp.p);
-                    for (int x = temp.next.Count - 1; x >= 0; --x)
+                    dovePathList.Add(node.p);
+                    for (int x = node.next.Count - 1; x >= 0; --x)
                     {
-                        dovePathList.Add(temp.next[x].p);
+                        dovePathList.Add(node.next[x].p);
                     }
                 }
                 else
                 {
-                    for (int x = temp.next.Count - 1; x >= 0; --x)
+                    for (int x = node.next.Count - 1; x >= 0; --x)
                     {
-                        dovePathList.Add(temp.next[x].p);
+                        dovePathList.Add(node.next[x].p);
                     }
-                    dovePathList.Add(temp.p);
+                    dovePathList.Add(node.p);
                 }
             }
             else
             {
-                dovePathList.Add(temp.p);
+                dovePathList.Add(node.p);
             }
-            tempNode = temp;
+            prevNode = node;
         }
 
         return dovePathList;
