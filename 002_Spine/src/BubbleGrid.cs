@@ -1032,44 +1032,44 @@ public class BubbleGrid : MonoBehaviour
         Vector3 position = Coordinate.PuzzleToWorld(bubble.x, bubble.y);
         position.z = 0;
 
-        Data.Bubble temp = new Data.Bubble();
-        temp.x = bubble.x;
-        temp.y = bubble.y;
-        temp.c = bubble.c;
+        Data.Bubble bubbleInfo = new Data.Bubble();
+        bubbleInfo.x = bubble.x;
+        bubbleInfo.y = bubble.y;
+        bubbleInfo.c = bubble.c;
         // lastCols is kept one past the highest line index placed so far. For example, a bubble on
         // line 14 makes it at least 15.
         if (bubble.y + 1 > lastCols)
             lastCols = bubble.y + 1;
 
         if (isEvent)
-            temp.t = (int)BubbleType.EventTypeNormal;
+            bubbleInfo.t = (int)BubbleType.EventTypeNormal;
         else
-            temp.t = bubble.t;
+            bubbleInfo.t = bubble.t;
 
         // Type 11 becomes a Normal bubble with two distinct colours packed as higher*10+lower. For
         // example, picks 3 and 7 give c = 73. This needs at least two entries in color, because
         // the second pick comes from the list after the first is removed.
-        if (temp.t == (int)BubbleType.Duo)
+        if (bubbleInfo.t == (int)BubbleType.Duo)
         {
-            List<int> temp2 = new List<int>(color);
-            int nextColorIndex = temp2[UnityEngine.Random.Range(0, temp2.Count)];
-            temp2.Remove(nextColorIndex);
-            int inDivisibleColorIndex = temp2[UnityEngine.Random.Range(0, temp2.Count)];
+            List<int> colors = new List<int>(color);
+            int firstColorIndex = colors[UnityEngine.Random.Range(0, colors.Count)];
+            colors.Remove(firstColorIndex);
+            int secondColorIndex = colors[UnityEngine.Random.Range(0, colors.Count)];
 
-            if (nextColorIndex > inDivisibleColorIndex)
+            if (firstColorIndex > secondColorIndex)
             {
-                temp.c = nextColorIndex * 10 + inDivisibleColorIndex;
+                bubbleInfo.c = firstColorIndex * 10 + secondColorIndex;
             }
             else
             {
-                temp.c = inDivisibleColorIndex * 10 + nextColorIndex;
+                bubbleInfo.c = secondColorIndex * 10 + firstColorIndex;
             }
 
-            temp.t = (int)BubbleType.Normal;
+            bubbleInfo.t = (int)BubbleType.Normal;
         }
-        else if (temp.t == (int)BubbleType.Rainbow || temp.c == 99)
+        else if (bubbleInfo.t == (int)BubbleType.Rainbow || bubbleInfo.c == 99)
         {
-            temp.c = color[UnityEngine.Random.Range(0, color.Length)];
+            bubbleInfo.c = color[UnityEngine.Random.Range(0, color.Length)];
         }
 
         BubbleHandler bubbleHandler = BMPool.GetItem<BubbleHandler>("Bubble", transform);
@@ -1077,21 +1077,21 @@ public class BubbleGrid : MonoBehaviour
 
         // Wolf is pushed 0.2 toward the camera so it draws in front of its neighbours. Ice is
         // recorded in initIces for the later ice queries.
-        if (temp.t == (int)BubbleType.Wolf)
+        if (bubbleInfo.t == (int)BubbleType.Wolf)
             bubbleHandler.transform.localPosition += Vector3.back * 0.2f;
-        else if (temp.t == (int)BubbleType.Ice)
+        else if (bubbleInfo.t == (int)BubbleType.Ice)
             initIces.Add(bubbleHandler);
 
         //Create로 생성된 버블만(맵상에 고정된 버블) 이름에 [x,y]를 부여.
-        bubbleHandler.name = "bubble[" + temp.x + "," + temp.y + "]";
+        bubbleHandler.name = "bubble[" + bubbleInfo.x + "," + bubbleInfo.y + "]";
 
         // The bubble is placed in the Stay state.
-        bubbleHandler.SetData(temp, BubbleState.Stay);
+        bubbleHandler.SetData(bubbleInfo, BubbleState.Stay);
 
         bubbleHandler.transform.localScale = Vector3.one * Coordinate.sizeX;
 
         // The bubble goes into the cell given by the source data, while the handler holds the copy
-        // in temp. For type 11 and Rainbow, the two colours differ.
+        // in bubbleInfo. For type 11 and Rainbow, the two colours differ.
         grid[bubble.x, bubble.y] = bubbleHandler;
     }
 
