@@ -741,7 +741,7 @@ public class BubbleGrid : MonoBehaviour
         int x = high;
 
         int limit;
-        Point temp = new Point();
+        Point point = new Point();
         // Looks at empty or non-Stay cells that touch a Stay bubble. It goes from the highest line
         // back through at most 11 lines, and never to line 0.
         for (; x > 0 && x > high - 11; x--)
@@ -754,9 +754,9 @@ public class BubbleGrid : MonoBehaviour
                 {
                     if (GetNeighborBubblesByState(y, x, BubbleState.Stay).Count > 0)        // 연결된 버블이 있으면
                     {
-                        temp.x = y;
-                        temp.y = x;
-                        resultList.Add(temp);
+                        point.x = y;
+                        point.y = x;
+                        resultList.Add(point);
                     }
                 }
             }
@@ -777,9 +777,9 @@ public class BubbleGrid : MonoBehaviour
                     {
                         if (GetNeighborBubblesByState(y, x, BubbleState.Stay).Count > 0)        // 연결된 버블이 있으면
                         {
-                            temp.x = y;
-                            temp.y = x;
-                            resultList.Add(temp);
+                            point.x = y;
+                            point.y = x;
+                            resultList.Add(point);
                         }
                     }
                 }
@@ -942,13 +942,13 @@ public class BubbleGrid : MonoBehaviour
             var neighborPoint = Coordinate.GetNeighborPoints(new Point(checkPoint[i].bubbleInfo.x, checkPoint[i].bubbleInfo.y));
             for (int j = 0; j < neighborPoint.Count; ++j)
             {
-                var temp = Get(neighborPoint[j]);
-                if (temp != null)
+                var neighbor = Get(neighborPoint[j]);
+                if (neighbor != null)
                 {
-                    if (temp.state == BubbleState.Unlink)
+                    if (neighbor.state == BubbleState.Unlink)
                     {
-                        temp.state = BubbleState.Link;
-                        checkPoint.Add(temp);
+                        neighbor.state = BubbleState.Link;
+                        checkPoint.Add(neighbor);
                     }
                 }
             }
@@ -1007,16 +1007,16 @@ public class BubbleGrid : MonoBehaviour
             if (initIces[i] != null)
             {
                 var list = GetNeighborBubbles(initIces[i]);
-                bool isUnlink = false;
+                bool hasStayNeighbor = false;
                 for (int j = 0; j < list.Count; ++j)
                 {
                     if (list[j].state == BubbleState.Stay)
                     {
-                        isUnlink = true;
+                        hasStayNeighbor = true;
                         break;
                     }
                 }
-                if (!isUnlink)
+                if (!hasStayNeighbor)
                 {
                     unlinkedIces.Add(initIces[i]);
                 }
@@ -1469,19 +1469,19 @@ public class BubbleGrid : MonoBehaviour
         Vector3 middlePos = (startPos + endPos) * 0.5f;
         Point puzzlePos = Coordinate.WorldToPuzzle(transform.InverseTransformPoint(middlePos));
 
-        float dis = Coordinate.sizeX * collisionRate;
+        float hitDistance = Coordinate.sizeX * collisionRate;
 
-        BubbleHandler temp;
+        BubbleHandler bubble;
         var neighborList = Coordinate.GetNeighborPoints(puzzlePos);
         neighborList.Add(puzzlePos);
 
         for (int i = 0, imax = neighborList.Count; i < imax; ++i)
         {
-            temp = Get(neighborList[i]);
-            if (temp != null && temp.bubbleInfo.t != (int)BubbleType.GhostBubble)
+            bubble = Get(neighborList[i]);
+            if (bubble != null && bubble.bubbleInfo.t != (int)BubbleType.GhostBubble)
             {
                 float distance = Coordinate.GetDistancePointToLine(transform.position + Coordinate.PuzzleToWorld(neighborList[i]), startPos, endPos);
-                if (distance <= dis)
+                if (distance <= hitDistance)
                 {
                     return true;
                 }
