@@ -155,9 +155,9 @@ public class BubbleHandler : BMRecycler
         DoDataExchange();
 
         if (_state == BubbleState.Stone) {
-            StoneCrashHandler _stone = BMPool.GetItem<StoneCrashHandler>("StoneCrash", parent.transform);
-            _stone.transform.position = this.transform.position + Vector3.back * 5;
-            _stone.Play();
+            StoneCrashHandler stone = BMPool.GetItem<StoneCrashHandler>("StoneCrash", parent.transform);
+            stone.transform.position = this.transform.position + Vector3.back * 5;
+            stone.Play();
 			BMSoundHelper.Play("30_1_blocker stone");
         }
         else if(_state == BubbleState.Ice ) { 
@@ -935,11 +935,11 @@ public class BubbleHandler : BMRecycler
     private void EndWolf(Spine.AnimationState state, int trackIndex, int loopCount)
     {
         spineAnimator.state.ClearTracks();
-        int animationIndex = Coordinate.PC.currentLevel.clearCondition.wolfLife;
+        int startWolfLife = Coordinate.PC.currentLevel.clearCondition.wolfLife;
         // With 20% or less of the level's starting life left, the wolf loops its attack pose.
         // Example: starting life 10 loops "atk" once WolfLife is 2 or lower, and otherwise it
         // returns to "idle".
-        if(Coordinate.PC.WolfLife <= animationIndex * 0.2f) {
+        if(Coordinate.PC.WolfLife <= startWolfLife * 0.2f) {
             spineAnimator.state.SetAnimation(0, "atk", true);
         }
         else {
