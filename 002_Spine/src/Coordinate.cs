@@ -12,10 +12,10 @@ public class Coordinate
 
     public static Point IndexToPuzzle(int index)
     {
-        Point temppos;
-        temppos.x = index % Coordinate.width;
-        temppos.y = index / Coordinate.width;
-        return temppos;
+        Point point;
+        point.x = index % Coordinate.width;
+        point.y = index / Coordinate.width;
+        return point;
     }
 
     public static int PuzzleToIndex(int x, int y)
@@ -31,14 +31,14 @@ public class Coordinate
     //월드 좌표를 퍼즐판의 인덱스값으로 변환한다.
     public static Point WorldToPuzzle(Vector3 position)
     {
-		Point temppos = new Point();
-        temppos.y = -(int)Mathf.Round(position.y / sizeY);
+		Point point = new Point();
+        point.y = -(int)Mathf.Round(position.y / sizeY);
 		
-        if (temppos.y % 2 == 0)
-			temppos.x = (int)Mathf.Round(position.x / sizeX + width / 2.0f - 0.5f);
+        if (point.y % 2 == 0)
+			point.x = (int)Mathf.Round(position.x / sizeX + width / 2.0f - 0.5f);
         else
-			temppos.x = (int)Mathf.Round((position.x - (sizeX / 2.0f)) / sizeX + width / 2.0f - 0.5f);
-        return temppos;
+			point.x = (int)Mathf.Round((position.x - (sizeX / 2.0f)) / sizeX + width / 2.0f - 0.5f);
+        return point;
     }
 
 	public static Vector3 PuzzleToWorld(Point point)
