@@ -202,7 +202,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         // A hex row is 0.866 of a cell tall and the board is taken as 16 rows here. If that is
         // taller than the screen minus 4 units, the cell size is fitted to the height instead of
         // the width.
-        if (cellSize * 0.866f * 16 > (size.y - 4))
+        if (cellSize * 0.866f * Coordinate.height > (size.y - 4))
         { // 게임 높이가 (스크린 높이 - 베너 높이) 보다 길이 cellsize 를 재계산
             // Example: with a height of 16 rows and a screen height of 18, the cell is
             // (18-4)/(0.866*16), about 1.01.
@@ -592,9 +592,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 
         Scene.QueuePopup("MoreBubblesPopup", null, isOk =>
         {
-            var ok = (bool)isOk;
-
-            if (ok)
+            if ((bool)isOk)
             {
                 this.Continue(5);
             }
@@ -891,7 +889,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
     void OnFail()
     {
         BMSoundHelper.StopBGMAll();
-        Scene.QueuePopup("ContinuePopup", puzzleCtrl.adsCount, (Action<object>)(result =>
+        Scene.QueuePopup("ContinuePopup", puzzleCtrl.adsCount, result =>
         {
             ContinuePopupHandler.CONTINUEPOPUP_RESULT contResult = (ContinuePopupHandler.CONTINUEPOPUP_RESULT)result;
 
@@ -915,7 +913,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
                     this.Continue(5);
                 }
             }
-        }));
+        });
     }
 
     void Continue(int addMoveCount)
@@ -938,7 +936,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         BMSoundHelper.Play("60_common fail");
         // Blocks the exit popup on app resume while the fail popup is shown.
         isVaildOpenExitPopup = false;
-        Scene.QueuePopup("FailPopup", this.currentlevel, (Action<object>)(isRePlay =>
+        Scene.QueuePopup("FailPopup", this.currentlevel, isRePlay =>
         {
             DwattEnd(false);
 
@@ -958,7 +956,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
                     Scene.ChangeUnityScene("WorldMapScene1", "WorldMapScene", data, "Loading");
                 }
             }
-        }));
+        });
     }
 
     void RePlay()
