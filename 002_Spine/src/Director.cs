@@ -246,8 +246,8 @@ public class Director : MonoBehaviour
 	}
 
 	public static void PostProcessForDataSet() { 
-		bool ab = JsonDB.GetPostfix().Equals( "B" );
-		TutorialInfo.SetTutorialData( ab );
+		bool isDataSetB = JsonDB.GetPostfix().Equals( "B" );
+		TutorialInfo.SetTutorialData( isDataSetB );
 	}
 
 	/// <summary>
@@ -270,14 +270,14 @@ public class Director : MonoBehaviour
 	/// </summary>
 	public static void SetCurrentLevel() {
 		SetCurrentPackage ();
-		int testValue = 0;
+		int lastUnlockedNum = 0;
 		for (int i = 0; i < JsonDB.Data.currentPackage.levels.Length; i ++) {
 			if (JsonDB.Data.currentPackage.levels [i].record.locked == false) {
-				testValue = JsonDB.Data.currentPackage.levels [i].num;
+				lastUnlockedNum = JsonDB.Data.currentPackage.levels [i].num;
 			}
 		}
 
-		JsonDB.Data.currentLevel = JsonDB.Data.currentPackage.levels [testValue];
+		JsonDB.Data.currentLevel = JsonDB.Data.currentPackage.levels [lastUnlockedNum];
 
 		Debugger.Assert (JsonDB.Data.currentLevel != null);
 	}
