@@ -123,22 +123,22 @@ public class MainSceneHandler : MonoBehaviour, IGameScene, IHandlerBase {
 			int index = www.text.IndexOf ("Current Version");
 			if (index < 0)
 				yield break;
-			string _cmp = www.text.Substring (index, Mathf.Min (100, www.text.Length - index));
+			string versionText = www.text.Substring (index, Mathf.Min (100, www.text.Length - index));
 
 			// The markup markers become separators, so the version text ends up in element 1 of
 			// the comma split.
-			_cmp = _cmp.Replace ("<div>", ",");
-			_cmp = _cmp.Replace ("</span>", ".");
+			versionText = versionText.Replace ("<div>", ",");
+			versionText = versionText.Replace ("</span>", ".");
 			
-			string[] data = _cmp.Split (',');
+			string[] data = versionText.Split (',');
 			if (data.Length < 2)
 				yield break;
-			_cmp = data [1];
-			_cmp = _cmp.Replace (">", ".");
+			versionText = data [1];
+			versionText = versionText.Replace (">", ".");
 
 			// Elements 1 to 3 of this split are expected to be the three numeric parts of the
 			// version.
-			data = _cmp.Split ('.');
+			data = versionText.Split ('.');
 			if (data.Length < 4)
 				yield break;
 
@@ -148,22 +148,22 @@ public class MainSceneHandler : MonoBehaviour, IGameScene, IHandlerBase {
 				yield break;
 			}
 
-			_cmp = data [1] + "." + data [2] + "." + data [3];
+			versionText = data [1] + "." + data [2] + "." + data [3];
 			// An exact string match skips scoring entirely.
-			if (!_cmp.Equals (Application.version)) {
-				int newResult = Director.GetVersionScore(_cmp);
-				int myResult = Director.GetVersionScore(Application.version);
+			if (!versionText.Equals (Application.version)) {
+				int storeScore = Director.GetVersionScore(versionText);
+				int installedScore = Director.GetVersionScore(Application.version);
 
                 // A score of -1 means the installed version string has a format that could not be
                 // scored. The error is only logged, and no popup follows.
-                if (myResult == -1) {
+                if (installedScore == -1) {
                     Debug.LogError("Check Version!!!!!! Format Fixed : 0.0.0 (" + Application.version + ")");
                 }
 
                 // The popup appears only when both scores are valid and the store version is
                 // strictly higher.
-                if (newResult != -1 && myResult != -1 && newResult > myResult) {
-					ShowUpdatePopup (_cmp);
+                if (storeScore != -1 && installedScore != -1 && storeScore > installedScore) {
+					ShowUpdatePopup (versionText);
 				}
 			}
 			else {
@@ -192,14 +192,14 @@ public class MainSceneHandler : MonoBehaviour, IGameScene, IHandlerBase {
 
 			// An empty store version is handled like a match and also clears the stored show-day.
 			if (!data [0].version.Equals (string.Empty) && !data [0].version.Equals (Application.version)) {
-                int newResult = Director.GetVersionScore(data[0].version);
-				int myResult = Director.GetVersionScore(Application.version);
+                int storeScore = Director.GetVersionScore(data[0].version);
+				int installedScore = Director.GetVersionScore(Application.version);
 
-                if (myResult == -1) {
+                if (installedScore == -1) {
                     Debug.LogError("Check Version!!!!!! Format Fixed : 0.0.0 (" + Application.version + ")");
                 }
 
-                if (newResult != -1 && myResult != -1 && newResult > myResult) {
+                if (storeScore != -1 && installedScore != -1 && storeScore > installedScore) {
 					ShowUpdatePopup(data[0].version);
 				}
 			}
@@ -221,11 +221,11 @@ public class MainSceneHandler : MonoBehaviour, IGameScene, IHandlerBase {
 		}
 
 		DateTime last_show_dt = DateTime.Parse (last_show_tm);
-		TimeSpan _cmp_dt = DateTime.Today - last_show_dt;
+		TimeSpan sinceLastShow = DateTime.Today - last_show_dt;
 		// Whole calendar days decide this, so the popup appears at most once per day. If it was
 		// shown earlier today the gap is 0 days and nothing appears; if it was shown yesterday the
 		// gap is 1 and it shows again.
-		if (_cmp_dt.Days > 0) {
+		if (sinceLastShow.Days > 0) {
 			// The day is saved before the popup opens, so even a popup that is dismissed counts
 			// for today.
 			PlayerPrefs.SetString ("UPDATE_IMPRESSION_TIME", DateTime.Today.ToString ("yyyy/MM/dd"));
