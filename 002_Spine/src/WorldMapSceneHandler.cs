@@ -80,13 +80,13 @@ public class WorldMapSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         // the scroll area up and shrinks its visible length to match. For example, a 3:4 screen
         // gives 0.75 / 0.5634 ≈ 1.331, so VisibleAreaLength = 18 / 1.331 ≈ 13.5. A 9:16 screen
         // (0.5625) is left at scale 1.
-        float camWidth = (float)cam.pixelWidth / cam.pixelHeight;
-        float gWidth = (float)360f / 639f;
-        if(camWidth > 0.56338f)
+        float camAspect = (float)cam.pixelWidth / cam.pixelHeight;
+        float designAspect = 360f / 639f;
+        if(camAspect > 0.56338f)
         {
             // This takes the larger of the two ratios, which is never below 1. Inside this branch
-            // that is always camWidth / gWidth.
-            float mulScale = camWidth / gWidth > gWidth / camWidth ? camWidth / gWidth : gWidth / camWidth;
+            // that is always camAspect / designAspect.
+            float mulScale = camAspect / designAspect > designAspect / camAspect ? camAspect / designAspect : designAspect / camAspect;
             scroll.transform.localScale = new Vector3(mulScale, mulScale, 1f);
             scroll.VisibleAreaLength = 18f / mulScale;
         }
