@@ -552,10 +552,10 @@ public class WorldMapSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
     {
        if(message.Equals("Rate"))
         {
-            Scene.QueuePopup("RatePopup", null, delegate (object message2) {         
-                if ((bool)message2 == true)
+            Scene.QueuePopup("RatePopup", null, delegate (object isOk) {         
+                if ((bool)isOk == true)
                 {
-                    Scene.QueuePopup("HavingFunCompletePopup", null, delegate (object close2) {
+                    Scene.QueuePopup("HavingFunCompletePopup", null, delegate (object close) {
 
                         StartCoroutine(CoSetCharacter());
                     });
@@ -568,10 +568,10 @@ public class WorldMapSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         }
         else if(message.Equals("FeedBack"))
         {
-            Scene.QueuePopup("FeedBackPopup", null, delegate (object message2) {
-                if ((bool)message2 == true)
+            Scene.QueuePopup("FeedBackPopup", null, delegate (object isOk) {
+                if ((bool)isOk == true)
                 {
-                    Scene.QueuePopup("HavingFunCompletePopup", null, delegate (object close2) {
+                    Scene.QueuePopup("HavingFunCompletePopup", null, delegate (object close) {
 
                          StartCoroutine(CoSetCharacter());
                     });
@@ -759,22 +759,22 @@ public class WorldMapSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 
         int nowpackageIndex = clickpackage.index;
 
-        int cnt = 0;
+        int fromLevel = 0;
         for (int i = nowpackageIndex; i >= 0; i--)
         {
             if (i == clickpackage.index)
             {
-                cnt = clicklevel.num - 1;
+                fromLevel = clicklevel.num - 1;
             }
             else
             {
                 DataContainer<Data.Root>.Data.packages[i].record.locked = false;
                 DataContainer<Data.Root>.Data.packages[i].record.isClear = true;
                 DataContainer<Data.Root>.Data.packages[i].SaveContext();
-                cnt = DataContainer<Data.Root>.Data.packages[i].levels.Length - 1;
+                fromLevel = DataContainer<Data.Root>.Data.packages[i].levels.Length - 1;
             }
 
-            for (int j = cnt; j >= 0; j--)
+            for (int j = fromLevel; j >= 0; j--)
             {
                 if (DataContainer<Data.Root>.Data.packages[i].levels[j].record.isClear == true)
                 {
@@ -809,7 +809,7 @@ public class WorldMapSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
     /// </summary>
     void StarChange()
     {
-        int ran = -1;
+        int changedPackageIndex = -1;
         for (int i = 0, pcnt = DataContainer<Data.Root>.Data.PackageLength(); i < pcnt; i++)
         {
             for (int j = 0, lcnt = DataContainer<Data.Root>.Data.packages[i].levels.Length; j < lcnt; j++)
@@ -817,8 +817,8 @@ public class WorldMapSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
                 if (DataContainer<Data.Root>.Data.packages[i].levels[j].record.isClear == true &&
                     DataContainer<Data.Root>.Data.packages[i].levels[j].record.starCount != 3)
                 {
-                    int cc = 3 - DataContainer<Data.Root>.Data.packages[i].levels[j].record.starCount;
-                    Wallet.Gain("star", cc);
+                    int missingStars = 3 - DataContainer<Data.Root>.Data.packages[i].levels[j].record.starCount;
+                    Wallet.Gain("star", missingStars);
                     Wallet.Save();
 
                     DataContainer<Data.Root>.Data.packages[i].levels[j].record.starCount = 3;
@@ -827,36 +827,36 @@ public class WorldMapSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
                     {
                         DataContainer<Data.Root>.Data.currentPackage = DataContainer<Data.Root>.Data.packages[i];
                         DataContainer<Data.Root>.Data.currentLevel = DataContainer<Data.Root>.Data.packages[i].levels[j];
-                        ran = i;
+                        changedPackageIndex = i;
                     }
                     break;
                 }
             }
-            if (ran > -1)
+            if (changedPackageIndex > -1)
             break;
         }
 
-        if (ran == -1)
+        if (changedPackageIndex == -1)
         {
             return;
         }
 
-        if (packageIndex != ran)
+        if (packageIndex != changedPackageIndex)
         {
-            ChangeTheme(ran);
+            ChangeTheme(changedPackageIndex);
         }
         else
         {
             OnLeaveScene();
 
             object[] objs = new object[4];
-            objs[0] = ran;
+            objs[0] = changedPackageIndex;
             objs[1] = false;
             objs[2] = false;
             objs[3] = 0;
             OnEnterScene(objs);
 
-            OnSync(DataContainer<Data.Root>.Data.packages[ran]);
+            OnSync(DataContainer<Data.Root>.Data.packages[changedPackageIndex]);
         }
     }
 
@@ -1680,10 +1680,10 @@ public class WorldMapSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
             string msg = string.Empty;
 
             Vector3 delta = new Vector3(0f, 0.2f, -3f);
-            int levelCellIndex = package.levels.Length;
+            int levelCount = package.levels.Length;
             // Levels are spaced evenly along the spline by distance. For 30 levels the gap is
             // 1/29, so the first level is at 0 and the last at 1.
-            float gap = 1.0f / (levelCellIndex - 1);
+            float gap = 1.0f / (levelCount - 1);
             int count = 0;
             for (int k = 0; k < package.levels.Length; k++)
             {
@@ -1706,21 +1706,21 @@ public class WorldMapSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
                 count++;
             }
 
-            bool saveFlag = true;
+            bool isSameLayout = true;
             if(root.levelPositions.Length != root.levelPositionsForEditor.Count)
             {
-                saveFlag = false;
+                isSameLayout = false;
             }
 
-            for (int i = 0, cnt = root.levelPositions.Length; saveFlag == true && i < cnt; i ++)
+            for (int i = 0, cnt = root.levelPositions.Length; isSameLayout == true && i < cnt; i ++)
             {
                 if (root.levelPositions[i] != root.levelPositionsForEditor[i])
                 {
-                    saveFlag = false;
+                    isSameLayout = false;
                 }    
             }
 
-            if (saveFlag == false)
+            if (isSameLayout == false)
             {
                 root.levelPositions = root.levelPositionsForEditor.ToArray();
             }
@@ -1739,8 +1739,8 @@ public class WorldMapSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 
         public void Update()
         {
-            int levelCellIndex = package.levels.Length;
-            float gap = 1.0f / (levelCellIndex - 1);
+            int levelCount = package.levels.Length;
+            float gap = 1.0f / (levelCount - 1);
 
             for (int k = 0, cnt = package.levels.Length; k < cnt; k++)
             {
