@@ -22,10 +22,10 @@ public class PlaytomicLeaderboard : SingletonMonoBehaviour<PlaytomicLeaderboard>
         if (string.IsNullOrEmpty(AccessToken.CurrentAccessToken?.UserId))
             return;
         
-        Data.Package[] tempPackage = DataContainer.Data.packages;
-        for (int packageCount = 0; packageCount < DataContainer.Data.PackageLength(); packageCount++)
+        Data.Package[] packages = DataContainer.Data.packages;
+        for (int i = 0; i < DataContainer.Data.PackageLength(); i++)
         {
-            SavePackageLevelClearInfo(tempPackage[packageCount]);
+            SavePackageLevelClearInfo(packages[i]);
         }
     }
 
@@ -53,27 +53,27 @@ public class PlaytomicLeaderboard : SingletonMonoBehaviour<PlaytomicLeaderboard>
 
         for (int j = 0; j < levelCount; j++)
         {
-            Data.Level tempStage = package.levels[j];
+            Data.Level level = package.levels[j];
 
             if (string.IsNullOrEmpty(levelLockedString) == false)
-                levelLockedString = string.Format("{0},{1}", levelLockedString, tempStage.record.locked == true ? 1 : 0);
+                levelLockedString = string.Format("{0},{1}", levelLockedString, level.record.locked == true ? 1 : 0);
             else
-                levelLockedString = string.Format("{0}", tempStage.record.locked == true ? 1 : 0);
+                levelLockedString = string.Format("{0}", level.record.locked == true ? 1 : 0);
 
             if (string.IsNullOrEmpty(levelIsClearString) == false)
-                levelIsClearString = string.Format("{0},{1}", levelIsClearString, tempStage.record.isClear == true ? 1 : 0);
+                levelIsClearString = string.Format("{0},{1}", levelIsClearString, level.record.isClear == true ? 1 : 0);
             else
-                levelIsClearString = string.Format("{0}", tempStage.record.isClear == true ? 1 : 0);
+                levelIsClearString = string.Format("{0}", level.record.isClear == true ? 1 : 0);
 
             if (string.IsNullOrEmpty(levelStarCountString) == false)
-                levelStarCountString = string.Format("{0},{1}", levelStarCountString, tempStage.record.starCount);
+                levelStarCountString = string.Format("{0},{1}", levelStarCountString, level.record.starCount);
             else
-                levelStarCountString = string.Format("{0}", tempStage.record.starCount);
+                levelStarCountString = string.Format("{0}", level.record.starCount);
 
             if (string.IsNullOrEmpty(levelBestScoreString) == false)
-                levelBestScoreString = string.Format("{0},{1}", levelBestScoreString, tempStage.record.bestScore);
+                levelBestScoreString = string.Format("{0},{1}", levelBestScoreString, level.record.bestScore);
             else
-                levelBestScoreString = string.Format("{0}", tempStage.record.bestScore);
+                levelBestScoreString = string.Format("{0}", level.record.bestScore);
         }
 
         packageIsClearString = string.Format("{0}", package.record.isClear == true ? 1 : 0);
@@ -117,10 +117,10 @@ public class PlaytomicLeaderboard : SingletonMonoBehaviour<PlaytomicLeaderboard>
         if (string.IsNullOrEmpty(AccessToken.CurrentAccessToken?.UserId))
             return;
         
-        Data.Package[] tempPackage = DataContainer.Data.packages;
-        for (int packageCount = 0; packageCount < DataContainer.Data.PackageLength(); packageCount++)
+        Data.Package[] packages = DataContainer.Data.packages;
+        for (int i = 0; i < DataContainer.Data.PackageLength(); i++)
         {
-            SyncPackageLevelClearInfo(tempPackage[packageCount], callback);
+            SyncPackageLevelClearInfo(packages[i], callback);
         }
     }
 
@@ -175,9 +175,9 @@ public class PlaytomicLeaderboard : SingletonMonoBehaviour<PlaytomicLeaderboard>
         bool packageClear = scores[0].fields["package_isClear"].ToString().Equals("1") ? true : false;
         bool packageLocked = scores[0].fields["package_locked"].ToString().Equals("1") ? true : false;
 
-        Data.Level[] tempStageArray = package.levels;
-        int saveStageCount = 0;
-        for (int j = 0; j < tempStageArray.Length && j < levelLockedArray.Length; j++)
+        Data.Level[] levels = package.levels;
+        int savedCount = 0;
+        for (int j = 0; j < levels.Length && j < levelLockedArray.Length; j++)
         {
             bool locked = (levelLockedArray[j].Equals("1") ? true : false);
             bool isClear = (levelIsClearArray[j].Equals("1") ? true : false);
@@ -185,18 +185,18 @@ public class PlaytomicLeaderboard : SingletonMonoBehaviour<PlaytomicLeaderboard>
             int score = Convert.ToInt32(levelBestScoreArray[j]);
 
             //다를 경우에만 셋팅한 다음 저장한다.
-            if (tempStageArray[j].record.locked != locked ||
-                tempStageArray[j].record.isClear != isClear ||
-                tempStageArray[j].record.starCount != starCount ||
-                tempStageArray[j].record.bestScore != score)
+            if (levels[j].record.locked != locked ||
+                levels[j].record.isClear != isClear ||
+                levels[j].record.starCount != starCount ||
+                levels[j].record.bestScore != score)
             {
                 //이미 클리어 한 상태라면 풀리지 않는다.
-                tempStageArray[j].record.locked = (true == tempStageArray[j].record.locked ? locked : false);
-                tempStageArray[j].record.isClear = (true == tempStageArray[j].record.isClear ? true : isClear);
-                tempStageArray[j].record.starCount = (tempStageArray[j].record.starCount > starCount) ? tempStageArray[j].record.starCount : starCount;
-                tempStageArray[j].record.bestScore = (tempStageArray[j].record.bestScore > score) ? tempStageArray[j].record.bestScore : score;
-                tempStageArray[j].SaveContext();
-                saveStageCount++;
+                levels[j].record.locked = (true == levels[j].record.locked ? locked : false);
+                levels[j].record.isClear = (true == levels[j].record.isClear ? true : isClear);
+                levels[j].record.starCount = (levels[j].record.starCount > starCount) ? levels[j].record.starCount : starCount;
+                levels[j].record.bestScore = (levels[j].record.bestScore > score) ? levels[j].record.bestScore : score;
+                levels[j].SaveContext();
+                savedCount++;
             }
         }
         
@@ -205,10 +205,10 @@ public class PlaytomicLeaderboard : SingletonMonoBehaviour<PlaytomicLeaderboard>
             package.record.isClear = package.record.isClear ? true : packageClear;
             package.record.locked = (true == package.record.locked ? packageLocked : false);
             package.SaveContext();
-            saveStageCount++;
+            savedCount++;
         }
 
-        if (saveStageCount > 0)
+        if (savedCount > 0)
         {
             if (callback != null)
                 callback(SYNC_MESSAGE.SUCCESS_CHANGED, package);
