@@ -50,7 +50,7 @@ public class ReadyRibbonPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
     public void OnEnterPopup(object param)
     {
         this.isClosable = false;
-        var missionCount = (int)param;
+        var count = (int)param;
         this.contents.gameObject.SetActive(true);
         this.bossContents.gameObject.SetActive(false);
         // The conditions are checked in this order and only the first true one applies. If none is
@@ -63,7 +63,7 @@ public class ReadyRibbonPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
             this.missionTitle.scale = new Vector3(0.65f, 0.65f, 1.0f);
             this.balloon.SetActive(true);
             this.balloonMessengerBird.SetActive(false);
-            this.missionCount.text = string.Format("{0}", missionCount);
+            this.missionCount.text = string.Format("{0}", count);
         }
         else if(DataContainer<Data.Root>.Data.currentLevel.clearCondition.isBirdRescue)
         {
@@ -73,7 +73,7 @@ public class ReadyRibbonPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
             this.missionTitle.scale = new Vector3(0.5f, 0.5f, 1.0f);
             this.balloon.SetActive(true);
             this.balloonMessengerBird.SetActive(false);
-            this.missionCount.text = string.Format("{0}", missionCount);
+            this.missionCount.text = string.Format("{0}", count);
         }
         else if(DataContainer<Data.Root>.Data.currentLevel.clearCondition.isGetCarrot)
         {
@@ -83,7 +83,7 @@ public class ReadyRibbonPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
             this.missionTitle.scale = new Vector3(0.65f, 0.65f, 1.0f);
             this.balloon.SetActive(true);
             this.balloonMessengerBird.SetActive(false);
-            this.missionCount.text = string.Format("{0}", missionCount);
+            this.missionCount.text = string.Format("{0}", count);
         }
         else if(DataContainer<Data.Root>.Data.currentLevel.clearCondition.isKillWolf)
         {
@@ -102,7 +102,7 @@ public class ReadyRibbonPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
             this.missionTitle.scale = new Vector3(0.65f, 0.65f, 1.0f);
             this.balloon.SetActive(false);
             this.balloonMessengerBird.SetActive(true);
-            this.missionCountMessengerBird.text = string.Format("{0}", missionCount);
+            this.missionCountMessengerBird.text = string.Format("{0}", count);
         }
     }
     

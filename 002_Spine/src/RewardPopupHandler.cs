@@ -90,17 +90,17 @@ public class RewardPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
     // set bunny coin 
     void SetText()
     {
-        var coincount = Wallet.GetItemCount("bunnycoin");
+        var count = Wallet.GetItemCount("bunnycoin");
 
         // The "#,###" format yields an empty string for zero, so zero is written out explicitly.
-        this.coincount.text = coincount == 0 ? "0" : string.Format("{0:#,###}", coincount);        
+        this.coincount.text = count == 0 ? "0" : string.Format("{0:#,###}", count);        
         this.coincount.Commit();
     }
 
     void UpdateSetText()
     {
-        var coincount = Wallet.GetItemCount("bunnycoin");
-        Director.textMeshEx.IncreaseNumberWithAnimation(this.coincount, coincount, 0.5f);
+        var count = Wallet.GetItemCount("bunnycoin");
+        Director.textMeshEx.IncreaseNumberWithAnimation(this.coincount, count, 0.5f);
     }
 
     void SetStarCount()
