@@ -86,8 +86,8 @@ public class DailySuccessPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 			System.DateTime limitTime = System.DateTime.Parse(limitDate);
 			// Counts whole days from today's midnight to the stored limit, so a limit later today
 			// gives 0 days.
-			System.TimeSpan cTime = limitTime - System.DateTime.Today;
-			int days = cTime.Days;
+			System.TimeSpan timeLeft = limitTime - System.DateTime.Today;
+			int days = timeLeft.Days;
 			remainDaysText.text = string.Format("{0} Days Left", days);
 		}
 		else

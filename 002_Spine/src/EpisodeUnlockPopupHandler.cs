@@ -114,8 +114,7 @@ public class EpisodeUnlockPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 		Wallet.Use("star", nextPackage.unLockStarCount);
 		Wallet.Save();
 
-		int consumedStarCount = DataContainer<Data.Root>.Data.userdata.record.consumedStarCount + nextPackage.unLockStarCount;
-		DataContainer<Data.Root>.Data.userdata.record.consumedStarCount = consumedStarCount;
+		DataContainer<Data.Root>.Data.userdata.record.consumedStarCount += nextPackage.unLockStarCount;
 		DataContainer<Data.Root>.Data.userdata.SaveContext();
 
 		starRoot.transform.position = starIcon.transform.position + Vector3.back;
