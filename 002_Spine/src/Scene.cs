@@ -256,7 +256,7 @@ public static class Scene
 	/// <summary>A root object named name, from the prefab of that name.</summary>
 	static GameObject Create(string name)
 	{
-		GameObject go = (GameObject)Object.Instantiate(Resources.Load<GameObject>(name));
+		GameObject go = Object.Instantiate(Resources.Load<GameObject>(name));
 		go.name = name;
 		return go;
 	}

@@ -36,7 +36,7 @@ public class TutorialPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 		arrow.SetActive(false);
 		for (int i = 0; points != null && i < points.Length; i++)
 		{
-			GameObject go = (GameObject)Instantiate(arrow);
+			GameObject go = Instantiate(arrow);
 			go.transform.parent = arrow.transform.parent;
 			Vector3 pos = cam.ScreenToWorldPoint(sceneCam.WorldToScreenPoint(points[i].transform.position));
 			go.transform.position = new Vector3(pos.x, pos.y, arrow.transform.position.z);
