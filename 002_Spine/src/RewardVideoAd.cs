@@ -118,7 +118,7 @@ public static class RewardVideoAd
         
     }
 
-    public static bool IsShowRewardAdAlaertPopup()
+    public static bool IsShowRewardAdAlertPopup()
     {
         bool result = false;
 
