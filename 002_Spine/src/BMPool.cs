@@ -35,7 +35,7 @@ public static class BMPool
 			item = pool.free[pool.free.Count - 1];
 			pool.free.RemoveAt(pool.free.Count - 1);
 		} else {
-			item = (GameObject)Object.Instantiate(pool.prefab);
+			item = Object.Instantiate(pool.prefab);
 			item.name = poolName;
 			owners[item.GetInstanceID()] = pool;
 		}

@@ -47,7 +47,7 @@ public class SplineDecorator : MonoBehaviour
         {
             for (int j = 0; j < items.Length; j++)
             {
-                Transform item = Instantiate(items[j]) as Transform;
+                Transform item = Instantiate(items[j]);
                 item.name = items[j].name + "_" + position;
                 Vector3 itemposition = spline.GetPointByDistance(position * stepSize) + offset;
                 // Set while unparented, so this is a world position; reparenting keeps it.

@@ -14,7 +14,7 @@ public static class Widget
 	public static T Create<T>() where T : Component, IWidget
 	{
 		string name = typeof(T).Name.Replace("Handler", "");
-		GameObject go = (GameObject)Object.Instantiate(Resources.Load<GameObject>(name));
+		GameObject go = Object.Instantiate(Resources.Load<GameObject>(name));
 		go.name = name;
 		T widget = go.GetComponent<T>();
 		widget.DoDataExchange();
