@@ -12,12 +12,12 @@ public class SplineDecorator : MonoBehaviour
 	public void Clear()
 	{
         // Gathered first, because destroying while iterating the transform alters the child list.
-        List<GameObject> rm = new List<GameObject>();
+        List<GameObject> children = new List<GameObject>();
         foreach (Transform child in transform)
         {
-            rm.Add(child.gameObject);
+            children.Add(child.gameObject);
         }
-        rm.ForEach(child =>
+        children.ForEach(child =>
         {
             DestroyImmediate(child);
         });
