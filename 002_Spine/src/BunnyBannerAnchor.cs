@@ -28,42 +28,41 @@ public static class BunnyBannerAnchor
 
 	public static Vector2 GetScreenSize()
 	{
-		Vector3 max = Camera.main.ViewportToWorldPoint (new Vector3(0.0f, 0.0f, Camera.main.nearClipPlane));
-		Vector3 min = Camera.main.ViewportToWorldPoint (new Vector3(1.0f, 1.0f, Camera.main.nearClipPlane));
+		Vector3 bottomLeft = Camera.main.ViewportToWorldPoint (new Vector3(0.0f, 0.0f, Camera.main.nearClipPlane));
+		Vector3 topRight = Camera.main.ViewportToWorldPoint (new Vector3(1.0f, 1.0f, Camera.main.nearClipPlane));
 
-		max.y = GetBannerPositionY();
+		bottomLeft.y = GetBannerPositionY();
 
-		float x = min.x - max.x;
-		float y = min.y - max.y;
+		float x = topRight.x - bottomLeft.x;
+		float y = topRight.y - bottomLeft.y;
 
 		return new Vector2(x, y);
 	}
 
 	public static Vector2 GetScreenSize2()
 	{
-		Vector3 max = Camera.main.ViewportToWorldPoint (new Vector3(0.0f, 0.0f, Camera.main.nearClipPlane));
-		Vector3 min = Camera.main.ViewportToWorldPoint (new Vector3(1.0f, 1.0f, Camera.main.nearClipPlane));
+		Vector3 bottomLeft = Camera.main.ViewportToWorldPoint (new Vector3(0.0f, 0.0f, Camera.main.nearClipPlane));
+		Vector3 topRight = Camera.main.ViewportToWorldPoint (new Vector3(1.0f, 1.0f, Camera.main.nearClipPlane));
 
-		float x = min.x - max.x;
-		float y = min.y - max.y;
+		float x = topRight.x - bottomLeft.x;
+		float y = topRight.y - bottomLeft.y;
 		return new Vector2 (x, y);
 	}
 
 	public static float GetWidgetInterval(GameObject topMask, GameObject bottomMask, float originalwidgetInterval)
 	{
 		float distance = Mathf.Abs(topMask.transform.localPosition.y - 2) + Mathf.Abs(bottomMask.transform.localPosition.y);
-		int tCount = (int)(distance / originalwidgetInterval);
-		float myInterval = distance / (tCount + 1);
-		return myInterval;
+		int intervalCount = (int)(distance / originalwidgetInterval);
+		return distance / (intervalCount + 1);
 	}
 
 	public static void SetBottomPosition(GameObject bottom)
 	{
 		float bannerPositionY = GetBannerPositionY();
-		float bannerHW = BMTool.ConvertPixelToWorldLength (Camera.main, AdManager.GetBannerHeightInPixel ());
+		float bannerHeight = BMTool.ConvertPixelToWorldLength (Camera.main, AdManager.GetBannerHeightInPixel ());
 
 		float value = (totalpoint.y - 20) * 0.5f;
-		if (value > bannerHW) //담장높이(20.0)가 배너하단까지 침범하지 않을 경우.
+		if (value > bannerHeight) //담장높이(20.0)가 배너하단까지 침범하지 않을 경우.
 			bottom.transform.localPosition = new Vector3(bottom.transform.localPosition.x, -10, bottom.transform.localPosition.z);
 		else if(!UncleBill.IsRich || AdManager.BannerInst != null)	//일반유저 이거나 리치유저가 배너를 보고 있는 경우.
 			bottom.transform.localPosition = new Vector3(bottom.transform.localPosition.x, bannerPositionY, bottom.transform.localPosition.z);
