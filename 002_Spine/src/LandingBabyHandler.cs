@@ -57,15 +57,13 @@ public class LandingBabyHandler : BMRecycler
         Vector3 targetPos = this.babyPosition.transform.position;
         // Lands up to 1 unit below the guide so several characters do not stack on one spot.
         targetPos.y = UnityEngine.Random.Range(targetPos.y - 1, targetPos.y);
-        float sortZ = targetPos.z;
-        float guideY = targetPos.y;
         // Lower characters get a z offset of dy/100, e.g. 0.5 below the guide gives -0.005, which
         // keeps the draw order stable.
-        targetPos.z = sortZ + (guideY - this.babyPosition.transform.position.y)/100;
+        targetPos.z = targetPos.z + (targetPos.y - this.babyPosition.transform.position.y)/100;
 
         // Tweens to x within -2 to +1.5 of the target at the jittered height.
-        Vector3 startPos = new Vector3(UnityEngine.Random.Range(targetPos.x - 2 , targetPos.x + 1.5f),targetPos.y,targetPos.z);
-        seq.Insert(0.0f, HOTween.To(this.gameObject.transform, 1.5f, new TweenParms().Prop("position", startPos).Ease(EaseType.EaseInQuad)));
+        Vector3 landingPos = new Vector3(UnityEngine.Random.Range(targetPos.x - 2 , targetPos.x + 1.5f),targetPos.y,targetPos.z);
+        seq.Insert(0.0f, HOTween.To(this.gameObject.transform, 1.5f, new TweenParms().Prop("position", landingPos).Ease(EaseType.EaseInQuad)));
 
         seq.Play();
 
