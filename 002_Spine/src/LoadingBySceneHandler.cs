@@ -13,16 +13,16 @@ public class LoadingBySceneHandler : MonoBehaviour
 	void Start () 
 	{
 		// These values must match the cases in SetHowToPlay, so adding a tip means changing both.
-		List<int> l1 = new List<int>(){0,1,2,3,4,5,6,7,8};
+		List<int> tipIndices = new List<int>(){0,1,2,3,4,5,6,7,8};
 
 		if(prevIndex > -1) {
 			// Removes the value, not the position. With prevIndex 4, eight entries remain and 4
 			// cannot be drawn.
-			l1.Remove(prevIndex);
+			tipIndices.Remove(prevIndex);
 		}
 		// The integer Random.Range excludes its upper bound, so every remaining entry can be
 		// picked.
-		int randIndex = l1[Random.Range(0, l1.Count)];
+		int randIndex = tipIndices[Random.Range(0, tipIndices.Count)];
 
 		SetHowToPlay(randIndex);
 		prevIndex = randIndex;

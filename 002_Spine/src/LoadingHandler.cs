@@ -19,9 +19,9 @@ public class LoadingHandler : MonoBehaviour
 		if(loadProgress > 1f) loadProgress = 1f;
 
 		// Truncates rather than rounds, so 0.999 shows 99%.
-		int p = (int)(loadProgress * 100f);
+		int percent = (int)(loadProgress * 100f);
 		
-		progressText.text = "Loading... " + p + "%";
+		progressText.text = "Loading... " + percent + "%";
 		progressText.Commit();
 
 		SetProgress(loadProgress * 100f);
