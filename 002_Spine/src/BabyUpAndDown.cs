@@ -7,7 +7,7 @@ public class BabyUpAndDown : MonoBehaviour
 {
     public GameObject baby;
     Sequence seq = null;
-    Sequence seq2 = null;
+    Sequence swaySeq = null;
     Vector3 orgPos;
     public float duration = 1;
     void Awake()
@@ -19,8 +19,8 @@ public class BabyUpAndDown : MonoBehaviour
     {
         if (seq != null)
             seq.Kill();
-        if (seq2 != null)
-            seq2.Kill();
+        if (swaySeq != null)
+            swaySeq.Kill();
 
         // Start 8.5 units above rest so the drop-in tween has somewhere to fall from.
         transform.localPosition = orgPos + Vector3.up * 8.5f;
@@ -32,8 +32,8 @@ public class BabyUpAndDown : MonoBehaviour
     {
         if (seq != null)
             seq.Kill();
-        if (seq2 != null)
-            seq2.Kill();
+        if (swaySeq != null)
+            swaySeq.Kill();
         StopCoroutine("CoAnimateUpAndDown");
     }
 
@@ -43,14 +43,14 @@ public class BabyUpAndDown : MonoBehaviour
 
 
         // The sway of +3°, −6°, +3° relative nets zero over 4 s, so endless loops never drift.
-        seq2 = new Sequence(new SequenceParms().Loops(-1));
+        swaySeq = new Sequence(new SequenceParms().Loops(-1));
         
-        seq2.Append(Holoville.HOTween.HOTween.To(baby.transform, 1.0f, new TweenParms().Prop("localRotation", new PlugQuaternion(new Vector3(0, 0, 3), EaseType.Linear, true).Beyond360())));
-        seq2.Append(Holoville.HOTween.HOTween.To(baby.transform, 2.0f, new TweenParms().Prop("localRotation", new PlugQuaternion(new Vector3(0, 0, -6), EaseType.Linear, true).Beyond360())));
-        seq2.Append(Holoville.HOTween.HOTween.To(baby.transform, 1.0f, new TweenParms().Prop("localRotation", new PlugQuaternion(new Vector3(0, 0, 3), EaseType.Linear, true).Beyond360())));
+        swaySeq.Append(Holoville.HOTween.HOTween.To(baby.transform, 1.0f, new TweenParms().Prop("localRotation", new PlugQuaternion(new Vector3(0, 0, 3), EaseType.Linear, true).Beyond360())));
+        swaySeq.Append(Holoville.HOTween.HOTween.To(baby.transform, 2.0f, new TweenParms().Prop("localRotation", new PlugQuaternion(new Vector3(0, 0, -6), EaseType.Linear, true).Beyond360())));
+        swaySeq.Append(Holoville.HOTween.HOTween.To(baby.transform, 1.0f, new TweenParms().Prop("localRotation", new PlugQuaternion(new Vector3(0, 0, 3), EaseType.Linear, true).Beyond360())));
         
 
-        seq2.Play();
+        swaySeq.Play();
 
         // Drop to rest with an EaseOutBack overshoot over 1 s.
         TweenParms parm = new TweenParms().Prop("localPosition", orgPos).Ease(EaseType.EaseOutBack, 0.5f);

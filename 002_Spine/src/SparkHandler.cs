@@ -62,22 +62,22 @@ public class SparkHandler : BMRecycler
 	/// </summary>
 	public GameObject[] GetSpark() 
 	{
-		GameObject[] rv = new GameObject[sparkCount];
+		GameObject[] sparks = new GameObject[sparkCount];
 		if(sparkCount == 1)
 		{
-			rv[0] = BMPool.GetItem("SparkPlay", transform.parent);
-			rv[0].transform.localPosition = new Vector3(0f, 0f, -0.1f);
-			rv[0].transform.localScale = Vector3.one;
+			sparks[0] = BMPool.GetItem("SparkPlay", transform.parent);
+			sparks[0].transform.localPosition = new Vector3(0f, 0f, -0.1f);
+			sparks[0].transform.localScale = Vector3.one;
 		}
 		else
 		{
 			for (int i = 0; i < sparkCount; i++)
 			{
-				rv[i] = BMPool.GetItem("SparkPlay", transform.parent);
-				rv[i].transform.localPosition = orgPos[i];
-				rv[i].transform.localScale = Vector3.one;
+				sparks[i] = BMPool.GetItem("SparkPlay", transform.parent);
+				sparks[i].transform.localPosition = orgPos[i];
+				sparks[i].transform.localScale = Vector3.one;
 			}
 		}
-		return rv;
+		return sparks;
 	}
 }
